@@ -1,0 +1,408 @@
+using System;
+using RENVAREX.EvveTix.BridgeShared.AppExtension;
+using RENVAREX.EvveTix.BridgeShared.SendToRev;
+using RENVAREX.EvveTix.BridgeShared.DorriTor;
+using RENVAREX.EvveTix.BridgeShared.ConfigSettings;
+using RENVAREX.EvveTix.BridgeShared;
+using System.Threading.Tasks;
+using System.Reflection;
+using log4net;
+using System.Windows;
+using System.Windows.Threading;
+
+namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
+{
+    /// <summary>
+    /// Extension host lifecycle: CanExecute validates settings, Initialize builds three queues and
+    /// their controllers and starts consumers for the first two, and Cleanup stops them. Files with
+    /// no encounter go through SendFilesPopup before reaching the second queue.
+    /// </summary>
+    public class SendToRevFolderWatchers : LocalAppExtensionBase
+    {
+        private static ILog _Logger = LogManager.GetLogger(typeof(SendToRevFolderWatchers).Name);
+
+        private ConfigSettings _extConfigSettings = null;
+
+        private bool _canExecute;
+
+        private FolderWatchers _folderWatchers = null;
+        private DisplayManager _displayManager = null;
+        private SendToRevQueue _preProcessQueue = null;
+        private SendToRevQueue _processQueue = null;
+        private SendToRevQueue _postProcessQueue = null;
+        private SendToRevController _preProcessController = null;
+        private SendToRevController _processController = null;
+        private SendToRevController _postProcessorController = null;
+        private Task _preProcessConsumerTask;
+        private Task _processConsumerTask;
+
+        public ConfigSettings ExtensionConfigSettings
+        {
+            get
+            {
+                return _extConfigSettings;
+            }
+            set
+            {
+                _extConfigSettings = value;
+            }
+        }
+
+        public SendToRevFolderWatchers(SharedConfigSettings sharedSettings, AppExtRuntimeContext extContext)
+                                      :base(sharedSettings, extContext)
+        {
+            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(methodESignature);
+
+            _extConfigSettings = new ConfigSettings();
+            _displayManager = new DisplayManager(this.SharedConfigSettings, _extConfigSettings, this.ExtensionRuntimeContext);
+        }
+
+        public override bool IsConfigured()
+        {
+            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name,
+                                        MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(methodESignature);
+
+            // Reports only the extension's own settings; the shared service settings are checked
+            // in CanExecute.
+            return _extConfigSettings.AreSettingsValid;
+        }
+
+        public override void Configure()
+        {
+            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(methodESignature);
+
+            //Raise the event that the extension is being configured...
+            OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.Configure, methodESignature));
+
+            DisplayConfigHelper configHelper = new DisplayConfigHelper(this.SharedConfigSettings, _extConfigSettings, ExtensionRuntimeContext);
+            configHelper.DisplayConfigurationDialog();
+       }
+
+        public override bool CanExecute()
+        {
+            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(methodESignature);
+
+            //Check that all of the configuration is set and valid in the ExtensionConfigSettings...
+            if (_extConfigSettings == null || _extConfigSettings.UserProfilesManager.ConfigProfiles == null || 
+                _extConfigSettings.UserProfilesManager.ConfigProfiles.Count == 0)
+            {
+                // With no profiles the message is replaced, not appended, so the check below still
+                // sees it as non-empty and reports an error.
+                methodESignature = "No User Profiles to load and run, so File Upload Extension will not run.\n";
+                _Logger.Info(methodESignature);
+                _canExecute = false;
+            }
+            else
+            {
+                // Problems are collected as text; an empty string at the end means every check
+                // passed.
+                methodESignature = string.Empty;
+                //Check the Settings being used from the Shared Settings...must have the UserName, Password & LocationId for the bridge service...
+                if (SharedConfigSettings.UserServiceSettingsManager.SelectedBridgeServiceSetting != null)
+                {
+                    if (string.IsNullOrEmpty(SharedConfigSettings.UserServiceSettingsManager.SelectedBridgeServiceSetting.Username))
+                        methodESignature += "The RevIntegrator for Imaging Setting called Username must be configured.\n";
+                    if (String.IsNullOrEmpty(SharedConfigSettings.UserServiceSettingsManager.SelectedBridgeServiceSetting.Password))
+                        methodESignature += "The RevIntegrator for Imaging Setting called Password must be configured.\n";
+                    if (String.IsNullOrEmpty(SharedConfigSettings.UserServiceSettingsManager.SelectedBridgeServiceSetting.LocationId))
+                        methodESignature += "The RevIntegrator for Imaging Setting called LocationId must be configured.\n";
+                }
+                else
+                {
+                    methodESignature += String.Format("File Uploading can NOT execute because the RevIntegrator for Imaging Settings must be configured. \n");
+                }
+
+                //Check that each profile set is valid...
+                foreach (ConfigProfileBase profile in _extConfigSettings.UserProfilesManager.ConfigProfiles)
+                {
+                    if (!profile.IsValid())
+                    {
+                        methodESignature += "The Profile named " + profile.Name + " is invalid and must be updated. \n";
+                        methodESignature += profile.ValidationError + " \n";
+                    }
+                }
+            }
+
+            //OK we passed all the checks, so CanExecute is true...otherwise report what is wrong and set that canExecute is false...
+            if (String.IsNullOrEmpty(methodESignature))
+            {
+                _canExecute = true;
+                methodESignature = "CanExecute this Extension.";
+                _Logger.Info(methodESignature);
+                //Raise the event...
+                OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.CanExecute, methodESignature));
+            }
+            else
+            {
+                _canExecute = false;
+                _Logger.Error(methodESignature);
+                //Raise the event...
+                OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.Error, methodESignature));
+            }
+
+            return _canExecute;
+        }
+
+        public override void Initialize()
+        {
+            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(methodESignature);
+
+            // With no profiles nothing is created. Cleanup's null checks rely on that, and Execute
+            // does nothing either way.
+            if (_extConfigSettings.UserProfilesManager.ConfigProfiles != null && _extConfigSettings.UserProfilesManager.ConfigProfiles.Count > 0)
+            {
+                //Process the profiles to create the WatchItems to monitor...
+                _preProcessQueue = new SendToRevQueue();
+                _preProcessQueue.ItemStatusChangedEvent += PreProcessQueue_ItemStatusChangedEvent;
+                _processQueue = new SendToRevQueue();
+                _processQueue.ItemStatusChangedEvent += ProcessQueue_ItemStatusChangedEvent;
+                _postProcessQueue = new SendToRevQueue();
+                _preProcessController = new SendToRevController(_preProcessQueue);
+                _processController = new SendToRevController(_processQueue);
+                _postProcessorController = new SendToRevController(_postProcessQueue);
+                // Watchers feed the first-stage controller, so every new file enters the
+                // pre-process queue first.
+                _folderWatchers = new FolderWatchers(_extConfigSettings.UserProfilesManager.ConfigProfiles, _preProcessController);
+                // MonitorForWork is expected to block until CompleteAdding; Cleanup waits on these
+                // tasks. The post-process queue has no consumer task here.
+                _preProcessConsumerTask = Task.Run(() =>
+                {
+                    _preProcessQueue.MonitorForWork();
+                });
+
+                _processConsumerTask = Task.Run(() =>
+                {
+                    _processQueue.MonitorForWork();
+                });
+            }
+
+            methodESignature = "Queues, controllers and folder watchers are all initialized.";
+            _Logger.Info(methodESignature);
+            OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.Initialize, methodESignature));
+        }
+
+        public override void Execute()
+        {
+            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(methodESignature);
+
+            methodESignature = "SendToRev Folder Watchers has been executed.";
+            // Reports the Initialize status, not a separate execute status.
+            OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.Initialize, methodESignature));
+        }
+
+        public override void Cleanup()
+        {
+            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(methodESignature);
+
+            //Shutdown the SendToRevQueue...
+            if (_preProcessQueue != null && _processQueue != null && _postProcessQueue!=null)
+            {
+                // Adding is completed on every queue before waiting, so the consumer loops can end
+                // and WaitAll returns.
+                _preProcessQueue.CompleteAdding();
+                _processQueue.CompleteAdding();
+                _postProcessQueue.CompleteAdding();
+                methodESignature = "CompleteAdding method called for each queue.";
+                _Logger.Info(methodESignature);
+            }
+
+            //Wait for the consumer tasks to finish...
+            if (_preProcessConsumerTask != null && _processConsumerTask != null)
+            {
+                Task.WaitAll(new[] { _preProcessConsumerTask, _processConsumerTask });
+                methodESignature = "All concurrent Tasks have completed.";
+                _Logger.Info(methodESignature);
+            }
+
+            //Shutdown the file watchers...
+            if (_folderWatchers != null)
+            {
+                methodESignature = "Disposing the FolderWatchers and all of the FileSystemWatchers therein.";
+                _Logger.Info(methodESignature);
+                // The watchers are disposed only after the consumers finish.
+                _folderWatchers.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Raised by the first queue for each new item. An EncounterId of 0 means no visit is
+        /// attached, so the user must pick one. This can run off the UI thread, so the popup is
+        /// marshalled by DisplaySendFilesPopup.
+        /// </summary>
+        private void PreProcessQueue_ItemStatusChangedEvent(SendToRevQueue sender, WorkFlowItemEventArgs e)
+        {
+            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(methodESignature);
+
+            IWorkFlowItem wfItem = e.WorkFlowItem;
+
+            //We have to check if the wfItem.EcounterId is 0...IF so we must ask the user how to proceed...
+            if (wfItem is FileWorkFlowItem)
+            {
+                FileWorkFlowItem fileWFItem = (FileWorkFlowItem)wfItem;
+                if (fileWFItem.EncounterId == 0)
+                {
+                    DisplaySendFilesPopup(fileWFItem);
+                }
+
+                methodESignature = string.Format("File WorkFlow Item created for file: {0}  and added to the first queue.", fileWFItem.FullFilename);
+                OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.ItemAdded, methodESignature));
+            }
+        }
+
+        /// <summary>
+        /// Handles Send from the popup. It unsubscribes first so each popup routes its item at most
+        /// once. Only an item with a positive EncounterId moves to the second queue and has its
+        /// window closed. Exceptions are logged and reported as status, not rethrown.
+        /// </summary>
+        private void PreProcess_SendFilesEventHandler(object sender, SendFilesEventArgs args)
+        {
+            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(methodESignature);
+
+            IWorkFlowItem wfItem = args.FileWorkFlowItem;
+            FileWorkFlowItem fileWFItem = args.FileWorkFlowItem;
+
+            SendFilesPopup spf = (SendFilesPopup)sender;
+            spf.SendFilesEvent -= PreProcess_SendFilesEventHandler;
+
+            try
+            {
+                //Determine if an encounter is selected...If so, route the item to the second queue and close the dialog...
+                if (fileWFItem.EncounterId > 0)
+                {
+                    // The status is set before queuing so the second queue sees the item as ready
+                    // to add.
+                    wfItem.CurrentStatus = WorkflowStatuses.AddToQueue;
+                    _processController.AddWorkItemToQueue(wfItem);
+                    _displayManager.RemoveWindowforDisplay(spf);
+                    spf.Close();
+                }
+
+                methodESignature = string.Format("File WorkFlow Item metadata collected for file: {0} and added to the second queue.", fileWFItem.FullFilename);
+                OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.ItemAdded, methodESignature));
+            }
+            catch (Exception ex)
+            {
+                methodESignature = String.Format("{0}.{1} exception: {2}-{3}", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name, ex.Source, ex.Message);
+                _Logger.Error(methodESignature);
+                OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.Error, methodESignature));
+            }
+        }
+
+        /// <summary>
+        /// Handles a confirmed cancel. The item is marked FailedPreprocess and is never passed to
+        /// the second queue.
+        /// </summary>
+        private void PreProcess_CancelSendFilesEventHandler(object sender, SendFilesEventArgs args)
+        {
+            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(methodESignature);
+
+            FileWorkFlowItem fileWFItem = args.FileWorkFlowItem;
+            FileWorkFlowItem fwfi = args.FileWorkFlowItem;
+
+            SendFilesPopup spf = (SendFilesPopup)sender;
+            spf.CancelSendEvent -= PreProcess_CancelSendFilesEventHandler;
+
+            ((IWorkFlowItem)fileWFItem).CurrentStatus = WorkflowStatuses.FailedPreprocess;
+            _displayManager.RemoveWindowforDisplay(spf);
+            spf.Close();
+            methodESignature = String.Format("Uploading file: {0} was cancelled.", fwfi.FullFilename);
+            _Logger.Info(methodESignature);
+            OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.ItemCancelled, methodESignature));
+        }
+
+        /// <summary>
+        /// Popups must be created on the application's UI thread. Calls from worker threads are
+        /// posted at ApplicationIdle, so they run after pending UI work.
+        /// </summary>
+        private void DisplaySendFilesPopup(FileWorkFlowItem fileWFItem)
+        {
+            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(methodESignature);
+
+            Dispatcher uiDispatcher = System.Windows.Application.Current.Dispatcher;
+            if (uiDispatcher.CheckAccess())
+            {
+                DisplaySendFilesPopupWorker(fileWFItem);
+            }
+            else
+            {
+                uiDispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, (System.Action)(() =>
+                {
+                    DisplaySendFilesPopupWorker(fileWFItem);
+                }));
+            }
+        }
+
+        private void DisplaySendFilesPopupWorker(FileWorkFlowItem fileWFItem)
+        {
+            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(methodESignature);
+
+            // Both handlers are attached before the window is handed to the display manager, so a
+            // fast click cannot be missed.
+            SendFilesPopup spf = new SendFilesPopup(this.SharedConfigSettings, _extConfigSettings, this.ExtensionRuntimeContext, fileWFItem);
+            spf.SendFilesEvent += PreProcess_SendFilesEventHandler;
+            spf.CancelSendEvent += PreProcess_CancelSendFilesEventHandler;
+            _displayManager.AddWindowforDisplay(spf);
+        }
+
+        /// <summary>
+        /// Raised by the second queue. Only items with an encounter get an upload progress window.
+        /// </summary>
+        private void ProcessQueue_ItemStatusChangedEvent(SendToRevQueue sender, WorkFlowItemEventArgs e)
+        {
+            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(methodESignature);
+
+            IWorkFlowItem wfItem = e.WorkFlowItem;
+
+            if (wfItem is FileWorkFlowItem)
+            {
+                FileWorkFlowItem fileWFItem = (FileWorkFlowItem)wfItem;
+                if (fileWFItem.EncounterId > 0)
+                {
+                    DisplayUploadingPopup(fileWFItem);
+                }
+            }
+        }
+
+        private void DisplayUploadingPopup(FileWorkFlowItem fileWFItem)
+        {
+            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(methodESignature);
+
+            Dispatcher uiDispatcher = System.Windows.Application.Current.Dispatcher;
+            if (uiDispatcher.CheckAccess())
+            {
+                DisplayUploadingPopupWorker(fileWFItem);
+            }
+            else
+            {
+                uiDispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, (System.Action)(() =>
+                {
+                    DisplayUploadingPopupWorker(fileWFItem);
+                }));
+            }
+        }
+
+        private void DisplayUploadingPopupWorker(FileWorkFlowItem fileWFItem)
+        {
+            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(methodESignature);
+            // Topmost keeps progress visible over other windows. This window is not tracked by the
+            // display manager.
+            UploadingPopup uploadingPopup = new UploadingPopup(this.SharedConfigSettings, _extConfigSettings, this.ExtensionRuntimeContext, fileWFItem) { Topmost = true };
+            uploadingPopup.Show();
+        }
+    } //End of the SendToRevFolderWatchers class...
+} //End of Namespace HIT.Bridge.Extensions.SendtoRevExtension...

@@ -1,0 +1,13 @@
+namespace RENVAREX.EvveTix.BridgeShared.LANConfigs
+{
+    /// <summary>
+    /// IDLE is the default value for a new receiver.
+    /// </summary>
+    public enum ReceiverStatus
+    {
+        IDLE,
+        LISTENING,
+        CANCELING,
+        DATARECEIVED
+    }
+}

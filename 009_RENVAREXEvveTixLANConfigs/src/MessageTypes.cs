@@ -1,0 +1,10 @@
+namespace RENVAREX.EvveTix.LANConfigs
+{
+	public enum MessageTypes
+	{
+		DATA,
+		INFO,
+		ERROR,
+		SUCCESS
+	}
+}
