@@ -33,9 +33,9 @@ namespace RENVAREX.EvveTix.BridgeShared.CommonFileTypes
         String Description { get; set; }
         String MIMEType { get; set; }
         /// <summary>
-        /// Extensions are listed without the leading dot, as in "jpg".
+        /// Extensions are listed in lower case with the leading dot, as in ".jpg".
         /// </summary>
-        List<string> FileExtensions { get; set; } // e.g. "jpg"
+        List<string> FileExtensions { get; set; } // e.g. ".jpg"
     }
 
 }

@@ -254,7 +254,7 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
                 switch (columnName)
                 {
                     case "ServiceType":
-                        if (this.ServiceType == ServiceTypes.UNKOWN)
+                        if (this.ServiceType == ServiceTypes.UNKNOWN)
                         {
                             _valStatusType = ValidationStatusTypes.INVALID;
                             errors = "The ServiceType must be set to BRIDGE or DEVICE. ";

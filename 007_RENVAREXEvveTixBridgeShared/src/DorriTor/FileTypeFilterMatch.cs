@@ -9,7 +9,6 @@ namespace RENVAREX.EvveTix.BridgeShared.DorriTor
     using System.Linq;
     using System.Reflection;
     using System.Text.RegularExpressions;
-    using RENVAREX.EvveTix.BridgeShared.Logging;
 
     /// <summary>
     /// Defines the <see cref="FileTypeFilterMatch" />

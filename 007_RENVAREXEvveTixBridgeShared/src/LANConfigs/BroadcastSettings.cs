@@ -7,7 +7,7 @@ namespace RENVAREX.EvveTix.BridgeShared.LANConfigs
     /// Port and interval for LAN broadcasting with validation for WPF bindings; defaults are port
     /// 12840 and 10 seconds.
     /// </summary>
-    public class BroadcastSettings : BindableCommonBase, IDataErrorInfo
+    public class BroadcastSettings : BindableBase, IDataErrorInfo
     {
         #region Fields
 

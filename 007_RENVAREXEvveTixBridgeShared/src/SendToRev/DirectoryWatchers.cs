@@ -154,7 +154,7 @@ namespace RENVAREX.EvveTix.BridgeShared.SendToRev
 
             if (this.UserConfigProfiles != null && UserConfigProfiles.Count > 0)
             {
-                matchingUserProfile = UserConfigProfiles.Where(p => p.FolderPath == folderPath).First();
+                matchingUserProfile = UserConfigProfiles.OfType<DeviceConfigProfile>().Where(p => p.FolderPath == folderPath).First();
             }
 
             return matchingUserProfile;

@@ -1,4 +1,3 @@
-using RENVAREX.EvveTix.BridgeShared.DeviceFeatures;
 using RENVAREX.EvveTix.BridgeShared.DorriTor;
 using log4net;
 using System;

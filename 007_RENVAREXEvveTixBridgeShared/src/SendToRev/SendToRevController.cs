@@ -1,4 +1,3 @@
-using RENVAREX.EvveTix.WcfRevClientProxy;
 using RENVAREX.EvveTix.BridgeShared.DorriTor;
 
 

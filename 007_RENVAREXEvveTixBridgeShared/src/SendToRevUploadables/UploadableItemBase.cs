@@ -4,8 +4,6 @@ namespace RENVAREX.EvveTix.BridgeShared.SendToRevUploadables
     using log4net.Config;
     using System;
     using System.Reflection;
-    using RENVAREX.EvveTix.BridgeShared.Logging;
-    using RENVAREX.EvveTix.BridgeShared.Extensions;
     using RENVAREX.EvveTix.BridgeShared.DorriTor;
     using RENVAREX.EvveTix.BridgeShared.SendToRevUploadables;
 

@@ -139,6 +139,27 @@ namespace RENVAREX.EvveTix.BridgeShared.SystemManager
             }
         }
 
+        /// <summary>
+        /// Runs net.exe with the given arguments, without a shell, and throws with its error text
+        /// when it fails.
+        /// </summary>
+        public static void RunNetCommand(params string[] arguments)
+        {
+            var processinfo = new ProcessStartInfo("net", string.Join(" ", Array.ConvertAll(arguments, a => a.Contains(" ") ? "\"" + a + "\"" : a)));
+            processinfo.RedirectStandardError = true;
+            processinfo.UseShellExecute = false;
+            processinfo.CreateNoWindow = true;
+            using (Process process = Process.Start(processinfo))
+            {
+                string error = process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                if (process.ExitCode != 0)
+                {
+                    throw new InvalidOperationException("net " + arguments[0] + " failed: " + error);
+                }
+            }
+        }
+
         public static void MainRestart()
         {
             // The helper is looked for next to this assembly, not in the current working
