@@ -46,6 +46,8 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
                 }
 
                 DirectoryInfo rootFileInfo = new DirectoryInfo(commonapplicationdataPath);
+                try
+                {
 
                 string user = "Administrators";
                 // Root sub-directory
@@ -77,6 +79,12 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
                 SecurityHelper.SetFullControlonDirectory(commonapplicationdataPath, user);
                 outInfo = string.Format("Set Full Control for {0} on: {1}", user, commonapplicationdataPath);
                 _Logger.Info(outInfo);
+                }
+                catch (Exception ex) when (ex.InnerException is PlatformNotSupportedException)
+                {
+                    // A platform without Windows ACLs has no grants to set; the folder is used as it is.
+                    _Logger.Warn(ex.Message);
+                }
             }
             catch (Exception ex)
             {
