@@ -189,8 +189,8 @@ namespace RENVAREX.EvveTix.BridgeShared.SendToRev
             {
                 foreach (var filter in configProfile.FilterRules)
                 {
-                    if(filter.FilterType == FilterRuleBase.FilterTypes.INCLUDE 
-                        && filter.MatchType == FilterRuleBase.MatchTypes.ITEM_NAME
+                    if(filter.FilterType == FilterActionType.UPLOAD 
+                        && filter.MatchType == MatchType.FILETYPE
                         && filter.FilterMatch.IsMatch( fileInfo))
                     {
                         CreateQueuedWorkFlowItem(fileInfo, configProfile);
