@@ -128,7 +128,7 @@ namespace RENVAREX.Bridge.Extensions.OptosExtension
         /// <param name="context">The AppExtRuntimeContext class.</param>
         /// <returns></returns>
         #region CanExecute...
-        public override bool CanExecute(SharedConfigSettings sharedConfigSettings, searchTokenResponse tokenResponseMessage = null, AppExtRuntimeContext context = AppExtRuntimeContext.ClientApplicationExtension)
+        public override bool CanExecute(SharedConfigSettings sharedConfigSettings, searchTokenResponse tokenResponseMessage = null, AppExtRuntimeContext context = null)
         {
 
             // log the execution for complete data flow....
