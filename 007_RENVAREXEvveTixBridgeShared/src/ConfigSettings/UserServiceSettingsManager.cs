@@ -149,6 +149,7 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
                              System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + " Method " +
                              System.Reflection.MethodBase.GetCurrentMethod().Name + " called.";
             _Logger.Info(message);
+            _validationErr = string.Empty;
             foreach (UserServiceSetting setting in  UserSettings)
             {
                 if (setting.ValidationStatusType == ValidationStatusTypes.INVALID)
