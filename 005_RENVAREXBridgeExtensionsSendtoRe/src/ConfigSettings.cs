@@ -246,7 +246,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             string infoMsg = "Class " + MethodBase.GetCurrentMethod().ReflectedType.Name + " Method " + MethodBase.GetCurrentMethod().Name + " called.";
             _Logger.Info(infoMsg);
 
-            this.SystemConfigProfilesManager = new ConfigProfileManager(ProfileType.System, this.SystemProfilesFilename);
+            this.SystemConfigProfilesManager = new ConfigProfileManager(ProfileType.SYSTEM, this.SystemProfilesFilename);
 
             if ((this.SystemConfigProfilesManager.ConfigProfiles == null) || (this.SystemConfigProfilesManager.ConfigProfiles.Count == 0))
             {
@@ -256,7 +256,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             }
             
 
-            this.UserConfigProfilesManager = new ConfigProfileManager(ProfileType.User, this.UserProfilesFilename);
+            this.UserConfigProfilesManager = new ConfigProfileManager(ProfileType.USER, this.UserProfilesFilename);
             if (this.UserConfigProfilesManager.ConfigProfiles == null)
             {
                 infoMsg = $"Fatal Error: The {this.UserConfigProfilesManager.GetType().Name} ConfigProfiles is null.";

@@ -243,70 +243,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         private void DeleteFileOnUIThread(EncounterFileItem encounterFileItem, bool forceDeletion)
         {
             _Logger.Info(string.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name));
-            string strDisplayError;
-            var deviceProfile = encounterFileItem.UserConfigProfile as DeviceConfigProfile;
-            if (null != deviceProfile)
-            {
-                // forceDeletion deletes the file even when the profile is set to archive.
-                if (deviceProfile.DeleteAfterUploading || forceDeletion)
-                {
-                    try
-                    {
-                        encounterFileItem.FileInfo.Delete();
-                        encounterFileItem.CurrentStatus = UploadableStatuses.FILEDELETED;
-                        strDisplayError = "DELETED: File named " + encounterFileItem.FileInfo.FullName + " was permanently deleted.";
-                        // Finished is called only after a successful delete. A failure leaves the
-                        // status at FILEDELETEFAILED and the message in ValidationError.
-                        encounterFileItem.Finished();
-                    }
-                    catch (Exception ex)
-                    {
-                        encounterFileItem.CurrentStatus = UploadableStatuses.FILEDELETEFAILED;
-                        strDisplayError = "DELETE FAILED: File named " + encounterFileItem.FileInfo.FullName + " failed to be deleted. " + ex.Message;
-                    }
-                }
-                else
-                {
-                    // If not deleted, and the file is actually on the device still, move it to archive folder
-                    if (!deviceProfile.DeleteAfterUploading && System.IO.File.Exists(encounterFileItem.FileInfo.FullName))
-                    {
-                        // The settings are read fresh here, not from _sharedConfigSettings. An
-                        // empty or whitespace setting falls back to an Archive folder beside the
-                        // file, so C:\Scans\a.pdf goes to C:\Scans\Archive\a.pdf.
-                        var archiveDir = new SharedConfigSettings().ArchiveTokenDirectory;
-                        archiveDir = string.IsNullOrEmpty(archiveDir.Trim()) ? Path.Combine(encounterFileItem.FileInfo.DirectoryName, "Archive") : archiveDir;
-
-                        FileInfo fileInfo = encounterFileItem.FileInfo;
-                        // Delete item with the same name if exists
-                        string targetFilePath = Path.Combine(archiveDir, fileInfo.Name);
-                        // An archived file with the same name is removed first, because File.Move
-                        // throws when the target exists.
-                        if (File.Exists(targetFilePath))
-                        {
-                            System.IO.File.Delete(targetFilePath);
-                        }
-                        // move the file to target place
-                        System.IO.File.Move(encounterFileItem.FileInfo.FullName, Path.Combine(archiveDir, fileInfo.Name));
-                        // File.Move does not update encounterFileItem.FileInfo, so its
-                        // DirectoryName still gives the source folder for this message.
-                        strDisplayError = "ARCHIVED: File named '" + encounterFileItem.FileInfo.Name + "' moved from '" + encounterFileItem.FileInfo.DirectoryName + "' to '" + archiveDir + "'.";
-                    }
-                    else
-                    {
-                        // This branch is reached when the file is already gone from disk. It only
-                        // reports that the entry is being dropped from the list.
-                        strDisplayError = "DISPLAYUPDATE: File was deleted, removing " + encounterFileItem.FileInfo.Name + " from file list.";
-                    }
-                }
-
-                encounterFileItem.ValidationError = strDisplayError;
-                _Logger.Info(strDisplayError);
-            }
-            else
-            {
-                strDisplayError = "The User's Device Config Profile object is null.";
-                _Logger.Error(strDisplayError);
-            }
+            UploadedFileHandler.DeleteOrArchive(encounterFileItem, forceDeletion);
         }
 
         private void DisplayLoginOnUIThread(string data)
@@ -336,7 +273,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         {
             _Logger.Info(string.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name));
             var valid = false;
-            if ((_sessionMgr != null) && (_sessionMgr.CurrentAuthenticationStatus == AuthenticationStatuses.AUTHENTICATED))
+            if ((_sessionMgr != null) && (_sessionMgr.CurrentAuthenticationStatus == AuthenticationStatuses.Authenticated))
             {
                 valid = true;
             }

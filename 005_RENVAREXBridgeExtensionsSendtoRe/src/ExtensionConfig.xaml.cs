@@ -2,7 +2,6 @@ using RENVAREX.EvveTix.BridgeShared.AppExtension;
 using RENVAREX.EvveTix.BridgeShared.AppExtensionConfigs;
 using RENVAREX.EvveTix.BridgeShared.ConfigSettings;
 using RENVAREX.EvveTix.BridgeShared.Encounters;
-using RENVAREX.EvveTix.BridgeShared.ServiceSettings;
 using RENVAREX.EvveTix.BridgeShared.DorriTor;
 using RENVAREX.EvveTix.BridgeShared.SystemManager;
 using log4net;
@@ -136,7 +135,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                     {
                         errorMsg += "The RevIntegrator (Device) settings have not been created.\n";
                     }
-                    else if (_sharedConfigSettings.UserServiceSettingsManager.SelectedDeviceServiceSetting.ValidationStatusType != ValidationStatusTypes.Valid)
+                    else if (_sharedConfigSettings.UserServiceSettingsManager.SelectedDeviceServiceSetting.ValidationStatusType != ValidationStatusTypes.VALID)
                     {
                         errorMsg += "The existing RevIntegrator (Device) settings are invalid and must be updated.\n";
                         errorMsg += _sharedConfigSettings.UserServiceSettingsManager.SelectedDeviceServiceSetting.ValidationMessage + "\n";
@@ -219,10 +218,9 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                             this.tbStatusText.Text += string.Format("Folder is {0} \n", folderLocation);
                         }
 
-                        // The search is limited to OnDemandFiles content with the WorkflowTest
-                        // profile type. Blank profiles made in Wizard_ProfileCreatedEvent use the
-                        // same pair, so they are candidates for a later match.
-                        _userProfile = _extConfigSettings.UserConfigProfilesManager.FindFirstMatchingProfile(ContentSourceType.OnDemandFiles, ProfileType.WorkflowTest, folderLocation);
+                        // The search looks at every device profile, enabled or not, as SendFolder
+                        // does before it asks for configuration, and finds none in an empty list.
+                        _userProfile = _extConfigSettings.UserConfigProfilesManager.FindProfileByFolderPath(folderLocation);
 
                         if (_userProfile != null)
                         {
@@ -232,6 +230,14 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
                         if (!matchFound)
                         {
+                            // A blank profile, as the wizard's "No template" choice makes, for the
+                            // folder.
+                            DeviceConfigProfile folderProfile = new DeviceConfigProfile();
+                            folderProfile.Name = "New blank profile";
+                            folderProfile.FolderPath = folderLocation;
+                            folderProfile.WorkflowTest = new WorkflowTest();
+                            _userProfile = folderProfile;
+                            _extConfigSettings.UserConfigProfilesManager.ConfigProfiles.Add(folderProfile);
                             this.tbStatusText.Text += "No Match found, created new Configuration Profile.\n";
                         }
                         break;
@@ -359,8 +365,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
                     DeviceConfigProfile profile1 = new DeviceConfigProfile();
                     profile1.Name = "New blank profile";
-                    profile1.ProfileType = ProfileType.WorkflowTest;
-                    profile1.ContentSourceType = ContentSourceType.OnDemandFiles;
+                    profile1.ProfileType = ProfileType.USER;
+                    profile1.ContentSourceType = ContentSourceType.DEVICE;
                     profile1.WorkflowTest = new WorkflowTest();
                     _userProfile = profile1;
 

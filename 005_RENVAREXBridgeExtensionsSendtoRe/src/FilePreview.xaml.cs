@@ -189,7 +189,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         private void SendFile_CanExecute(object sender, System.Windows.Input.CanExecuteRoutedEventArgs e)
         {
             //if the file isn't failed and the file encounter is not null
-            e.CanExecute = (_fileItem.CurrentStatus != UploadableStatuses.Failed &&
+            e.CanExecute = (_fileItem.CurrentStatus != UploadableStatuses.ERROR &&
                             (_fileItem.Encounter != null));
         }
 
@@ -225,7 +225,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         {
             // Delete is allowed whenever the file has not failed, whether or not an encounter is
             // attached.
-            e.CanExecute = (_fileItem.CurrentStatus != UploadableStatuses.Failed);
+            e.CanExecute = (_fileItem.CurrentStatus != UploadableStatuses.ERROR);
         }
 
         private void DeleteFile_Executed(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)

@@ -143,8 +143,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             // Every rule added here uploads on a file type match. The action and match-on radio
             // buttons are not read.
             FilterRuleBase fr = new FilterRuleBase();
-            fr.FilterType = FilterActionType.UploadIfFilterMatches;
-            fr.MatchType = MatchType.FileType;
+            fr.FilterType = FilterActionType.UPLOAD;
+            fr.MatchType = MatchType.FILETYPE;
             // SelectedItem is null when no file type is chosen, so a rule is still built from a
             // null CommonFileType.
             fr.FilterMatch = new FileTypeFilterMatch((CommonFileType)cmbFileTypes.SelectedItem);

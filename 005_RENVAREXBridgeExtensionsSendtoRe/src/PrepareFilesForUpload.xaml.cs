@@ -5,12 +5,10 @@ using System.Windows.Controls;
 using System.Reflection;
 using log4net;
 using RENVAREX.EvveTix.BridgeShared.SendToRevUploadables;
-using RENVAREX.EvveTix.BridgeShared.Extensions;
 using RENVAREX.EvveTix.BridgeShared.DeviceServiceReference;
 using RENVAREX.EvveTix.BridgeShared.ConfigSettings;
 using RENVAREX.EvveTix.BridgeShared.AppExtension;
 using RENVAREX.EvveTix.BridgeShared.Encounters;
-using RENVAREX.EvveTix.BridgeShared.FileManager;
 using RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls;
 
 namespace RENVAREX.Bridge.Extensions.SendtoRevExtension

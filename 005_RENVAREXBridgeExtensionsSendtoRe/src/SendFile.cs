@@ -23,8 +23,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         public event ExtensionStatusChangedDelegate ExtensionStatusChanged;
 
         /// <summary>
-        /// Never assigned in this class, so IsConfigured and CanExecute see null here and report
-        /// not configured and cannot execute.
+        /// Read from the extension's config file when the extension is created.
         /// </summary>
         private ConfigSettings _extConfigSettings = null;
         private deviceClient _deviceClient = null;
@@ -35,6 +34,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         {
             string message = string.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
             _Logger.Info(message);
+            _extConfigSettings = new ConfigSettings();
         }
 
         public override bool IsConfigured()

@@ -216,13 +216,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             CacheItem patientEncountersItem = _memoryCache.GetCacheItem("EncountersBasic");
             if (refresh || patientEncountersItem == null)
             {
-                UserServiceSetting revImDevice = _sharedConfigSettings.UserServiceSettingsManager.SelectedDeviceServiceSetting;
-                deviceClient proxy = 
-                    new deviceClient(_sharedConfigSettings.UserServiceSettingsManager.SelectedDeviceServiceSetting.ServiceEnvironmentMapping.EndPointName);
-                proxy.ClientCredentials.UserName.UserName = revImDevice.Username;
-                proxy.ClientCredentials.UserName.Password = revImDevice.Password;
-
-                encounterBasics = DeviceServiceHelper.SearchTodaysInProgressEncounter(proxy, _sharedConfigSettings);
+                encounterBasics = DeviceServiceHelper.SearchTodaysInProgressEncounter(_sharedConfigSettings);
                 // A null result is not cached, so a later non-refresh call tries the server again.
                 if (encounterBasics != null)
                 {

@@ -11,7 +11,6 @@ using log4net.Config;
 using log4net.Repository;
 
 
-using RENVAREX.Bridge.Extensions.SendtoRevExtension.Processor;
 using RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls;
 
 namespace RENVAREX.Bridge.Extensions.SendtoRevExtension

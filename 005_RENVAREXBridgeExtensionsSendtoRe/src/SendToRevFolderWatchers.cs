@@ -1,6 +1,7 @@
 using System;
 using RENVAREX.EvveTix.BridgeShared.AppExtension;
 using RENVAREX.EvveTix.BridgeShared.SendToRev;
+using RENVAREX.EvveTix.BridgeShared.SendToRevUploadables;
 using RENVAREX.EvveTix.BridgeShared.DorriTor;
 using RENVAREX.EvveTix.BridgeShared.ConfigSettings;
 using RENVAREX.EvveTix.BridgeShared;
@@ -14,8 +15,9 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 {
     /// <summary>
     /// Extension host lifecycle: CanExecute validates settings, Initialize builds three queues and
-    /// their controllers and starts consumers for the first two, and Cleanup stops them. Files with
-    /// no encounter go through SendFilesPopup before reaching the second queue.
+    /// their controllers and starts a consumer for each, and Cleanup stops them. Files with no
+    /// encounter go through SendFilesPopup before reaching the second queue; uploaded files reach
+    /// the third, which deletes or archives them as their profile says.
     /// </summary>
     public class SendToRevFolderWatchers : LocalAppExtensionBase
     {
@@ -35,6 +37,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         private SendToRevController _postProcessorController = null;
         private Task _preProcessConsumerTask;
         private Task _processConsumerTask;
+        private Task _postProcessConsumerTask;
 
         public ConfigSettings ExtensionConfigSettings
         {
@@ -87,8 +90,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             _Logger.Info(methodESignature);
 
             //Check that all of the configuration is set and valid in the ExtensionConfigSettings...
-            if (_extConfigSettings == null || _extConfigSettings.UserProfilesManager.ConfigProfiles == null || 
-                _extConfigSettings.UserProfilesManager.ConfigProfiles.Count == 0)
+            if (_extConfigSettings == null || _extConfigSettings.UserConfigProfilesManager.ConfigProfiles == null || 
+                _extConfigSettings.UserConfigProfilesManager.ConfigProfiles.Count == 0)
             {
                 // With no profiles the message is replaced, not appended, so the check below still
                 // sees it as non-empty and reports an error.
@@ -117,9 +120,9 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                 }
 
                 //Check that each profile set is valid...
-                foreach (ConfigProfileBase profile in _extConfigSettings.UserProfilesManager.ConfigProfiles)
+                foreach (ConfigProfileBase profile in _extConfigSettings.UserConfigProfilesManager.ConfigProfiles)
                 {
-                    if (!profile.IsValid())
+                    if (!profile.Validate())
                     {
                         methodESignature += "The Profile named " + profile.Name + " is invalid and must be updated. \n";
                         methodESignature += profile.ValidationError + " \n";
@@ -154,7 +157,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
             // With no profiles nothing is created. Cleanup's null checks rely on that, and Execute
             // does nothing either way.
-            if (_extConfigSettings.UserProfilesManager.ConfigProfiles != null && _extConfigSettings.UserProfilesManager.ConfigProfiles.Count > 0)
+            if (_extConfigSettings.UserConfigProfilesManager.ConfigProfiles != null && _extConfigSettings.UserConfigProfilesManager.ConfigProfiles.Count > 0)
             {
                 //Process the profiles to create the WatchItems to monitor...
                 _preProcessQueue = new SendToRevQueue();
@@ -162,14 +165,15 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                 _processQueue = new SendToRevQueue();
                 _processQueue.ItemStatusChangedEvent += ProcessQueue_ItemStatusChangedEvent;
                 _postProcessQueue = new SendToRevQueue();
+                _postProcessQueue.ItemStatusChangedEvent += PostProcessQueue_ItemStatusChangedEvent;
                 _preProcessController = new SendToRevController(_preProcessQueue);
                 _processController = new SendToRevController(_processQueue);
                 _postProcessorController = new SendToRevController(_postProcessQueue);
                 // Watchers feed the first-stage controller, so every new file enters the
                 // pre-process queue first.
-                _folderWatchers = new FolderWatchers(_extConfigSettings.UserProfilesManager.ConfigProfiles, _preProcessController);
+                _folderWatchers = new FolderWatchers(_extConfigSettings.UserConfigProfilesManager.ConfigProfiles, _preProcessController);
                 // MonitorForWork is expected to block until CompleteAdding; Cleanup waits on these
-                // tasks. The post-process queue has no consumer task here.
+                // tasks.
                 _preProcessConsumerTask = Task.Run(() =>
                 {
                     _preProcessQueue.MonitorForWork();
@@ -178,6 +182,11 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                 _processConsumerTask = Task.Run(() =>
                 {
                     _processQueue.MonitorForWork();
+                });
+
+                _postProcessConsumerTask = Task.Run(() =>
+                {
+                    _postProcessQueue.MonitorForWork();
                 });
             }
 
@@ -214,9 +223,9 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             }
 
             //Wait for the consumer tasks to finish...
-            if (_preProcessConsumerTask != null && _processConsumerTask != null)
+            if (_preProcessConsumerTask != null && _processConsumerTask != null && _postProcessConsumerTask != null)
             {
-                Task.WaitAll(new[] { _preProcessConsumerTask, _processConsumerTask });
+                Task.WaitAll(new[] { _preProcessConsumerTask, _processConsumerTask, _postProcessConsumerTask });
                 methodESignature = "All concurrent Tasks have completed.";
                 _Logger.Info(methodESignature);
             }
@@ -280,7 +289,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                 {
                     // The status is set before queuing so the second queue sees the item as ready
                     // to add.
-                    wfItem.CurrentStatus = WorkflowStatuses.AddToQueue;
+                    wfItem.CurrentStatus = WorkflowItemStatuses.METADATACOMPLETE;
                     _processController.AddWorkItemToQueue(wfItem);
                     _displayManager.RemoveWindowforDisplay(spf);
                     spf.Close();
@@ -298,7 +307,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         }
 
         /// <summary>
-        /// Handles a confirmed cancel. The item is marked FailedPreprocess and is never passed to
+        /// Handles a confirmed cancel. The item is marked CANCELLED and is never passed to
         /// the second queue.
         /// </summary>
         private void PreProcess_CancelSendFilesEventHandler(object sender, SendFilesEventArgs args)
@@ -312,7 +321,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             SendFilesPopup spf = (SendFilesPopup)sender;
             spf.CancelSendEvent -= PreProcess_CancelSendFilesEventHandler;
 
-            ((IWorkFlowItem)fileWFItem).CurrentStatus = WorkflowStatuses.FailedPreprocess;
+            ((IWorkFlowItem)fileWFItem).CurrentStatus = WorkflowItemStatuses.CANCELLED;
             _displayManager.RemoveWindowforDisplay(spf);
             spf.Close();
             methodESignature = String.Format("Uploading file: {0} was cancelled.", fwfi.FullFilename);
@@ -353,7 +362,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             SendFilesPopup spf = new SendFilesPopup(this.SharedConfigSettings, _extConfigSettings, this.ExtensionRuntimeContext, fileWFItem);
             spf.SendFilesEvent += PreProcess_SendFilesEventHandler;
             spf.CancelSendEvent += PreProcess_CancelSendFilesEventHandler;
-            _displayManager.AddWindowforDisplay(spf);
+            _displayManager.AddOrShowWindowforDisplay(spf, () => spf);
         }
 
         /// <summary>
@@ -402,7 +411,51 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             // Topmost keeps progress visible over other windows. This window is not tracked by the
             // display manager.
             UploadingPopup uploadingPopup = new UploadingPopup(this.SharedConfigSettings, _extConfigSettings, this.ExtensionRuntimeContext, fileWFItem) { Topmost = true };
+            uploadingPopup.FileUploadedEvent += UploadingPopup_FileUploadedEvent;
             uploadingPopup.Show();
+        }
+
+        /// <summary>
+        /// Raised by the uploading popup, off the UI thread, once its file is uploaded: the file
+        /// moves on to the third queue.
+        /// </summary>
+        private void UploadingPopup_FileUploadedEvent(object sender, SendFilesEventArgs args)
+        {
+            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(methodESignature);
+
+            IWorkFlowItem wfItem = args.FileWorkFlowItem;
+            wfItem.CurrentStatus = WorkflowItemStatuses.POSTPROCESSNEEDED;
+            _postProcessorController.AddWorkItemToQueue(wfItem);
+        }
+
+        /// <summary>
+        /// Raised by the third queue for each uploaded file: it is deleted or archived as its
+        /// profile says, so it is not found and sent again at the next start.
+        /// </summary>
+        private void PostProcessQueue_ItemStatusChangedEvent(SendToRevQueue sender, WorkFlowItemEventArgs e)
+        {
+            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(methodESignature);
+
+            FileWorkFlowItem fileWFItem = e.WorkFlowItem as FileWorkFlowItem;
+            if (fileWFItem != null)
+            {
+                try
+                {
+                    EncounterFileItem encounterFileItem = new EncounterFileItem(fileWFItem.FileInfo, fileWFItem.UserConfigProfile);
+                    UploadedFileHandler.DeleteOrArchive(encounterFileItem, false);
+                    fileWFItem.CurrentStatus = WorkflowItemStatuses.FINISHED;
+                    OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.EXECUTED, encounterFileItem.ValidationError));
+                }
+                catch (Exception ex)
+                {
+                    fileWFItem.CurrentStatus = WorkflowItemStatuses.ERROR;
+                    methodESignature = String.Format("{0}.{1} exception: {2}-{3}", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name, ex.Source, ex.Message);
+                    _Logger.Error(methodESignature);
+                    OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.Error, methodESignature));
+                }
+            }
         }
     } //End of the SendToRevFolderWatchers class...
 } //End of Namespace HIT.Bridge.Extensions.SendtoRevExtension...

@@ -104,18 +104,22 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
             try
             {
-                // A fresh client is built per attempt, so a resend after a faulted channel starts
-                // clean.
+                // The helper builds a fresh client per attempt, so a resend after a faulted channel
+                // starts clean.
                 UserServiceSetting deviceServiceSetting = _sharedConfigSettings.UserServiceSettingsManager.SelectedDeviceServiceSetting;
-                deviceClient deviceClient = new deviceClient(_sharedConfigSettings.UserServiceSettingsManager.SelectedDeviceServiceSetting.ServiceEnvironmentMapping.EndPointName);
-                deviceClient.ClientCredentials.UserName.UserName = deviceServiceSetting.Username;
-                deviceClient.ClientCredentials.UserName.Password = deviceServiceSetting.Password;
                 DeviceConfigProfile configProfile = (DeviceConfigProfile)_userProfile;
-                string result = DeviceServiceHelper.SaveEncounterFile(deviceClient, _sharedConfigSettings, configProfile.DeviceId, _fileWFItem.EncounterId, new FileInfo(_fileWFItem.FullFilename), Convert.ToInt32(configProfile.WorkflowTest.MasterId), deviceServiceSetting.Username);
-                // Fires before the result is checked, so listeners hear of the upload for any
-                // non-throwing result, not only the success text.
-                OnFileUploaded(new SendFilesEventArgs(_fileWFItem));
-                base.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<string>(UpdatePopupOnUIThread), result);
+                string result = DeviceServiceHelper.SaveEncounterFile(_sharedConfigSettings, configProfile.DeviceId, _fileWFItem.EncounterId, new FileInfo(_fileWFItem.FullFilename), Convert.ToInt32(configProfile.WorkflowTest.MasterId), deviceServiceSetting.Username);
+                // The helper reports a failure as its result rather than throwing, so only the
+                // success text counts as uploaded; listeners hear of it before the popup updates.
+                if (result == _successMsg)
+                {
+                    OnFileUploaded(new SendFilesEventArgs(_fileWFItem));
+                    base.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<string>(UpdatePopupOnUIThread), result);
+                }
+                else
+                {
+                    base.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<string>(UpdatePopupFromException), result);
+                }
             }
             catch (Exception ex)
             {

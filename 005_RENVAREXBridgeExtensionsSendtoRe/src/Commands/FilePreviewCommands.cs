@@ -15,7 +15,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.Commands
         static FilePreviewCommands()
         {
             InputGestureCollection myFilePreviewCommands = new InputGestureCollection();
-            // Alt+S, Alt+X and Alt+D are also used by SendFilesCommands; which command wins
+            // Alt+S, Alt+X and Alt+D are also used by SendToRevCommands; which command wins
             // depends on where the key is routed and which bindings are in scope.
             myFilePreviewCommands.Add(new KeyGesture(Key.S, ModifierKeys.Alt, "Alt+S"));
             SendFile = new RoutedUICommand("Send File", "Send File",

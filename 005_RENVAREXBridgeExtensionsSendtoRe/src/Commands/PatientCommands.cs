@@ -3,7 +3,7 @@ using System.Windows.Input;
 namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.Commands
 {
     /// <summary>
-    /// Alt+R here is also taken by SendFilesCommands.RefreshFiles, so the two should not be active
+    /// Alt+R here is also taken by SendToRevCommands.RefreshFiles, so the two should not be active
     /// in the same focus scope.
     /// </summary>
     public class PatientCommands

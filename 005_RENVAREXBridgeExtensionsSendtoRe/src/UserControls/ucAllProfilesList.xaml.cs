@@ -3,7 +3,6 @@ using RENVAREX.EvveTix.BridgeShared.AppExtensionConfigs;
 using RENVAREX.EvveTix.BridgeShared.ConfigSettings;
 using RENVAREX.EvveTix.BridgeShared.Encounters;
 using RENVAREX.EvveTix.BridgeShared.DorriTor;
-using RENVAREX.EvveTix.BridgeShared.ServiceSettings;
 using log4net;
 using System;
 using System.CodeDom;
@@ -129,8 +128,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
 
                     DeviceConfigProfile profile1 = new DeviceConfigProfile();
                     profile1.Name = "New blank profile";
-                    profile1.ProfileType = ProfileType.WorkflowTest;
-                    profile1.ContentSourceType = ContentSourceType.OnDemandFiles;
+                    profile1.ProfileType = ProfileType.USER;
+                    profile1.ContentSourceType = ContentSourceType.DEVICE;
                     profile1.WorkflowTest = new WorkflowTest();
 
                     //Add to list

@@ -144,10 +144,10 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
                         this.DataContext = this.CurrentProfile;
                     }
 
-                    // Only DeviceNameMetadata profiles get the folder and test pickers and the
+                    // Only USER profiles get the folder and test pickers and the
                     // filter list. Other types hide the pickers and device grid but leave
                     // grdBaseProfileItems as it was.
-                    if (this.CurrentProfile.ProfileType.Equals(ProfileType.DeviceNameMetadata))
+                    if (this.CurrentProfile.ProfileType.Equals(ProfileType.USER))
                     {
                         this.btnExploreFolders.Visibility = System.Windows.Visibility.Visible;
                         this.btnSelectTest.Visibility = System.Windows.Visibility.Visible;
@@ -157,7 +157,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
                         
                         // The device grid starts Hidden in the markup. This is the only place it
                         // is made visible, and only for Device content sources.
-                        if(this.CurrentProfile.ContentSourceType.Equals(ContentSourceType.Device))
+                        if(this.CurrentProfile.ContentSourceType.Equals(ContentSourceType.DEVICE))
                         { 
                             this.grdDeviceProfileItems.Visibility = System.Windows.Visibility.Visible;
                         }

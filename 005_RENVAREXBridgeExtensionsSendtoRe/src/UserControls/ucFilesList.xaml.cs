@@ -158,14 +158,14 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
             // The command is raised by the Details button inside a row, so the button's
             // DataContext is that row's file item.
             EncounterFileItem currentFileItem = (EncounterFileItem)((Button)e.OriginalSource).DataContext;
-            // Details are offered for five statuses. Unlike Delete, this includes UploadedRetried.
+            // Details are offered for five statuses. Unlike Delete, this includes FINISHED.
             e.CanExecute =
                 (
-                    (currentFileItem.CurrentStatus == UploadableStatuses.inUploadErrorState) ||
-                    (currentFileItem.CurrentStatus == UploadableStatuses.ReadyForUpload) ||
-                    (currentFileItem.CurrentStatus == UploadableStatuses.Uploaded) ||
-                    (currentFileItem.CurrentStatus == UploadableStatuses.RetryingUpload) ||
-                    (currentFileItem.CurrentStatus == UploadableStatuses.UploadedRetried)
+                    (currentFileItem.CurrentStatus == UploadableStatuses.ERROR) ||
+                    (currentFileItem.CurrentStatus == UploadableStatuses.METADATACOMPLETE) ||
+                    (currentFileItem.CurrentStatus == UploadableStatuses.UPLOADCOMPLETE) ||
+                    (currentFileItem.CurrentStatus == UploadableStatuses.UPLOADING) ||
+                    (currentFileItem.CurrentStatus == UploadableStatuses.FINISHED)
                 );
         }
 
@@ -178,9 +178,9 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
             this.DeviceProfileUploader.DisplayManager.SessionActivity();
 
             EncounterFileItem selectedItem = (EncounterFileItem)((Button)e.OriginalSource).DataContext;
-            // For an UploadedRetried item, the Details button closes its details and deletes it
+            // For a FINISHED item, the Details button closes its details and deletes it
             // instead of showing them.
-            if (selectedItem.CurrentStatus == UploadableStatuses.UploadedRetried)
+            if (selectedItem.CurrentStatus == UploadableStatuses.FINISHED)
             {
                 selectedItem.CloseDetailsDelete(true);
             }
@@ -259,14 +259,14 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
         {
             // The DataContext of the row's Delete button is that row's file item.
             EncounterFileItem currentFileItem = (EncounterFileItem)((Button)e.OriginalSource).DataContext;
-            // Delete is offered for four statuses. UploadedRetried is left out because its Details
+            // Delete is offered for four statuses. FINISHED is left out because its Details
             // button already deletes.
             e.CanExecute =
                 (
-                    (currentFileItem.CurrentStatus == UploadableStatuses.inUploadErrorState) ||
-                    (currentFileItem.CurrentStatus == UploadableStatuses.ReadyForUpload) ||
-                    (currentFileItem.CurrentStatus == UploadableStatuses.Uploaded) ||
-                    (currentFileItem.CurrentStatus == UploadableStatuses.RetryingUpload)
+                    (currentFileItem.CurrentStatus == UploadableStatuses.ERROR) ||
+                    (currentFileItem.CurrentStatus == UploadableStatuses.METADATACOMPLETE) ||
+                    (currentFileItem.CurrentStatus == UploadableStatuses.UPLOADCOMPLETE) ||
+                    (currentFileItem.CurrentStatus == UploadableStatuses.UPLOADING)
                 );
         }
 

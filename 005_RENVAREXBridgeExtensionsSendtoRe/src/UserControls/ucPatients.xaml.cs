@@ -1,4 +1,3 @@
-using RENVAREX.Bridge.Extensions.SendtoRevExtension.BridgeWebService;
 using log4net;
 using System;
 using System.Windows;

@@ -1,7 +1,10 @@
 namespace RENVAREX.EvveTix.BridgeShared.DorriTor
 {
     using System;
+    using System.Collections.Generic;
     using System.Collections.ObjectModel;
+    using System.ComponentModel.DataAnnotations;
+    using System.Linq;
 
     /// <summary>
     /// Defines the <see cref="ConfigProfileBase" />
@@ -218,6 +221,20 @@ namespace RENVAREX.EvveTix.BridgeShared.DorriTor
                 RaisePropertyChanged("IsValid");
             }
         } // END public bool IsValid
+
+        /// <summary>
+        /// Checks the profile against the DataAnnotations of its properties (a device profile needs
+        /// its folder path and workflow test), keeps their messages in ValidationError and returns
+        /// IsValid.
+        /// </summary>
+        /// <returns>The <see cref="bool"/></returns>
+        public bool Validate()
+        {
+            List<ValidationResult> results = new List<ValidationResult>();
+            Validator.TryValidateObject(this, new ValidationContext(this, null, null), results, true);
+            ValidationError = string.Join(" ", results.Select(r => r.ErrorMessage));
+            return IsValid;
+        } // END public bool Validate()
 
         /// <summary>
         /// Gets or sets the ValidationError

@@ -221,6 +221,22 @@ namespace RENVAREX.EvveTix.BridgeShared.DorriTor
 			throw new Exception(msg);
 		}
 		
+		/// <summary>
+		/// The device profile, enabled or not, whose FolderPath is the given folder (case ignored);
+		/// null when none is.
+		/// </summary>
+		public DeviceConfigProfile FindProfileByFolderPath(string folderPath)
+		{
+			string msg = @"Class " + MethodBase.GetCurrentMethod().ReflectedType?.Name + @" Method " + MethodBase.GetCurrentMethod().Name + @" called.";
+			_Logger.Info(msg);
+
+			if (_configProfiles == null)
+			{
+				return null;
+			}
+			return _configProfiles.OfType<DeviceConfigProfile>().FirstOrDefault(p => string.Equals(p.FolderPath, folderPath, StringComparison.InvariantCultureIgnoreCase));
+		}
+
 		public ICollection<DeviceConfigProfile> ListEnabledDeviceProfiles(ContentSourceType contentSourceType, ProfileType profileType)
 		{
 			string msg = @"Class " + MethodBase.GetCurrentMethod().ReflectedType?.Name + @" Method " + MethodBase.GetCurrentMethod().Name + @" called.";

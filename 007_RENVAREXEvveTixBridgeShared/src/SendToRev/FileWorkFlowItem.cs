@@ -133,8 +133,8 @@ namespace RENVAREX.EvveTix.BridgeShared.SendToRev
        
 
         /// <summary>
-        /// The getter always derives the id from Encounter and returns 0 when no encounter is set.
-        /// A value assigned through the setter is never returned by the getter.
+        /// The getter derives the id from Encounter when one is set, and otherwise returns the
+        /// value assigned through the setter (0 until one is assigned).
         /// </summary>
         public long EncounterId { 
             get
@@ -143,7 +143,7 @@ namespace RENVAREX.EvveTix.BridgeShared.SendToRev
                 {
                     return Encounter.encounterId;
                 }
-                return 0L;
+                return _encounterId;
             } 
             set
             {

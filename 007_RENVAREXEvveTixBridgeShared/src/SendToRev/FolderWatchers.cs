@@ -21,7 +21,7 @@ namespace RENVAREX.EvveTix.BridgeShared.SendToRev
 
         private List<FileSystemWatcher> _watchers = new List<FileSystemWatcher>();
         
-        private SendToRevQueue _queue = null;
+        private SendToRevController _controller = null;
 
         /// <summary>
         /// Dispose disposes whatever list this holds at that time.
@@ -30,7 +30,7 @@ namespace RENVAREX.EvveTix.BridgeShared.SendToRev
 
         #region Constructors
 
-        public FolderWatchers(ObservableCollection<ConfigProfileBase> userProfiles, SendToRevQueue queue)
+        public FolderWatchers(ObservableCollection<ConfigProfileBase> userProfiles, SendToRevController controller)
         {
             var Message = $"Method { MethodInfo.GetCurrentMethod().ReflectedType.Name }.{ MethodInfo.GetCurrentMethod().Name} called.";
             _Logger.Info(Message);
@@ -38,7 +38,7 @@ namespace RENVAREX.EvveTix.BridgeShared.SendToRev
             // Returns null for a null or empty profile collection. Every later method checks for
             // null.
             _enabledDeviceProfiles = GetEnabledDeviceProfiles(userProfiles);
-            _queue = queue;
+            _controller = controller;
             // Existing files are scanned before the watchers start. A file created after GetFiles
             // has run but before its watcher is enabled is picked up by neither.
             CheckforExistingFiles();
@@ -207,8 +207,8 @@ namespace RENVAREX.EvveTix.BridgeShared.SendToRev
         }
 
         /// <summary>
-        /// _queue is used without a null check, so the queue passed to the constructor must not be
-        /// null.
+        /// _controller is used without a null check, so the controller passed to the constructor
+        /// must not be null.
         /// </summary>
         private void CreateQueuedWorkFlowItem(FileInfo fileInfo, ConfigProfileBase configProfile)
         {
@@ -219,7 +219,7 @@ namespace RENVAREX.EvveTix.BridgeShared.SendToRev
             FileWorkFlowItem f = new FileWorkFlowItem(fileInfo, configProfile);
 
             // Add workflow item to the queue
-            _queue.AddToQueue(f);
+            _controller.AddWorkItemToQueue(f);
         }
 
         private List<DeviceConfigProfile> GetEnabledDeviceProfiles(ObservableCollection<ConfigProfileBase> allUserConfigProfiles)

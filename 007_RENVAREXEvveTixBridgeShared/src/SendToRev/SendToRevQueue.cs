@@ -86,7 +86,7 @@ namespace RENVAREX.EvveTix.BridgeShared.SendToRev
             // itself.
             IWorkFlowItem workFlowItem = new FileWorkFlowItem();
 
-            // Spins without blocking because TryTake uses a zero timeout; the loop ends only after
+            // TryTake waits until an item arrives or adding is completed; the loop ends only after
             // CompleteAdding has been called and every queued item has been taken.
             while (!_workItemsQueue.IsCompleted)
             {
@@ -100,7 +100,7 @@ namespace RENVAREX.EvveTix.BridgeShared.SendToRev
                         _Logger.Info(msg);
                         MonitoringCanceled();
                     }
-                    else if (_workItemsQueue.TryTake(out workFlowItem, 0, _cancellationToken))
+                    else if (_workItemsQueue.TryTake(out workFlowItem, Timeout.Infinite, _cancellationToken))
                     {
                         if(workFlowItem != null)
                         {

@@ -1,12 +1,12 @@
 using System.Windows.Input;
 
-namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.Commands
+namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 {
     /// <summary>
     /// Gestures here overlap with FilePreviewCommands and PatientCommands; adding a new shortcut
     /// needs a check against those classes.
     /// </summary>
-    public class SendFilesCommands
+    public class SendToRevCommands
     {
         static RoutedUICommand _sendFiles;
         static RoutedUICommand _cancelSendFiles;
@@ -15,45 +15,51 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.Commands
         static RoutedUICommand _fileDetail;
         static RoutedUICommand _selectFile;
         static RoutedUICommand _deleteFile;
+        static RoutedUICommand _uploadFile;
 
-        static SendFilesCommands()
+        static SendToRevCommands()
         {
             InputGestureCollection sendfilescollection = new InputGestureCollection();
             sendfilescollection.Add(new KeyGesture(Key.S, ModifierKeys.Alt, "Alt+S"));
             _sendFiles = new RoutedUICommand("Send Files", "Send Files",
-                typeof(SendFilesCommands), sendfilescollection);
+                typeof(SendToRevCommands), sendfilescollection);
 
             InputGestureCollection cancelsendfilescollection = new InputGestureCollection();
             cancelsendfilescollection.Add(new KeyGesture(Key.X, ModifierKeys.Alt, "Alt+X"));
             _cancelSendFiles = new RoutedUICommand("Cancel Send Files", "Cancel Send Files",
-                typeof(SendFilesCommands), cancelsendfilescollection);
+                typeof(SendToRevCommands), cancelsendfilescollection);
 
             InputGestureCollection refreshfilescollection = new InputGestureCollection();
             refreshfilescollection.Add(new KeyGesture(Key.R, ModifierKeys.Alt, "Alt+R"));
             _refreshFiles = new RoutedUICommand("Refresh Files", "Refresh Files",
-                typeof(SendFilesCommands), refreshfilescollection);
+                typeof(SendToRevCommands), refreshfilescollection);
 
             InputGestureCollection filedetailsfilescollection = new InputGestureCollection();
             filedetailsfilescollection.Add(new KeyGesture(Key.D, ModifierKeys.Alt, "Alt+D"));
             _fileDetails = new RoutedUICommand("File Details", "File Details",
-                typeof(SendFilesCommands), filedetailsfilescollection);
+                typeof(SendToRevCommands), filedetailsfilescollection);
 
             InputGestureCollection filedetailisfilescollection = new InputGestureCollection();
             // FileDetail gets an empty gesture collection, so it can be invoked only through
             // bindings or code, never by a key.
             _fileDetail = new RoutedUICommand("File Detail", "File Detail",
-                typeof(SendFilesCommands), filedetailisfilescollection);
+                typeof(SendToRevCommands), filedetailisfilescollection);
 
             InputGestureCollection selectfilesfilescollection = new InputGestureCollection();
             selectfilesfilescollection.Add(new KeyGesture(Key.Z, ModifierKeys.Alt, "Alt+Z"));
             _selectFile = new RoutedUICommand("Select File", "Select File",
-                typeof(SendFilesCommands), selectfilesfilescollection);
+                typeof(SendToRevCommands), selectfilesfilescollection);
 
             InputGestureCollection deletefilesfilescollection = new InputGestureCollection();
             // DeleteFile has no shortcut either, unlike FilePreviewCommands.DeleteFile, which uses
             // Alt+D.
             _deleteFile = new RoutedUICommand("Delete File", "Delete File",
-                typeof(SendFilesCommands), deletefilesfilescollection);
+                typeof(SendToRevCommands), deletefilesfilescollection);
+
+            InputGestureCollection uploadfilesfilescollection = new InputGestureCollection();
+            // UploadFile has no shortcut either.
+            _uploadFile = new RoutedUICommand("Upload File", "Upload File",
+                typeof(SendToRevCommands), uploadfilesfilescollection);
         }
 
         public static RoutedUICommand SendFiles
@@ -109,6 +115,14 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.Commands
             get
             {
                 return _deleteFile;
+            }
+        }
+
+        public static RoutedUICommand UploadFile
+        {
+            get
+            {
+                return _uploadFile;
             }
         }
     }
