@@ -109,7 +109,7 @@ namespace RENVAREX.EvveTix.LANConfigs
                 if (_configSettings != null)
                 {
                     // Create the LANConfigManager object and load it up.
-                    _lcManager = new LANConfigManager(LANConfigManager.AppModes.NONE, _configSettings);
+                    _lcManager = new LANConfigManager(LANConfigManager.AppModes.None, _configSettings);
                     // Child controls that set no DataContext of their own inherit this one, so
                     // their bindings resolve against the shared settings.
                     this.DataContext = _lcManager.LANConfigSettings;
@@ -135,7 +135,7 @@ namespace RENVAREX.EvveTix.LANConfigs
                         // The match is exact and case-sensitive, so "/mode:server" is ignored.
                         if (arg.Equals("/Mode:Server"))
                         {
-                            _lcManager.CurrentAppMode = LANConfigManager.AppModes.SERVER;
+                            _lcManager.CurrentAppMode = LANConfigManager.AppModes.Server;
                             // Tab indexes follow the TabItem order in the XAML, with Server at 0
                             // and Receiver at 1. Reordering the tabs breaks this mapping.
                             this.tabModes.SelectedIndex = 0;
@@ -146,7 +146,7 @@ namespace RENVAREX.EvveTix.LANConfigs
 
                         if (arg.Equals("/Mode:Receiver"))
                         {
-                            _lcManager.CurrentAppMode = LANConfigManager.AppModes.RECEIVER;
+                            _lcManager.CurrentAppMode = LANConfigManager.AppModes.Receiver;
                             this.tabModes.SelectedIndex = 1;
                             currentMethod = "Running in Receiver mode";
                             _Logger.Debug(currentMethod);
@@ -154,7 +154,7 @@ namespace RENVAREX.EvveTix.LANConfigs
                         }
                     }
 
-                    _lcManager.CurrentAppMode = LANConfigManager.AppModes.NONE;
+                    _lcManager.CurrentAppMode = LANConfigManager.AppModes.None;
                 }
             }
             catch (Exception ex)

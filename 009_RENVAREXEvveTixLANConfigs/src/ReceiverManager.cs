@@ -1,6 +1,7 @@
 namespace RENVAREX.EvveTix.LANConfigs
 {
     using System;
+    using System.Collections.Generic;
     using System.Net;
     using System.Net.Sockets;
     using System.Text;
@@ -14,15 +15,13 @@ namespace RENVAREX.EvveTix.LANConfigs
     using log4net;
     using RENVAREX.EvveTix.BridgeShared.AppExtensionConfigs;
     using RENVAREX.EvveTix.BridgeShared.LANConfigs;
-    using RENVAREX.EvveTix.LANConfigs.LANConfigService;
 
     public class ReceiverManager
     {
         private string[] _Uris;
-        private const string _endPointName = "NetTcpBinding_ILANConfigService";
         private const string _addressSuffix = "/services/evvetix/lanconfigs/v1";
-        private LANConfigServiceClient _svcClient;
-        private ConfigFileInfo[] _list;
+        private ILANConfigService _svcClient;
+        private List<ConfigFileInfo> _list;
         private string _dataReceived = string.Empty;
 
         private static ILog _Logger = LogManager.GetLogger(typeof(ReceiverManager).Name);
@@ -136,10 +135,14 @@ namespace RENVAREX.EvveTix.LANConfigs
             {
                 string addressPrefix = GetAddressPrefix();
                 string addressFull = addressPrefix + _addressSuffix;
-                _svcClient = new LANConfigServiceClient(_endPointName, addressFull);
+                NetTcpBinding binding = new NetTcpBinding();
+                // Config files over the 16 KB default array quota must fit in one reply.
+                binding.MaxReceivedMessageSize = int.MaxValue;
+                binding.ReaderQuotas.MaxArrayLength = int.MaxValue;
+                _svcClient = new ChannelFactory<ILANConfigService>(binding, addressFull).CreateChannel();
                 _list = _svcClient.GetConfigFileInfoList();
 
-                if (_list == null || _list.Length.Equals(0))
+                if (_list == null || _list.Count.Equals(0))
                 {
                     throw new System.Exception("The list of Config File information is null or empty.");
                 }
@@ -160,13 +163,14 @@ namespace RENVAREX.EvveTix.LANConfigs
 
             try
             {
-                if (_list != null && _list.Length > 0)
+                if (_list != null && _list.Count > 0)
                 {
                     foreach (var fileInfo in _list)
                     {
-                        if (File.Exists(fileInfo.Filename))
+                        string localFilename = Path.Combine(ConfigHelper.GetConfigPathByType(SettingTypes.AllUsers), fileInfo.Filename);
+                        if (File.Exists(localFilename))
                         {
-                            File.Copy(fileInfo.Filename, fileInfo.Filename + ".bak", true);
+                            File.Copy(localFilename, localFilename + ".bak", true);
                         }
                     }
                 }
@@ -185,7 +189,7 @@ namespace RENVAREX.EvveTix.LANConfigs
 
             try
             {
-                if (_list != null && _list.Length > 0)
+                if (_list != null && _list.Count > 0)
                 {
                     foreach (var fileInfo in _list)
                     {
@@ -193,14 +197,15 @@ namespace RENVAREX.EvveTix.LANConfigs
 
                         if (data != null && data.Length > 0)
                         {
+                            string localFilename = Path.Combine(ConfigHelper.GetConfigPathByType(SettingTypes.AllUsers), fileInfo.Filename);
                             //Delete local config file in order to replace it with the remote version.
-                            File.Delete(fileInfo.Filename);
+                            File.Delete(localFilename);
 
                             //Create the local config file.
-                            FileStream fs = new FileStream(fileInfo.Filename, FileMode.OpenOrCreate, FileAccess.Write);
+                            FileStream fs = new FileStream(localFilename, FileMode.OpenOrCreate, FileAccess.Write);
 
                             //Populate the newly created local config file with the bytes retrieve from remote location.
-                            fs.Write(data, 0, Convert.ToInt32(fileInfo.Length));
+                            fs.Write(data, 0, data.Length);
                             fs.Close();
                         }
                     }

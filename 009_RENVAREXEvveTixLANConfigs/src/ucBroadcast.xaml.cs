@@ -93,9 +93,9 @@ namespace RENVAREX.EvveTix.LANConfigs
 
                 if (_configSettings != null)
                 {
-                    // A new Sender-mode manager replaces the Unknown-mode one from
-                    // InitializeMembers, so every Start builds a manager in Sender mode.
-                    _lanConfigManager = new LANConfigManager(LANConfigManager.AppModes.Sender, _configSettings);
+                    // A new Server-mode manager replaces the None-mode one from
+                    // InitializeMembers, so every Start builds a manager in Server mode.
+                    _lanConfigManager = new LANConfigManager(LANConfigManager.AppModes.Server, _configSettings);
                     _lanConfigManager.StartServer();
                     // Subscribers are told before _isRunning is set and the controls are locked,
                     // so during their handlers the Stop command still shows as unavailable.
@@ -105,6 +105,7 @@ namespace RENVAREX.EvveTix.LANConfigs
                     // change under a running server.
                     UpdateControls(false);
                     btnStartLANConfigServer.IsEnabled = false;
+                    btnStopLANConfigServer.IsEnabled = true;
                 }
             }
             catch(Exception ex)
@@ -225,9 +226,9 @@ namespace RENVAREX.EvveTix.LANConfigs
                 }
                 if(_lanConfigManager == null && _configSettings != null)
                 {
-                    // Created in Unknown mode as a placeholder; StartService_Executed replaces it
-                    // with a Sender-mode manager.
-                    _lanConfigManager = new LANConfigManager(LANConfigManager.AppModes.Unknown, _configSettings);
+                    // Created in None mode as a placeholder; StartService_Executed replaces it
+                    // with a Server-mode manager.
+                    _lanConfigManager = new LANConfigManager(LANConfigManager.AppModes.None, _configSettings);
                 }
                
             }

@@ -4,8 +4,8 @@ namespace RENVAREX.EvveTix.BridgeShared.LANConfigs
     using System.ComponentModel;
 
     /// <summary>
-    /// Port and interval for LAN broadcasting with validation for WPF bindings; defaults are port
-    /// 12840 and 10 seconds.
+    /// Port, interval and target address for LAN broadcasting with validation for WPF bindings;
+    /// defaults are port 12840, 10 seconds and 255.255.255.255.
     /// </summary>
     public class BroadcastSettings : BindableBase, IDataErrorInfo
     {
@@ -13,6 +13,7 @@ namespace RENVAREX.EvveTix.BridgeShared.LANConfigs
 
         private Int32 _broadcastPort = 12840;
         private Int32 _broadcastInterval = 10;
+        private string _broadcastAddress = "255.255.255.255";
         private string _validationMessage = String.Empty;
 
         #endregion
@@ -42,6 +43,22 @@ namespace RENVAREX.EvveTix.BridgeShared.LANConfigs
             {
                 _broadcastInterval = value;
                 RaisePropertyChanged("BroadcastInterval");
+            }
+        }
+
+        /// <summary>
+        /// The address the broadcast is sent to; 127.0.0.1 keeps it on this machine.
+        /// </summary>
+        public string BroadcastAddress
+        {
+            get
+            {
+                return _broadcastAddress;
+            }
+            set
+            {
+                _broadcastAddress = value;
+                RaisePropertyChanged("BroadcastAddress");
             }
         }
 

@@ -40,6 +40,9 @@ namespace RENVAREX.EvveTix.BridgeShared.LANConfigs
         {
             get
             {
+                if (!string.IsNullOrEmpty(_lanConfigSettings.LANConfigServiceAddress))
+                    return IPAddress.Parse(_lanConfigSettings.LANConfigServiceAddress);
+
                 return NetworkInterface.GetIsNetworkAvailable() ?
                                         Dns.GetHostEntry(Dns.GetHostName()).AddressList.FirstOrDefault(ip => ip.AddressFamily == AddressFamily.InterNetwork) : null;
             }
@@ -59,6 +62,9 @@ namespace RENVAREX.EvveTix.BridgeShared.LANConfigs
                 _host = new ServiceHost(typeof(LANConfigServiceV1), 
                                         new Uri(string.Format("http://{0}:{1}", LocalIPV4Address, _lanConfigSettings.HTTPServicePort)), 
                                         new Uri(string.Format("net.tcp://{0}:{1}", LocalIPV4Address, _lanConfigSettings.NETTcpServicePort)));
+                // The receiver calls the advertised base address with this suffix.
+                _host.AddServiceEndpoint(typeof(ILANConfigService), new BasicHttpBinding(), "services/evvetix/lanconfigs/v1");
+                _host.AddServiceEndpoint(typeof(ILANConfigService), new NetTcpBinding(), "services/evvetix/lanconfigs/v1");
             }
             else
             {

@@ -20,6 +20,8 @@ namespace RENVAREX.EvveTix.BridgeShared.LANConfigs
 
         private string _appExtConfigSearch = string.Empty;
         private string _userSettingsSearch = string.Empty;
+        private string _lanConfigServiceAddress = string.Empty;
+        private string _lanConfigBroadcastAddress = string.Empty;
         // Dependencies....
         private static log4net.ILog _Logger = log4net.LogManager.GetLogger(typeof(LANConfigSettings).Name);
         #endregion fields
@@ -94,6 +96,28 @@ namespace RENVAREX.EvveTix.BridgeShared.LANConfigs
                 RaisePropertyChanged("UserSettingsSearch");
             }
         }
+
+        // The address the services are hosted at and advertised; empty means the host's first IPv4 address.
+        public string LANConfigServiceAddress
+        {
+            get { return _lanConfigServiceAddress; }
+            set
+            {
+                _lanConfigServiceAddress = value;
+                RaisePropertyChanged("LANConfigServiceAddress");
+            }
+        }
+
+        // The address the service URIs are broadcast to.
+        public string LANConfigBroadcastAddress
+        {
+            get { return _lanConfigBroadcastAddress; }
+            set
+            {
+                _lanConfigBroadcastAddress = value;
+                RaisePropertyChanged("LANConfigBroadcastAddress");
+            }
+        }
         #endregion properties
 
         #region constructors
@@ -136,6 +160,8 @@ namespace RENVAREX.EvveTix.BridgeShared.LANConfigs
                     RevIntegratorforImagingAppName = !string.IsNullOrEmpty(_config.AppSettings.Settings["RevIntegratorforImagingApp"].Value.ToString()) ? _config.AppSettings.Settings["RevIntegratorforImagingApp"].Value.ToString() : string.Empty;
                     AppExtConfigSearch = !string.IsNullOrEmpty(_config.AppSettings.Settings["AppExtConfigSearch"].Value.ToString()) ? _config.AppSettings.Settings["AppExtConfigSearch"].Value.ToString() : string.Empty;
                     UserSettingsSearch = !string.IsNullOrEmpty(_config.AppSettings.Settings["UserSettingsSearch"].Value.ToString()) ? _config.AppSettings.Settings["UserSettingsSearch"].Value.ToString() : string.Empty;
+                    LANConfigServiceAddress = !string.IsNullOrEmpty(_config.AppSettings.Settings["LANConfigServiceAddress"].Value.ToString()) ? _config.AppSettings.Settings["LANConfigServiceAddress"].Value.ToString() : string.Empty;
+                    LANConfigBroadcastAddress = !string.IsNullOrEmpty(_config.AppSettings.Settings["LANConfigBroadcastAddress"].Value.ToString()) ? _config.AppSettings.Settings["LANConfigBroadcastAddress"].Value.ToString() : "255.255.255.255";
 
                     _Logger.Info("ReadConfigSettingsfromFile method ended.");
                 }
