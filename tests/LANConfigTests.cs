@@ -12,18 +12,22 @@ using Xunit;
 namespace RENVAREX.EvveTix.Tests
 {
     /// <summary>
-    /// The LAN configs jobs on loopback: LANConfigs.Tests.config (named by the test App.config)
-    /// hosts, advertises and broadcasts on 127.0.0.1.
+    /// The LAN configs jobs on loopback: LANConfigs.Tests.config hosts, advertises and broadcasts
+    /// on 127.0.0.1.
     /// </summary>
     public class LANConfigTests
     {
-        private const string ServedFilename = "LANConfigTest-extension.json";
+        // The service and the receiver read the LAN settings file's name from the running
+        // program's App.config, as in 009; here that is LANConfigs.Tests.config, which names itself.
+        private static readonly LANConfigJobs Jobs = CreateJobs();
 
-        private static LANConfigSettings ReadTestSettings()
+        private static LANConfigJobs CreateJobs()
         {
-            ExeConfigurationFileMap fileMap = new ExeConfigurationFileMap();
-            fileMap.ExeConfigFilename = Path.Combine(ConfigSettingsHelper.GetInstalledAppPath(), ConfigurationManager.AppSettings["LANConfigsFilename"]);
-            return new LANConfigSettings(ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None));
+            AppDomainSetup setup = new AppDomainSetup();
+            setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
+            setup.ConfigurationFile = Path.Combine(setup.ApplicationBase, "LANConfigs.Tests.config");
+            AppDomain domain = AppDomain.CreateDomain("LANConfigs", null, setup);
+            return (LANConfigJobs)domain.CreateInstanceAndUnwrap(typeof(LANConfigJobs).Assembly.FullName, typeof(LANConfigJobs).FullName);
         }
 
         [Fact]
@@ -53,24 +57,59 @@ namespace RENVAREX.EvveTix.Tests
         [Fact]
         public void ReceiverGetsTheServedFilesAndWritesThemIntoItsConfigFolderAfterABackup()
         {
-            string configFolder = ConfigHelper.GetConfigPathByType(SettingTypes.AllUsers);
-            string servedFile = Path.Combine(configFolder, ServedFilename);
-            File.WriteAllText(servedFile, "old");
-            LANConfigManager server = new LANConfigManager(LANConfigManager.AppModes.Server, ReadTestSettings());
+            // Larger than the 16 KB that WCF lets an array have by default.
+            string served = new string('x', 20000);
+
+            string[] backupFileAndRewritten = Jobs.ReceiveServedFile("old", served);
+
+            Assert.Equal(new[] { "old", served, "True" }, backupFileAndRewritten);
+        }
+
+        [Fact]
+        public void AFileNameClimbingOutOfTheServedFolderGetsNoBytes()
+        {
+            Assert.Null(Jobs.GetBytesOfAFileBesideTheServedFolder());
+        }
+    }
+
+    /// <summary>
+    /// Runs in the domain whose App.config is LANConfigs.Tests.config.
+    /// </summary>
+    public class LANConfigJobs : MarshalByRefObject
+    {
+        private const string ServedFilename = "LANConfigTest-extension.json";
+
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Serves a file, runs the receiver's steps and returns the receiver's backup, its file and
+        /// whether it wrote that file.
+        /// </summary>
+        public string[] ReceiveServedFile(string before, string after)
+        {
+            string servedFile = Path.Combine(ConfigHelper.GetConfigPathByType(SettingTypes.AllUsers), ServedFilename);
+            File.WriteAllText(servedFile, before);
+            ExeConfigurationFileMap fileMap = new ExeConfigurationFileMap();
+            fileMap.ExeConfigFilename = Path.Combine(ConfigSettingsHelper.GetInstalledAppPath(), ConfigurationManager.AppSettings["LANConfigsFilename"]);
+            LANConfigManager server = new LANConfigManager(LANConfigManager.AppModes.Server, new LANConfigSettings(ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None)));
             server.StartServer();
             try
             {
                 ReceiverManager receiver = new ReceiverManager();
-                Assert.True(Task.Run(() => receiver.DiscoverBroadcastingConfigServer()).Wait(15000));
+                if (!Task.Run(() => receiver.DiscoverBroadcastingConfigServer()).Wait(15000))
+                    return null;
                 receiver.RequestRemoteConfigFiles();
                 receiver.BackupLocalConfigFiles();
                 // Both ends share one folder here, so the served copy changes after the list was
                 // taken, as a remote copy that differs from the local one would.
-                File.WriteAllText(servedFile, "newer content");
+                File.WriteAllText(servedFile, after);
+                File.SetLastWriteTimeUtc(servedFile, new DateTime(2000, 1, 1));
                 receiver.ReplaceLocalConfigFiles();
 
-                Assert.Equal("old", File.ReadAllText(servedFile + ".bak"));
-                Assert.Equal("newer content", File.ReadAllText(servedFile));
+                return new[] { File.ReadAllText(servedFile + ".bak"), File.ReadAllText(servedFile), (File.GetLastWriteTimeUtc(servedFile).Year > 2000).ToString() };
             }
             finally
             {
@@ -80,15 +119,14 @@ namespace RENVAREX.EvveTix.Tests
             }
         }
 
-        [Fact]
-        public void AFileNameClimbingOutOfTheServedFolderGetsNoBytes()
+        public byte[] GetBytesOfAFileBesideTheServedFolder()
         {
             string configFolder = ConfigHelper.GetConfigPathByType(SettingTypes.AllUsers);
             string outsideFile = Path.Combine(Directory.GetParent(configFolder).FullName, ServedFilename);
             File.WriteAllText(outsideFile, "outside");
             try
             {
-                Assert.Null(new LANConfigServiceV1().GetConfigFileBytes(".." + Path.DirectorySeparatorChar + ServedFilename));
+                return new LANConfigServiceV1().GetConfigFileBytes(".." + Path.DirectorySeparatorChar + ServedFilename);
             }
             finally
             {
