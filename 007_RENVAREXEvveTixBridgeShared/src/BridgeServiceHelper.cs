@@ -71,6 +71,28 @@ namespace RENVAREX.EvveTix.BridgeShared
         }
 
         /// <summary>
+        /// The patient and encounter of a token; the service answers an unknown token with a fault,
+        /// which is thrown.
+        /// </summary>
+        public static searchTokenResponse SearchToken(SharedConfigSettings sharedConfigSettings, string token)
+        {
+            string msg = "Method " + System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + "." + MethodBase.GetCurrentMethod().Name + " called.";
+            _Logger.Info(msg);
+            try
+            {
+                UserServiceSetting usersetting = sharedConfigSettings.UserServiceSettingsManager.SelectedBridgeServiceSetting;
+                bridgeClient lBridgeClient = CreateServiceClient(sharedConfigSettings);
+
+                return lBridgeClient.searchToken(token, usersetting.Username);
+            }
+            catch (Exception ex)
+            {
+                _Logger.Error(ex);
+                throw ex;
+            }
+        }
+
+        /// <summary>
         /// Same rule as the patient search: a null reply becomes an exception rather than a null
         /// result.
         /// </summary>

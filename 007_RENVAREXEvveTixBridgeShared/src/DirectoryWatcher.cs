@@ -257,6 +257,18 @@ namespace RENVAREX.EvveTix.BridgeShared
         }
 
         /// <summary>
+        /// Stops watching; a new watcher is needed to watch again.
+        /// </summary>
+        public void Stop()
+        {
+            if (_dirWatcher != null)
+            {
+                _dirWatcher.Dispose();
+                _dirWatcher = null;
+            }
+        }
+
+        /// <summary>
         /// Handlers run synchronously on the caller's thread; an exception from a handler reaches
         /// the caller.
         /// </summary>

@@ -1,0 +1,4 @@
+namespace RENVAREX.EvveTix.BridgeShared.ActionManager
+{
+    public delegate void StatusChangedDelegate(ActionManagerBase sender, ActionManagerStatusEventArgs e);
+}
