@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using RENVAREX.EvveTix.BridgeShared.ConfigSettings;
@@ -23,8 +24,23 @@ namespace RENVAREX.EvveTix.Tests
         public EhrStubFixture()
         {
             string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample-data.json");
-            new Thread(() => EhrServiceStub.Program.Main(new[] { Port.ToString(), data, UploadFolder })) { IsBackground = true }.Start();
-            for (int i = 0; i < 100; i++)
+            // Fails here when another program holds the port, rather than talking to it.
+            TcpListener probe = new TcpListener(IPAddress.Loopback, Port);
+            probe.Start();
+            probe.Stop();
+            Exception failure = null;
+            new Thread(() =>
+            {
+                try
+                {
+                    EhrServiceStub.Program.Main(new[] { Port.ToString(), data, UploadFolder });
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                }
+            }) { IsBackground = true }.Start();
+            for (int i = 0; i < 100 && failure == null; i++)
             {
                 try
                 {
@@ -38,7 +54,7 @@ namespace RENVAREX.EvveTix.Tests
                     Thread.Sleep(100);
                 }
             }
-            throw new InvalidOperationException("The EHR service stand-in did not start.");
+            throw new InvalidOperationException("The EHR service stand-in did not start.", failure);
         }
     }
 
