@@ -1,3 +1,4 @@
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
@@ -135,7 +136,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             {
                 // The profile is looked up again by name in the system list, so the copy is taken
                 // from the stored system profile and not from the control's instance.
-                if (((selectedProfile as DeviceConfigProfile) != null) || ((selectedProfile.ContentSourceType == ContentSourceType.DEVICE)))
+                if (selectedProfile != null && (((selectedProfile as DeviceConfigProfile) != null) || ((selectedProfile.ContentSourceType == ContentSourceType.DEVICE))))
                 {
                     // When several device profiles share a name, the first match wins.
                     DeviceConfigProfile systemProfile = ucSystemProfile.SystemProfiles.Where(p => p.ContentSourceType == ContentSourceType.DEVICE && p.Name == selectedProfile.Name).FirstOrDefault() as DeviceConfigProfile;
@@ -150,6 +151,9 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                         newProfile.ContentSourceType = ContentSourceType.DEVICE;
                         newProfile.MetadataParser = systemProfile.MetadataParser;
                         newProfile.MetadataRegex = systemProfile.MetadataRegex;
+                        newProfile.MetadataSeparator = systemProfile.MetadataSeparator;
+                        newProfile.DeleteAfterUploading = systemProfile.DeleteAfterUploading;
+                        newProfile.FilterRules = new ObservableCollection<FilterRuleBase>(systemProfile.FilterRules);
                         // A template named "Scanner A" produces "New copy of Scanner A".
                         newProfile.Name = "New copy of " + systemProfile.Name;
                         newProfile.Notes = systemProfile.Notes;
@@ -162,7 +166,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                     }
                 }
             }
-            // This null is returned when Device is not checked or no system profile matched.
+            // This null is returned when Device is not checked, no profile is selected or no system
+            // profile matched.
             // btnCreate_Click still raises CREATED with it.
             return null;
         }

@@ -1,4 +1,7 @@
+using System;
 using System.Reflection;
+using System.Windows;
+using System.Windows.Threading;
 using log4net;
 using RENVAREX.EvveTix.BridgeShared.AppExtension;
 using RENVAREX.EvveTix.BridgeShared.ConfigSettings;
@@ -34,6 +37,36 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             _extConfigSettings = extensionConfigSettings;
             _runtimeContext = runtimeContext;
             _displayManager = new DisplayManager(sharedConfigSettings, extensionConfigSettings, runtimeContext);
+        }
+
+        /// <summary>
+        /// Opens PrepareFilesForUpload for this uploader on the UI thread, shown once the user is
+        /// logged in; the window leaves the display manager when it closes.
+        /// </summary>
+        public void DisplayForUpload()
+        {
+            string message = string.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
+
+            Dispatcher uiDispatcher = Application.Current.Dispatcher;
+            if (uiDispatcher.CheckAccess())
+            {
+                DisplayForUploadWorker();
+            }
+            else
+            {
+                uiDispatcher.BeginInvoke(new Action(this.DisplayForUploadWorker));
+            }
+        }
+
+        private void DisplayForUploadWorker()
+        {
+            _displayManager.AddOrShowWindowforDisplay(this, () =>
+            {
+                PrepareFilesForUpload window = new PrepareFilesForUpload(this.SharedConfigSettings, _extConfigSettings, _runtimeContext, this);
+                window.Closed += (sender, e) => _displayManager.RemoveWindowforDisplay(this, true);
+                return window;
+            });
         }
 
         protected override void OnItemActionRequested(EncounterFileItem item, ActionRequestedEventArgs args)

@@ -109,8 +109,9 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
       
         /// <summary>
         /// Appends the device problems found to a base message and shows it in the status text
-        /// whenever the shared settings and their service manager exist. An exception is logged,
-        /// shown, then rethrown to the caller.
+        /// when the shared settings and their service manager exist and the selected device
+        /// setting is missing or not valid. An exception is logged, shown, then rethrown to the
+        /// caller.
         /// </summary>
         private bool HasValidPrerequisites()
         {
@@ -140,9 +141,16 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                         errorMsg += "The existing RevIntegrator (Device) settings are invalid and must be updated.\n";
                         errorMsg += _sharedConfigSettings.UserServiceSettingsManager.SelectedDeviceServiceSetting.ValidationMessage + "\n";
                     }
+                    else
+                    {
+                        results = true;
+                    }
 
-                    _Logger.Warn(errorMsg);
-                    DisplayErrorOnScreen(errorMsg);
+                    if (!results)
+                    {
+                        _Logger.Warn(errorMsg);
+                        DisplayErrorOnScreen(errorMsg);
+                    }
 
 
                 }

@@ -2,9 +2,12 @@ using RENVAREX.EvveTix.BridgeShared;
 using RENVAREX.EvveTix.BridgeShared.AppExtension;
 using RENVAREX.EvveTix.BridgeShared.ConfigSettings;
 using RENVAREX.EvveTix.BridgeShared.DeviceServiceReference;
+using RENVAREX.EvveTix.BridgeShared.DorriTor;
+using RENVAREX.EvveTix.BridgeShared.SendToRevUploadables;
 using log4net;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.ServiceModel;
 using System.Windows;
@@ -146,14 +149,37 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
             try
             {
-                // Execute does no upload itself; it only reports an error when CanExecute has not
-                // succeeded.
+                // Execute reports an error when CanExecute has not succeeded. Otherwise the Folder
+                // argument names the file to send: the profile of its folder lists the folder's
+                // files with this one already selected, for the user to pick an encounter.
                 if (!_canExecute)
                 {
                     message = "_canExecute is set to false, you must call the CanExecute method first.";
                     _Logger.Error(message);
                     StatusChangedEventArgs errorArgs = new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.Error, message);
                     base.OnExtensionStatusChanged(errorArgs);
+                }
+                else
+                {
+                    string fileFullname = base.ExtensionRuntimeContext.RunTimeArguments["Folder"];
+                    string folder = File.Exists(fileFullname) ? Path.GetDirectoryName(fileFullname) : fileFullname;
+                    DeviceConfigProfile deviceProfile = _extConfigSettings.UserConfigProfilesManager.FindProfileByFolderPath(folder);
+                    if (deviceProfile == null)
+                    {
+                        message = string.Format("No User Profile setting for {0} was found, configure a new profile", folder);
+                        _Logger.Error(message);
+                        base.OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.Error, message));
+                    }
+                    else
+                    {
+                        DeviceProfileUploader uploader = new DeviceProfileUploader(base.SharedConfigSettings, _extConfigSettings, base.ExtensionRuntimeContext, deviceProfile);
+                        foreach (UploadableItemBase item in uploader.UploadableItems)
+                        {
+                            item.IsSelected = string.Equals(((FileItem)item).FullFilename, fileFullname, StringComparison.OrdinalIgnoreCase);
+                        }
+                        uploader.DisplayForUpload();
+                        base.OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.ExtensionExecuted, "Execute the SendtoRev"));
+                    }
                 }
             }
             catch (Exception ex)

@@ -113,6 +113,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
             //Populate the file fileWFItem
             ucFileWorkFlowItem.DataContext = _fileWorkFlowItem;
+            ucFileWorkFlowItem.FileWorkFlowItem = _fileWorkFlowItem;
         }
 
         private void PopulateUserDeviceProfile()

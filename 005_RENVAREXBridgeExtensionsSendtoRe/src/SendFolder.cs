@@ -5,6 +5,7 @@ using RENVAREX.EvveTix.BridgeShared.AppExtension;
 using System.Reflection;
 using RENVAREX.EvveTix.BridgeShared.ConfigSettings;
 using RENVAREX.EvveTix.BridgeShared;
+using RENVAREX.EvveTix.BridgeShared.DorriTor;
 
 namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 {
@@ -108,9 +109,13 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             _Logger.Info(message);
             try
             {
-                // Only reports the executed status; no upload happens in this method.
+                // Lists the files of the folder's profile, for the user to pick an encounter and the
+                // files to upload; the uploads happen from that window.
                 if (_canExecute)
                 {
+                    DeviceConfigProfile deviceProfile = _extConfigSettings.UserConfigProfilesManager.FindProfileByFolderPath(base.ExtensionRuntimeContext.RunTimeArguments["Folder"]);
+                    new DeviceProfileUploader(base.SharedConfigSettings, _extConfigSettings, base.ExtensionRuntimeContext, deviceProfile).DisplayForUpload();
+
                     message = "Execute the SendtoRev";
                     StatusChangedEventArgs notCanExecArgs = new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.ExtensionExecuted, message);
                     base.OnExtensionStatusChanged(notCanExecArgs);

@@ -157,13 +157,17 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             }
             this.Cursor = Cursors.Arrow;
             this.tbStatusText.Text += string.Format("Upload File result: {0}\n", _result);
-            // Blocks the UI thread for the configured delay so the result can be read before
-            // closing; the window does not repaint meanwhile.
-            Thread.Sleep(_extConfigSettings.ClosePopupDelay);
-            // Exact, case-sensitive comparison with the success text.
+            // Exact, case-sensitive comparison with the success text. The popup closes after the
+            // configured delay, so the result can be read; the UI thread is not held meanwhile.
             if(_result == _successMsg)
             {
-                this.Close();
+                DispatcherTimer closeTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(_extConfigSettings.ClosePopupDelay) };
+                closeTimer.Tick += (sender, e) =>
+                {
+                    closeTimer.Stop();
+                    this.Close();
+                };
+                closeTimer.Start();
             }
         }
 

@@ -26,7 +26,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.Properties {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("HIT.Bridge.Extensions.SendtoRevExtension.Properties.Resources", typeof(Resources).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("RENVAREX.Bridge.Extensions.SendtoRevExtension.Properties.Resources", typeof(Resources).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
@@ -48,15 +48,11 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;?xml version=&quot;1.0&quot; encoding=&quot;utf-8&quot; ?&gt;
-        ///&lt;ServiceSetting xmlns:dc=&quot;http://schemas.microsoft.com/2014/dynamiccontrols&quot; xmlns:xsi=&quot;http://www.w3.org/2001/XMLSchema-instance&quot; xsi:type=&quot;ApplicationSettings&quot;&gt;
-        ///    &lt;Settings/&gt;
-        ///    &lt;Name&gt;Application: DICOM Viewer&lt;/Name&gt;
-        ///    &lt;Description&gt;&lt;/Description&gt;
-        ///    &lt;FolderPath&gt;&lt;/FolderPath&gt;
-        ///    &lt;Content&gt;&lt;/Content&gt;
-        ///    &lt;Source&gt;&lt;/Source&gt;
-        ///    &lt;Title&gt;DICO [rest of string was truncated]&quot;;.
+        ///   Looks up a localized string similar to &lt;!DOCTYPE html&gt;
+        ///&lt;html&gt;
+        ///&lt;head&gt;
+        ///&lt;meta http-equiv=&quot;X-UA-Compatible&quot; content=&quot;IE=edge&quot; /&gt;
+        ///&lt;meta charset=&quot;utf-8&quot; /&gt; [rest of string was truncated]&quot;;.
         /// </summary>
         internal static string DicomViewer {
             get {

@@ -169,11 +169,12 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
                            MethodBase.GetCurrentMethod().Name + " called.";
             _Logger.Info(logMsg);
 
-            // Details and Delete act on the ListView's selected item, not on the row whose button
-            // was clicked. With nothing selected, both do nothing.
-            if (lstvwProfiles.SelectedItem != null)
+            // Details and Delete act on the row whose button was clicked: the button's DataContext
+            // is that row's profile.
+            ConfigProfileBase detailsProfile = ((FrameworkElement)sender).DataContext as ConfigProfileBase;
+            if (detailsProfile != null)
             {
-                ProfileDetails detailsWindow = new ProfileDetails(lstvwProfiles.SelectedItem as ConfigProfileBase, SharedConfigSetting, this.ExtensionConfigSettings);
+                ProfileDetails detailsWindow = new ProfileDetails(detailsProfile, SharedConfigSetting, this.ExtensionConfigSettings);
                 // ShowDialog blocks this control until the details window closes.
                 detailsWindow.ShowDialog();
             }
@@ -185,10 +186,9 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
                            MethodBase.GetCurrentMethod().Name + " called.";
             _Logger.Info(logMsg);
 
-            if (lstvwProfiles.SelectedItem != null)
+            ConfigProfileBase deleteProfile = ((FrameworkElement)sender).DataContext as ConfigProfileBase;
+            if (deleteProfile != null)
             {
-                ConfigProfileBase deleteProfile = lstvwProfiles.SelectedItem as ConfigProfileBase;
-
                 // The default button is No, so pressing Enter does not delete.
                 if (MessageBox.Show("Are you sure you want to delete the profile named " +
                                       deleteProfile.Name + "?", "Confirm Deletion",

@@ -231,10 +231,11 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
 
             FolderBrowserDialog chooseDir = new FolderBrowserDialog();
             chooseDir.ShowNewFolderButton = true;
-            // Clears the profile's validation error only when the user confirms the dialog. Cancel
-            // leaves it untouched.
+            // Stores the chosen folder and clears the profile's validation error only when the user
+            // confirms the dialog. Cancel leaves both untouched.
             if (chooseDir.ShowDialog() == DialogResult.OK)
             {
+                ((DeviceConfigProfile)this.CurrentProfile).FolderPath = chooseDir.SelectedPath;
                 this.CurrentProfile.ValidationError = string.Empty;
             }
         }

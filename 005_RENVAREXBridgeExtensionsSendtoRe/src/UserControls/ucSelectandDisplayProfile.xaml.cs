@@ -44,6 +44,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
             set
             {
                 _profleListName = value;
+                lblProfileListLabel.Content = value;
             }
         }
 
