@@ -146,7 +146,7 @@ namespace RENVAREX.EvveTix.DriveMapping
 
         private void Exit_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (_mappingMgr.BroadcastReceiver.Status != ReceiverStatus.AVAILABLE)
+            if (_mappingMgr.BroadcastReceiver.Status != ReceiverStatus.IDLE)
             {
                 _mappingMgr.BroadcastReceiver.CancelListen();
             }
@@ -159,13 +159,13 @@ namespace RENVAREX.EvveTix.DriveMapping
             {
                 switch (_mappingMgr.BroadcastReceiver.Status)
                 {
-                    case ReceiverStatus.AVAILABLE:
+                    case ReceiverStatus.IDLE:
                         e.CanExecute = true;
                         break;
-                    case ReceiverStatus.RECEIVING:
+                    case ReceiverStatus.LISTENING:
                         e.CanExecute = false;
                         break;
-                    case ReceiverStatus.WAITING:
+                    case ReceiverStatus.CANCELING:
                         e.CanExecute = false;
                         break;
                     default:
@@ -188,13 +188,13 @@ namespace RENVAREX.EvveTix.DriveMapping
             {
                 switch (_mappingMgr.BroadcastReceiver.Status)
                 {
-                    case ReceiverStatus.AVAILABLE:
+                    case ReceiverStatus.IDLE:
                         e.CanExecute = false;
                         break;
-                    case ReceiverStatus.RECEIVING:
+                    case ReceiverStatus.LISTENING:
                         e.CanExecute = true;
                         break;
-                    case ReceiverStatus.WAITING:
+                    case ReceiverStatus.CANCELING:
                         e.CanExecute = false;
                         break;
                     default:
@@ -449,6 +449,7 @@ namespace RENVAREX.EvveTix.DriveMapping
                                 _Logger.Info(logMessage);
                                 txtStatusText.Text = logMessage;
                                 d.DisconnectDrive();
+                                _mappingMgr.PopulateExistingMappedDrives();
                                 // don't set retVal to true because
                                 // the drive was disconnected above
                             }

@@ -267,7 +267,7 @@ namespace RENVAREX.EvveTix.NetworkSharing
         {
             // Stop can run only after a broadcast has been started and while its server reports
             // RUNNING.
-            e.CanExecute = SharingManager.SharedDirectory.ShareWasCreated && _broadcastServer != null && _broadcastServer.CurrentStatus == ServerStatuses.RUNNING;
+            e.CanExecute = SharingManager.SharedDirectory.ShareWasCreated && _broadcastServer != null && _broadcastServer.CurrentStatus == ServerStatuses.BROADCASTING;
         }
 
         /// <summary>
@@ -281,7 +281,7 @@ namespace RENVAREX.EvveTix.NetworkSharing
             _Logger.Info(logMsg);
 
             //ASSUMPTION:  Broadcast can only be stopped if there is an active broadcast in progress.
-            if (_broadcastServer != null && _broadcastServer.CurrentStatus == ServerStatuses.RUNNING)
+            if (_broadcastServer != null && _broadcastServer.CurrentStatus == ServerStatuses.BROADCASTING)
             {
                 _broadcastServer.CancelBroadcast();
                 logMsg = "Broadcasting has been stopped.";

@@ -139,7 +139,7 @@ namespace RENVAREX.EvveTix.BridgeShared.SystemManager
 
                     sd.FullPath = mo["Path"].ToString();
                     sd.ShareName = mo["Name"].ToString();
-                    sd.ShareDescription = mo["Description"].ToString();
+                    sd.ShareDescription = string.Format("{0}", mo["Description"]);
                     sd.UNCPath = string.Format(@"\\{0}\{1}",
                         Environment.MachineName, mo["Name"]);
 
@@ -185,9 +185,8 @@ namespace RENVAREX.EvveTix.BridgeShared.SystemManager
                 GrantFullControlToShare(sharedDirectory.ShareName,
                     sharedDirectory.ShareDescription, sharedDirectory.LocalUserAccount.Username);
 
-                sharedDirectory.ShareWasCreated = true;
-
             }
+            sharedDirectory.ShareWasCreated = true;
             sharedDirectory.UNCPath =
                 string.Format(@"\\{0}\{1}", Environment.MachineName, sharedDirectory.ShareName);
         }

@@ -147,10 +147,13 @@ namespace RENVAREX.EvveTix.BridgeShared.SystemManager
         {
             var processinfo = new ProcessStartInfo("net", string.Join(" ", Array.ConvertAll(arguments, a => a.Contains(" ") ? "\"" + a + "\"" : a)));
             processinfo.RedirectStandardError = true;
+            processinfo.RedirectStandardInput = true;
             processinfo.UseShellExecute = false;
             processinfo.CreateNoWindow = true;
             using (Process process = Process.Start(processinfo))
             {
+                // A closed input answers any prompt of net.exe, so it cannot wait for a console.
+                process.StandardInput.Close();
                 string error = process.StandardError.ReadToEnd();
                 process.WaitForExit();
                 if (process.ExitCode != 0)
