@@ -10,6 +10,7 @@ namespace RENVAREX.EvveTix.BridgeShared.ActionManager
     public abstract class ActionManagerDecorator : ActionManagerBase
     {
         protected readonly ActionManagerBase _actionManager;
+        private ActionManagerStatusEventArgs _wrappedDisabled;
 
         protected ActionManagerDecorator(ActionManagerBase actionManager, SharedConfigSettings sharedConfigSettings, AppExtRuntimeContext runtimeContext)
             : base(sharedConfigSettings, runtimeContext)
@@ -49,8 +50,32 @@ namespace RENVAREX.EvveTix.BridgeShared.ActionManager
             _actionManager.Cleanup();
         }
 
+        /// <summary>
+        /// A decorator with a run of its own holds the wrapped manager's Disabled until that run has
+        /// ended, as the window stops listening at Disabled.
+        /// </summary>
+        protected virtual bool HoldsWrappedDisabled
+        {
+            get { return false; }
+        }
+
+        protected void RaiseWrappedDisabled()
+        {
+            ActionManagerStatusEventArgs wrappedDisabled = _wrappedDisabled;
+            _wrappedDisabled = null;
+            if (wrappedDisabled != null)
+            {
+                OnStatusChanged(wrappedDisabled);
+            }
+        }
+
         private void ActionManager_StatusChangedEvent(ActionManagerBase sender, ActionManagerStatusEventArgs e)
         {
+            if (e.CurrentStatus == ActionManagerStatusEventArgs.Status.Disabled && HoldsWrappedDisabled)
+            {
+                _wrappedDisabled = e;
+                return;
+            }
             OnStatusChanged(e);
         }
     }

@@ -20,6 +20,11 @@ namespace RENVAREX.EvveTix.BridgeShared.ActionManager
         {
         }
 
+        protected override bool HoldsWrappedDisabled
+        {
+            get { return true; }
+        }
+
         public override void Execute()
         {
             base.Execute();
@@ -63,6 +68,7 @@ namespace RENVAREX.EvveTix.BridgeShared.ActionManager
                 {
                     appExtension.ExtensionStatusChanged -= AppExtension_ExtensionStatusChanged;
                 }
+                RaiseWrappedDisabled();
             }
         }
     }

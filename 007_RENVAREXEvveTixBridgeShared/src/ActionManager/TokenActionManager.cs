@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using System.Linq;
 using System.Reflection;
 using log4net;
@@ -119,7 +120,7 @@ namespace RENVAREX.EvveTix.BridgeShared.ActionManager
             {
                 OnStatusChanged(ActionManagerStatusEventArgs.Status.Begin, string.Format("Processing the token file {0}.", tokenFile.Name));
 
-                string token = File.ReadAllText(tokenFile.FullName).Trim();
+                string token = ReadToken(tokenFile);
                 searchTokenResponse tokenResponse = BridgeServiceHelper.SearchToken(SharedConfigSettings, token);
                 _Logger.Info(string.Format("The token {0} is for patient {1}, encounter {2}.", token, tokenResponse.patientId, tokenResponse.encounterId));
 
@@ -144,6 +145,30 @@ namespace RENVAREX.EvveTix.BridgeShared.ActionManager
             if (processed)
             {
                 OnStatusChanged(ActionManagerStatusEventArgs.Status.Complete, string.Format("The token file {0} was processed and archived.", tokenFile.Name));
+            }
+        }
+
+        /// <summary>
+        /// The watcher reports a file as soon as it is created, while its writer may still hold it
+        /// or not have written it yet: the token is read once the file opens and holds text, for
+        /// ten seconds at the most.
+        /// </summary>
+        private static string ReadToken(FileInfo tokenFile)
+        {
+            for (int attempt = 1; ; attempt++)
+            {
+                try
+                {
+                    string token = File.ReadAllText(tokenFile.FullName).Trim();
+                    if (token.Length > 0 || attempt == 20)
+                    {
+                        return token;
+                    }
+                }
+                catch (IOException) when (attempt < 20)
+                {
+                }
+                Thread.Sleep(500);
             }
         }
 
