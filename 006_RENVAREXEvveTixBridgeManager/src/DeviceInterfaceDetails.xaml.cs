@@ -33,6 +33,7 @@ namespace RENVAREX.EvveTix.BridgeManager
         }
 
         private UserServiceSettingsManager _ussManager;
+        private bool _isNewSetting;
 
         private ObservableCollection<ValidationError> _validationErrors = new ObservableCollection<ValidationError>();
         public ObservableCollection<ValidationError> ValidationErrors
@@ -64,8 +65,13 @@ namespace RENVAREX.EvveTix.BridgeManager
             SettingtoEdit = settingToEdit;
             // When this is null, adding and removing the setting do nothing.
             _ussManager = sharedConfigSettings.UserServiceSettingsManager;
+            _isNewSetting = _ussManager != null && !_ussManager.UserSettings.Contains(settingToEdit);
 
             InitializeComponent();
+
+            // The choices the selection handlers cast to, set before the bindings select the setting's own.
+            cmbServiceType.ItemsSource = Enum.GetValues(typeof(ServiceTypes));
+            cmbEnvironmentType.ItemsSource = Enum.GetValues(typeof(EnvironmentTypes));
 
             // Must follow InitializeComponent, because grdDetails exists only after it runs. Every
             // binding in the grid resolves against the edited setting.
@@ -123,8 +129,8 @@ namespace RENVAREX.EvveTix.BridgeManager
                 SettingtoEdit.ServiceType = (ServiceTypes)cmbServiceType.SelectedItem;
                 SettingtoEdit.ServiceEnvironmentMapping = SharedConfigSettings.ServiceEnvironmentSettingsManager.GetMappingByTypes(SettingtoEdit.ServiceType, environmentType);
 
-                if (SettingtoEdit.ServiceType == ServiceTypes.Imaging) { serviceTypeString = "RevIntegrator for Imaging"; }
-                if (SettingtoEdit.ServiceType == ServiceTypes.Device) { serviceTypeString = "RevIntegrator"; }
+                if (SettingtoEdit.ServiceType == ServiceTypes.BRIDGE) { serviceTypeString = "RevIntegrator for Imaging"; }
+                if (SettingtoEdit.ServiceType == ServiceTypes.DEVICE) { serviceTypeString = "RevIntegrator"; }
 
                 // For example, Device gives "RevIntegrator (<environment name>)". A service type
                 // other than Imaging or Device leaves the prefix empty.
@@ -198,7 +204,7 @@ namespace RENVAREX.EvveTix.BridgeManager
 
         /// <summary>
         /// Runs synchronously on the UI thread, so the dialog blocks until the helper returns. If
-        /// the server time is null or empty, or the call throws, TestingStatusType stays Checking.
+        /// the server time is null or empty, or the call throws, TestingStatusType stays NOTTESTED.
         /// Service types other than Imaging and Device are never tested.
         /// </summary>
         private void TestConnectionWorker()
@@ -208,17 +214,17 @@ namespace RENVAREX.EvveTix.BridgeManager
 
             try
             {
-                _settingToEdit.TestingStatusType = TestingStatusTypes.Checking;
+                _settingToEdit.TestingStatusType = TestingStatusTypes.NOTTESTED;
 
-                if (_settingToEdit.ServiceType == ServiceTypes.Imaging)
+                if (_settingToEdit.ServiceType == ServiceTypes.BRIDGE)
                 {
                     string serverTime = BridgeServiceHelper.GetServerTime(SharedConfigSettings);
 
                     if (!string.IsNullOrEmpty(serverTime))
                     {
-                        _settingToEdit.TestingStatusType = TestingStatusTypes.Success;
+                        _settingToEdit.TestingStatusType = TestingStatusTypes.TESTED;
                         _settingToEdit.ValidationMessage = string.Empty;
-                        _settingToEdit.ValidationStatusType = ValidationStatusTypes.Success;
+                        _settingToEdit.ValidationStatusType = ValidationStatusTypes.VALID;
 
                         msg = string.Format("Success: RevIntegrator for Imaging (Bridge) credentials are valid.  Server Time: {0}.", serverTime);
                         _Logger.Info(msg);
@@ -227,15 +233,15 @@ namespace RENVAREX.EvveTix.BridgeManager
                     }
                 }
 
-                if (_settingToEdit.ServiceType == ServiceTypes.Device)
+                if (_settingToEdit.ServiceType == ServiceTypes.DEVICE)
                 {
                     string serverTime = DeviceServiceHelper.GetServerTime(SharedConfigSettings);
 
                     if (!string.IsNullOrEmpty(serverTime))
                     {
-                        _settingToEdit.TestingStatusType = TestingStatusTypes.Success;
+                        _settingToEdit.TestingStatusType = TestingStatusTypes.TESTED;
                         _settingToEdit.ValidationMessage = string.Empty;
-                        _settingToEdit.ValidationStatusType = ValidationStatusTypes.Success;
+                        _settingToEdit.ValidationStatusType = ValidationStatusTypes.VALID;
 
                         msg = string.Format("Success: RevIntegrator (Device) credentials are valid.  Server Time: {0}.", serverTime);
                         _Logger.Info(msg);
@@ -298,14 +304,14 @@ namespace RENVAREX.EvveTix.BridgeManager
 
             if (SettingtoEdit != null)
             {
-                // YesNo has no Cancel choice. Yes adds the setting, and No removes it, which
+                // YesNo has no Cancel choice. Yes adds the setting, and No removes a new one, which
                 // undoes an add made by Test Connection.
                 MessageBoxResult messageBoxResult = MessageBox.Show("Would you like to save this new setting?", "Confirm Save", MessageBoxButton.YesNo, MessageBoxImage.Question);
                 if (messageBoxResult == MessageBoxResult.Yes)
                 {
                     AddNewSettingToCollection();
                 }
-                if (messageBoxResult == MessageBoxResult.No)
+                if (messageBoxResult == MessageBoxResult.No && _isNewSetting)
                 {
                     RemoveSettingFromCollection();
                 }

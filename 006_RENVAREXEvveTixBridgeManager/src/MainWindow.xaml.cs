@@ -522,10 +522,10 @@ namespace RENVAREX.EvveTix.BridgeManager
 
             try
             {
-                // The extension is loaded by assembly name and type name through Activator. If the
+                // The extension is created through the factory, as the Extensions tab does. If the
                 // type is not a LocalAppExtensionBase, the cast throws and the error is only
                 // logged.
-                lAppExt = (LocalAppExtensionBase)System.Activator.CreateInstance(lcAssemblyName, lcIApExtClassName).Unwrap();
+                lAppExt = AppExtensionFactory.CreateLocalAppExtension(lcAssemblyName, lcIApExtClassName, this._sharedConfigSettings, this._runtimeContext);
 
                 if (lAppExt.CanExecute())
                 {

@@ -1,0 +1,52 @@
+using log4net;
+using RENVAREX.EvveTix.BridgeShared;
+using RENVAREX.EvveTix.BridgeShared.ConfigSettings;
+
+
+namespace RENVAREX.EvveTix.BridgeManager.Installation
+{
+    /// <summary>
+    /// The work behind the installer steps, run from the installed app folder.
+    /// </summary>
+    public class AppInstallHelper
+    {
+        private const string _mainAppName = "RENVAREX.EvveTix.BridgeManager";
+        private static ILog _Logger = LogManager.GetLogger(typeof(AppInstallHelper).Name);
+
+        public AppInstallHelper(string logConfigFilename)
+        {
+            _Logger.Info(string.Format("Installation logging is configured by {0}.", logConfigFilename));
+        }
+
+        /// <summary>
+        /// Lets every user update the installed app folder and its log folder, and creates the
+        /// all-users folder that holds the user service settings.
+        /// </summary>
+        public void InstallApp()
+        {
+            LocalPCManager.SetPermissionsOnInstallationDirectory();
+            _Logger.Info("Permissions set on the installation directory.");
+
+            string commonAppDataPath = ConfigSettingsHelper.GetCommonAppDataPath();
+            _Logger.Info(string.Format("The settings folder {0} is ready.", commonAppDataPath));
+        }
+
+        /// <summary>
+        /// Ends the running manager, so that its files can be removed.
+        /// </summary>
+        public void UninstallApp()
+        {
+            _Logger.Info(string.Format("Ending {0} if it is running.", _mainAppName));
+            LocalPCManager.KillApplication(_mainAppName);
+        }
+
+        /// <summary>
+        /// Starts the installed manager from the installed app folder.
+        /// </summary>
+        public void LaunchMainApplication()
+        {
+            _Logger.Info(string.Format("Starting {0}.", _mainAppName));
+            LocalPCManager.StartUpApplication(_mainAppName + ".exe");
+        }
+    }
+}
