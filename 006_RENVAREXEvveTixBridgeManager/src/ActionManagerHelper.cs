@@ -2,6 +2,7 @@ namespace RENVAREX.EvveTix.BridgeManager
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Reflection;
     using RENVAREX.Bridge.Extensions.ExtensionControlLibrary;
     using RENVAREX.EvveTix.BridgeShared;
@@ -86,13 +87,17 @@ namespace RENVAREX.EvveTix.BridgeManager
                 // Open management window if it doesn't already exist.
                 if (UIHelper.IsWindowOpen<MainWindow>("") == false)
                 {
-                    // The window is built only when none is open, so a second invocation starts
-                    // new managers but hands them to no window.
+                    // The window is built only when none is open; a second invocation hands the
+                    // action its arguments name to the open window (below).
                     var mainWindow = new MainWindow(_systemTrayManager, actionMangerList, sharedConfigSettings, runtimeContext);
                     // Closing the management window shuts the whole application down, because the
                     // app runs with explicit shutdown mode.
                     mainWindow.Closed += MainWindow_Closed;
                     mainWindow.Show();
+                }
+                else if (actionMangerList[0] != null)
+                {
+                    System.Windows.Application.Current.Windows.OfType<MainWindow>().First().ExecuteActionManager(actionMangerList[0]);
                 }
             }
             catch (Exception ex)

@@ -574,6 +574,17 @@ namespace RENVAREX.EvveTix.BridgeManager
             this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<string>(this.AfterInitializing), "Initialized All Action Managers");
         }
 
+        /// <summary>
+        /// Runs the folder or configuration action a later launch names, with the local manager
+        /// built for it, reporting to this window. That manager is not initialized, so the local
+        /// extension the running managers already started is not started again.
+        /// </summary>
+        public void ExecuteActionManager(ActionManagerBase actionManager)
+        {
+            actionManager.StatusChangedEvent += new StatusChangedDelegate(this.ActionManagerStatusChangedHandler);
+            System.Threading.ThreadPool.QueueUserWorkItem(state => actionManager.Execute());
+        }
+
         private void ExecuteActionManagers()
         {
             string lcMessage = string.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
