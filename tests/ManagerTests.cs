@@ -60,6 +60,7 @@ namespace RENVAREX.EvveTix.Tests
 
             Dictionary<string, AppExtInfoType> installed = new AppExtInfo().GetInstalledExtensionsInfo(settings.AppExtSearchPattern);
             Assert.Equal(settings.TokenAppExtBase, installed["RENVAREX.Bridge.Extensions.OptovueExtension.LaunchRevue"].AppExtBaseClassName);
+            Assert.Equal(settings.LocalAppExtBase, installed[settings.SendToRevStartupClass].AppExtBaseClassName);
             Assert.All(installed.Values, p => Assert.Contains(p.AppExtBaseClassName, new[] { settings.TokenAppExtBase, settings.LocalAppExtBase }));
         }
     }

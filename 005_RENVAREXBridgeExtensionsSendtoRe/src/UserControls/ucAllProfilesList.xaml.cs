@@ -3,7 +3,6 @@ using RENVAREX.EvveTix.BridgeShared.AppExtensionConfigs;
 using RENVAREX.EvveTix.BridgeShared.ConfigSettings;
 using RENVAREX.EvveTix.BridgeShared.Encounters;
 using RENVAREX.EvveTix.BridgeShared.DorriTor;
-using RENVAREX.EvveTix.BridgeShared.ServiceSettings;
 using log4net;
 using System;
 using System.CodeDom;
@@ -129,8 +128,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
 
                     DeviceConfigProfile profile1 = new DeviceConfigProfile();
                     profile1.Name = "New blank profile";
-                    profile1.ProfileType = ProfileType.WorkflowTest;
-                    profile1.ContentSourceType = ContentSourceType.OnDemandFiles;
+                    profile1.ProfileType = ProfileType.USER;
+                    profile1.ContentSourceType = ContentSourceType.DEVICE;
                     profile1.WorkflowTest = new WorkflowTest();
 
                     //Add to list
@@ -170,11 +169,12 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
                            MethodBase.GetCurrentMethod().Name + " called.";
             _Logger.Info(logMsg);
 
-            // Details and Delete act on the ListView's selected item, not on the row whose button
-            // was clicked. With nothing selected, both do nothing.
-            if (lstvwProfiles.SelectedItem != null)
+            // Details and Delete act on the row whose button was clicked: the button's DataContext
+            // is that row's profile.
+            ConfigProfileBase detailsProfile = ((FrameworkElement)sender).DataContext as ConfigProfileBase;
+            if (detailsProfile != null)
             {
-                ProfileDetails detailsWindow = new ProfileDetails(lstvwProfiles.SelectedItem as ConfigProfileBase, SharedConfigSetting, this.ExtensionConfigSettings);
+                ProfileDetails detailsWindow = new ProfileDetails(detailsProfile, SharedConfigSetting, this.ExtensionConfigSettings);
                 // ShowDialog blocks this control until the details window closes.
                 detailsWindow.ShowDialog();
             }
@@ -186,10 +186,9 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
                            MethodBase.GetCurrentMethod().Name + " called.";
             _Logger.Info(logMsg);
 
-            if (lstvwProfiles.SelectedItem != null)
+            ConfigProfileBase deleteProfile = ((FrameworkElement)sender).DataContext as ConfigProfileBase;
+            if (deleteProfile != null)
             {
-                ConfigProfileBase deleteProfile = lstvwProfiles.SelectedItem as ConfigProfileBase;
-
                 // The default button is No, so pressing Enter does not delete.
                 if (MessageBox.Show("Are you sure you want to delete the profile named " +
                                       deleteProfile.Name + "?", "Confirm Deletion",
