@@ -522,10 +522,10 @@ namespace RENVAREX.EvveTix.BridgeManager
 
             try
             {
-                // The extension is loaded by assembly name and type name through Activator. If the
+                // The extension is created through the factory, as the Extensions tab does. If the
                 // type is not a LocalAppExtensionBase, the cast throws and the error is only
                 // logged.
-                lAppExt = (LocalAppExtensionBase)System.Activator.CreateInstance(lcAssemblyName, lcIApExtClassName).Unwrap();
+                lAppExt = AppExtensionFactory.CreateLocalAppExtension(lcAssemblyName, lcIApExtClassName, this._sharedConfigSettings, this._runtimeContext);
 
                 if (lAppExt.CanExecute())
                 {
@@ -572,6 +572,17 @@ namespace RENVAREX.EvveTix.BridgeManager
 
             // call GUI after initializing
             this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<string>(this.AfterInitializing), "Initialized All Action Managers");
+        }
+
+        /// <summary>
+        /// Runs the folder or configuration action a later launch names, with the local manager
+        /// built for it, reporting to this window. That manager is not initialized, so the local
+        /// extension the running managers already started is not started again.
+        /// </summary>
+        public void ExecuteActionManager(ActionManagerBase actionManager)
+        {
+            actionManager.StatusChangedEvent += new StatusChangedDelegate(this.ActionManagerStatusChangedHandler);
+            System.Threading.ThreadPool.QueueUserWorkItem(state => actionManager.Execute());
         }
 
         private void ExecuteActionManagers()
