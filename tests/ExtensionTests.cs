@@ -124,9 +124,10 @@ namespace RENVAREX.EvveTix.Tests
             string script = NewScript();
             SaveSettings<OptovueSettings>(Optovue, s => { s.ExportPatientDemographics = true; s.ExportFullFilename = script; });
 
-            Run(Optovue + ".LaunchRevue", PatientToken);
+            // Encounter 5 of patient 42 started on 2024-03-04, so the scan date comes from the service.
+            Run(Optovue + ".LaunchRevue", new searchTokenResponse { patientId = 42, encounterId = 5, encounterIdSpecified = true });
 
-            Assert.Equal(new[] { "42", "Lee", "Ann", "M", "f", "01/02/1980", "Other\\Combined", DateTime.Today.ToString("MM/dd/yyyy"), "1" }, ArgumentsGot(script));
+            Assert.Equal(new[] { "42", "Lee", "Ann", "M", "f", "01/02/1980", "Other\\Combined", "03/04/2024", "1" }, ArgumentsGot(script));
         }
 
         [Fact]

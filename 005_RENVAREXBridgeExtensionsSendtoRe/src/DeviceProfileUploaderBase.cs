@@ -30,11 +30,6 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             get { return _sharedConfigSettings; }
         }
 
-        public DeviceConfigProfile DeviceProfile
-        {
-            get { return _deviceProfile; }
-        }
-
         public ObservableCollection<UploadableItemBase> UploadableItems
         {
             get { return _uploadableItems; }

@@ -267,7 +267,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
         #region helper methods
         /// <summary>
-        /// Valid means a session exists and its status is AUTHENTICATED.
+        /// Valid means a session exists and its status is Authenticated.
         /// </summary>
         private bool SessionIsValid()
         {

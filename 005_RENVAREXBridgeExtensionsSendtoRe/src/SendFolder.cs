@@ -65,7 +65,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             {
                 message = string.Format("Searching user profile settings for folder: {0}", callingFolderPath);
                 _Logger.Info(message);
-                // The profile lookup is by exact folder path as the profiles manager defines it.
+                // The profile lookup is by folder path, ignoring case, as the profiles manager defines it.
                 if (_extConfigSettings.UserConfigProfilesManager.FindProfileByFolderPath(callingFolderPath) != null)
                 {
                     message = string.Format("User Profile setting for {0} was found.", callingFolderPath);

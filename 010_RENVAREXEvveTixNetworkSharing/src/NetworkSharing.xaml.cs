@@ -249,6 +249,7 @@ namespace RENVAREX.EvveTix.NetworkSharing
                     txtStatusText.Text = "Now broadcasting message: " + message;
                     // Each start builds a new server with the current port and interval settings,
                     // so edits made on the Settings tab apply to the next broadcast.
+                    SharingManager.BroadcastSettings.BroadcastAddress = System.Configuration.ConfigurationManager.AppSettings["broadcastAddress"];
                     _broadcastServer = new BroadcastServer(SharingManager.BroadcastSettings, message);
                     _broadcastServer.Broadcast();
                     // Broadcast stays disabled while a broadcast runs. It is turned back on only
@@ -266,7 +267,7 @@ namespace RENVAREX.EvveTix.NetworkSharing
         private void StopBroadcast_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             // Stop can run only after a broadcast has been started and while its server reports
-            // RUNNING.
+            // BROADCASTING.
             e.CanExecute = SharingManager.SharedDirectory.ShareWasCreated && _broadcastServer != null && _broadcastServer.CurrentStatus == ServerStatuses.BROADCASTING;
         }
 

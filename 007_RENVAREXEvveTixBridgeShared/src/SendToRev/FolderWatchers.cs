@@ -172,8 +172,8 @@ namespace RENVAREX.EvveTix.BridgeShared.SendToRev
         #region Private Methods
 
         /// <summary>
-        /// With no profile or no filter rules, the file is always queued. Otherwise only INCLUDE
-        /// rules with ITEM_NAME matching are checked, and a file that matches none is dropped.
+        /// With no profile or no filter rules, the file is always queued. Otherwise only UPLOAD
+        /// rules with FILETYPE matching are checked, and a file that matches none is dropped.
         /// </summary>
         private void ProcessFile(FileInfo fileInfo, ConfigProfileBase configProfile)
         {

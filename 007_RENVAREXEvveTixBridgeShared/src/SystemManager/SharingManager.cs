@@ -185,8 +185,9 @@ namespace RENVAREX.EvveTix.BridgeShared.SystemManager
                 GrantFullControlToShare(sharedDirectory.ShareName,
                     sharedDirectory.ShareDescription, sharedDirectory.LocalUserAccount.Username);
 
+                sharedDirectory.ShareWasCreated = true;
+
             }
-            sharedDirectory.ShareWasCreated = true;
             sharedDirectory.UNCPath =
                 string.Format(@"\\{0}\{1}", Environment.MachineName, sharedDirectory.ShareName);
         }

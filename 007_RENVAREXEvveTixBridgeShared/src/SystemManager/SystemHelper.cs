@@ -145,7 +145,7 @@ namespace RENVAREX.EvveTix.BridgeShared.SystemManager
         /// </summary>
         public static void RunNetCommand(params string[] arguments)
         {
-            var processinfo = new ProcessStartInfo("net", string.Join(" ", Array.ConvertAll(arguments, a => a.Contains(" ") ? "\"" + a + "\"" : a)));
+            var processinfo = new ProcessStartInfo("net", string.Join(" ", Array.ConvertAll(arguments, a => a.Length == 0 || a.Contains(" ") ? "\"" + a + "\"" : a)));
             processinfo.RedirectStandardError = true;
             processinfo.RedirectStandardInput = true;
             processinfo.UseShellExecute = false;

@@ -3,6 +3,7 @@ namespace RENVAREX.EvveTix.BridgeShared.SystemManager
     using System;
     using System.ComponentModel;
     using System.Linq;
+    using System.Management;
     using System.Reflection;
     using log4net;
 
@@ -60,7 +61,8 @@ namespace RENVAREX.EvveTix.BridgeShared.SystemManager
         #region Public Methods
 
         /// <summary>
-        /// Creates the local Windows user, or sets the password of an existing one,. Needs administrator rights; throws when Windows refuses.
+        /// Creates the local Windows user, or sets the password of an existing one, with a
+        /// password that never expires. Needs administrator rights; throws when Windows refuses.
         /// </summary>
         public void CreateLocalUser()
         {
@@ -71,14 +73,22 @@ namespace RENVAREX.EvveTix.BridgeShared.SystemManager
             {
                 throw new ArgumentException(error);
             }
-            try
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2",
+                string.Format("SELECT * FROM Win32_UserAccount WHERE LocalAccount = True AND Name = '{0}'", Username.Replace("'", "\\'"))))
             {
-                SystemHelper.RunNetCommand("user", Username, Password, "/add", "/passwordchg:no", "/expires:never");
-            }
-            catch (InvalidOperationException)
-            {
-                // The account already exists: set its password instead.
-                SystemHelper.RunNetCommand("user", Username, Password);
+                if (searcher.Get().Count == 0)
+                {
+                    SystemHelper.RunNetCommand("user", Username, Password, "/add", "/passwordchg:no");
+                }
+                else
+                {
+                    SystemHelper.RunNetCommand("user", Username, Password);
+                }
+                foreach (ManagementObject account in searcher.Get())
+                {
+                    account["PasswordExpires"] = false;
+                    account.Put();
+                }
             }
         }
 

@@ -1,6 +1,5 @@
-// Stand-in for RENVAREX.EvveTix.BridgeHelper.exe, the helper program that 007's
-// SystemHelper.MainRestart starts, from the install folder, to restart the tray program once
-// settings are saved; it is not part of the tree. It does what that call asks:
+// RENVAREX.EvveTix.BridgeHelper.exe, the helper program that 007's SystemHelper.MainRestart
+// starts, from the install folder, to restart the tray program once settings are saved:
 //
 //   RENVAREX.EvveTix.BridgeHelper.exe /ActionType:Restart /ProcessName:<process name>
 //
