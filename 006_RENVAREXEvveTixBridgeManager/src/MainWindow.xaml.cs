@@ -139,9 +139,9 @@ namespace RENVAREX.EvveTix.BridgeManager
             {
                 this._sharedConfigSettings.SettingsChanged -= new EventHandler(SharedConfigSettingsChangedHandler);
                 this._sharedConfigSettings = null;
-                // A new SharedConfigSettings instance is constructed, but it is never assigned to
-                // the action managers. The _actionManagerList passed to the constructor is the one
-                // reused below.
+                // A new SharedConfigSettings instance is constructed and handed to the action
+                // managers. The _actionManagerList passed to the constructor is the one reused
+                // below.
                 this._sharedConfigSettings = new SharedConfigSettings();
 
                 this.CheckPrerequisites();
@@ -155,6 +155,10 @@ namespace RENVAREX.EvveTix.BridgeManager
                 // subscribes it again. Without this, each settings change would add another
                 // subscription, and every status message would then appear once more in the log.
                 this.CleanupActionManagers();
+                foreach (ActionManagerBase lActionManager in this._actionManagerList)
+                {
+                    lActionManager.SharedConfigSettings = this._sharedConfigSettings;
+                }
                 this.InitializeActionManagers();
 
                 // confgure log file after settings are configured
