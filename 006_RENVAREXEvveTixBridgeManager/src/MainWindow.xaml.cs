@@ -488,9 +488,8 @@ namespace RENVAREX.EvveTix.BridgeManager
         {
             try
             {
-                // The executable name is relative, so it is resolved by the working directory and
-                // the search path when the process starts. Failures are only logged.
-                Process.Start(new ProcessStartInfo(_driveMapEXE));
+                // The program is started from the install folder. Failures are only logged.
+                Process.Start(new ProcessStartInfo(Path.Combine(ConfigSettingsHelper.GetInstalledAppPath(), _driveMapEXE)));
             }
             catch (Exception ex)
             {
@@ -503,7 +502,7 @@ namespace RENVAREX.EvveTix.BridgeManager
         {
             try
             {
-                Process.Start(new ProcessStartInfo(_networkSharingEXE));
+                Process.Start(new ProcessStartInfo(Path.Combine(ConfigSettingsHelper.GetInstalledAppPath(), _networkSharingEXE)));
             }
             catch (Exception ex)
             {
