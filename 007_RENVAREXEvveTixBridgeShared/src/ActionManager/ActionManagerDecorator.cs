@@ -56,7 +56,7 @@ namespace RENVAREX.EvveTix.BridgeShared.ActionManager
         /// </summary>
         protected virtual bool HoldsWrappedDisabled
         {
-            get { return false; }
+            get { return true; }
         }
 
         protected void RaiseWrappedDisabled()

@@ -22,11 +22,6 @@ namespace RENVAREX.EvveTix.BridgeShared.ActionManager
         {
         }
 
-        protected override bool HoldsWrappedDisabled
-        {
-            get { return true; }
-        }
-
         public override void Execute()
         {
             base.Execute();

@@ -12,5 +12,10 @@ namespace RENVAREX.EvveTix.BridgeShared.ActionManager
             : base(actionManager, sharedConfigSettings, runtimeContext)
         {
         }
+
+        protected override bool HoldsWrappedDisabled
+        {
+            get { return false; }
+        }
     }
 }

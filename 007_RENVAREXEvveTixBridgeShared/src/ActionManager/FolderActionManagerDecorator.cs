@@ -20,11 +20,6 @@ namespace RENVAREX.EvveTix.BridgeShared.ActionManager
         {
         }
 
-        protected override bool HoldsWrappedDisabled
-        {
-            get { return true; }
-        }
-
         public override void Execute()
         {
             base.Execute();
