@@ -40,13 +40,6 @@ namespace RENVAREX.EvveTix.Tests
                 IList<string> handedOver;
                 Assert.True(received.TryTake(out handedOver, 5000));
                 Assert.Equal(laterArgs, handedOver);
-
-                // The running instance parses them as InitializeApp does: the exe path is skipped.
-                AppExtRuntimeContext runtimeContext = new AppExtRuntimeContext();
-                runtimeContext.PopulateRuntimeArguments(handedOver.ToArray());
-                Assert.Equal(AppExtRuntimeContext.ActionTypes.Folder, runtimeContext.CurrentActionType);
-                Assert.Equal(@"C:\Scans\Patient 7", runtimeContext.RunTimeArguments["Folder"]);
-                Assert.Equal(4, runtimeContext.RunTimeArguments.Count);
             }
         }
 

@@ -132,8 +132,8 @@ namespace RENVAREX.EvveTix.BridgeManager
                 if (SettingtoEdit.ServiceType == ServiceTypes.BRIDGE) { serviceTypeString = "RevIntegrator for Imaging"; }
                 if (SettingtoEdit.ServiceType == ServiceTypes.DEVICE) { serviceTypeString = "RevIntegrator"; }
 
-                // For example, Device gives "RevIntegrator (<environment name>)". A service type
-                // other than Imaging or Device leaves the prefix empty.
+                // For example, DEVICE gives "RevIntegrator (<environment name>)". A service type
+                // other than BRIDGE or DEVICE leaves the prefix empty.
                 SettingtoEdit.Name = string.Format("{0} ({1})", serviceTypeString, environmentType);
             }
         }
@@ -148,8 +148,8 @@ namespace RENVAREX.EvveTix.BridgeManager
 
         /// <summary>
         /// GetServerTime receives only SharedConfigSettings, not the edited setting. Adding the
-        /// setting first puts it where that object can reach it. Window_Closing removes it again if
-        /// the operator answers No.
+        /// setting first puts it where that object can reach it. Window_Closing removes a new setting
+        /// again if the operator answers No.
         /// </summary>
         private void TestConnection_Executed(object sender, ExecutedRoutedEventArgs e)
         {
@@ -205,7 +205,7 @@ namespace RENVAREX.EvveTix.BridgeManager
         /// <summary>
         /// Runs synchronously on the UI thread, so the dialog blocks until the helper returns. If
         /// the server time is null or empty, or the call throws, TestingStatusType stays NOTTESTED.
-        /// Service types other than Imaging and Device are never tested.
+        /// Service types other than BRIDGE and DEVICE are never tested.
         /// </summary>
         private void TestConnectionWorker()
         {

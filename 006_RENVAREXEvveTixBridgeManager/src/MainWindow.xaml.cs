@@ -155,6 +155,7 @@ namespace RENVAREX.EvveTix.BridgeManager
                 // subscribes it again. Without this, each settings change would add another
                 // subscription, and every status message would then appear once more in the log.
                 this.CleanupActionManagers();
+                this._systemTrayManager.SharedConfigSettings = this._sharedConfigSettings;
                 foreach (ActionManagerBase lActionManager in this._actionManagerList)
                 {
                     lActionManager.SharedConfigSettings = this._sharedConfigSettings;

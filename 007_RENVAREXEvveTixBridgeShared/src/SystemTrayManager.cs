@@ -37,6 +37,16 @@ namespace RENVAREX.EvveTix.BridgeShared
         }
         #endregion
 
+        #region properties
+        /// <summary>
+        /// The settings whose Display* flags filter the tips; the window hands over reloaded ones.
+        /// </summary>
+        public SharedConfigSettings SharedConfigSettings
+        {
+            set { _sharedConfigSettings = value; }
+        }
+        #endregion
+
         #region methods
         /// <summary>
         /// Shows the message when the Display* setting of its type allows it, or when it is

@@ -1,6 +1,5 @@
 using log4net;
 using RENVAREX.EvveTix.BridgeShared;
-using RENVAREX.EvveTix.BridgeShared.ConfigSettings;
 
 
 namespace RENVAREX.EvveTix.BridgeManager.Installation
@@ -19,16 +18,12 @@ namespace RENVAREX.EvveTix.BridgeManager.Installation
         }
 
         /// <summary>
-        /// Lets every user update the installed app folder and its log folder, and creates the
-        /// all-users folder that holds the user service settings.
+        /// Lets every user update the installed app folder and its log folder.
         /// </summary>
         public void InstallApp()
         {
             LocalPCManager.SetPermissionsOnInstallationDirectory();
             _Logger.Info("Permissions set on the installation directory.");
-
-            string commonAppDataPath = ConfigSettingsHelper.GetCommonAppDataPath();
-            _Logger.Info(string.Format("The settings folder {0} is ready.", commonAppDataPath));
         }
 
         /// <summary>

@@ -94,12 +94,14 @@ namespace RENVAREX.EvveTix.BridgeShared.ActionManager
             {
                 if (_appExtension != null)
                 {
+                    // Cleanup runs on the UI thread and waits for the extension's work, so the
+                    // extension's statuses no longer reach the window from here on.
+                    _appExtension.ExtensionStatusChanged -= AppExtension_ExtensionStatusChanged;
                     if (_isReady)
                     {
                         _appExtension.Cleanup();
                         OnStatusChanged(ActionManagerStatusEventArgs.Status.Complete, string.Format("The local extension {0} has stopped.", SharedConfigSettings.SendToRevStartupClass));
                     }
-                    _appExtension.ExtensionStatusChanged -= AppExtension_ExtensionStatusChanged;
                 }
             }
             catch (Exception ex)

@@ -182,7 +182,8 @@ namespace RENVAREX.EvveTix.BridgeShared.ActionManager
 
                 if (!appExtension.IsConfigured())
                 {
-                    OnStatusChanged(ActionManagerStatusEventArgs.Status.InError, string.Format("The token extension {0} is not configured.", appExtInfo.TitleName));
+                    // An installed extension the practice has not configured is not in use.
+                    _Logger.Info(string.Format("The token extension {0} is not configured.", appExtInfo.TitleName));
                 }
                 else if (!appExtension.CanExecute(SharedConfigSettings, tokenResponse, RuntimeContext))
                 {

@@ -108,24 +108,33 @@ namespace Microsoft.Shell
         {
             while (!_disposed)
             {
-                List<string> args = new List<string>();
-                using (NamedPipeServerStream server = new NamedPipeServerStream(_name, PipeDirection.In))
+                try
                 {
-                    server.WaitForConnection();
-                    using (StreamReader reader = new StreamReader(server))
+                    List<string> args = new List<string>();
+                    using (NamedPipeServerStream server = new NamedPipeServerStream(_name, PipeDirection.In))
                     {
-                        string line;
-                        while ((line = reader.ReadLine()) != null)
+                        server.WaitForConnection();
+                        using (StreamReader reader = new StreamReader(server))
                         {
-                            args.Add(line);
+                            string line;
+                            while ((line = reader.ReadLine()) != null)
+                            {
+                                args.Add(line);
+                            }
                         }
                     }
-                }
 
-                if (!_disposed)
+                    if (!_disposed)
+                    {
+                        _Logger.Info(string.Format("A later launch handed over {0} arguments.", args.Count));
+                        _argumentsReceived(args);
+                    }
+                }
+                catch (Exception ex)
                 {
-                    _Logger.Info(string.Format("A later launch handed over {0} arguments.", args.Count));
-                    _argumentsReceived(args);
+                    // A failed hand-over is logged; the first instance keeps running and listening.
+                    _Logger.Error(ex);
+                    Thread.Sleep(1000);
                 }
             }
         }
