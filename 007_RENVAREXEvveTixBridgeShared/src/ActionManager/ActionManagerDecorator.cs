@@ -11,6 +11,7 @@ namespace RENVAREX.EvveTix.BridgeShared.ActionManager
     {
         protected readonly ActionManagerBase _actionManager;
         private ActionManagerStatusEventArgs _wrappedDisabled;
+        private bool _actionHasRun;
 
         protected ActionManagerDecorator(ActionManagerBase actionManager, SharedConfigSettings sharedConfigSettings, AppExtRuntimeContext runtimeContext)
             : base(sharedConfigSettings, runtimeContext)
@@ -40,9 +41,22 @@ namespace RENVAREX.EvveTix.BridgeShared.ActionManager
             _actionManager.Initialize();
         }
 
+        /// <summary>
+        /// Executes the wrapped manager, then the decorator's own action, which runs once and not
+        /// again when the settings are reloaded.
+        /// </summary>
         public override void Execute()
         {
             _actionManager.Execute();
+            if (!_actionHasRun)
+            {
+                _actionHasRun = true;
+                ExecuteAction();
+            }
+        }
+
+        protected virtual void ExecuteAction()
+        {
         }
 
         public override void Cleanup()

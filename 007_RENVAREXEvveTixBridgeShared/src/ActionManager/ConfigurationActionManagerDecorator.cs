@@ -22,18 +22,8 @@ namespace RENVAREX.EvveTix.BridgeShared.ActionManager
         {
         }
 
-        private bool _hasRun;
-
-        public override void Execute()
+        protected override void ExecuteAction()
         {
-            base.Execute();
-            // The action the launch named runs once, not again when the settings are reloaded.
-            if (_hasRun)
-            {
-                return;
-            }
-            _hasRun = true;
-
             string methodInfo = string.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
             _Logger.Info(methodInfo);
 
