@@ -33,6 +33,7 @@ namespace RENVAREX.EvveTix.Tests
             Assert.Contains("<emr:family_name>Lee</emr:family_name>", exported);
             Assert.Contains("ACN_7", exported);
             Assert.Contains(Status.Complete, statuses);
+            Assert.DoesNotContain(Status.InError, statuses);
         }
 
         [Fact]
@@ -66,8 +67,9 @@ namespace RENVAREX.EvveTix.Tests
         }
 
         /// <summary>
-        /// Configures the Forum export into a new worklist folder, drops the token into the watched
-        /// folder and waits for the token manager to archive it.
+        /// Configures the Forum export into a new worklist folder, leaves the other token extensions
+        /// never saved, drops the token into the watched folder and waits for the token manager to
+        /// archive it.
         /// </summary>
         private static List<Status> DropToken(string token, out string worklist)
         {
@@ -83,6 +85,10 @@ namespace RENVAREX.EvveTix.Tests
             // The Forum viewer extension shares these settings and starts this command.
             forumSettings.LaunchForumCommand = "/bin/true";
             configManager.SaveSettings();
+            foreach (string unsaved in new[] { "LocalFileExtension", "OptosExtension", "OptovueExtension" })
+            {
+                File.Delete(Path.Combine(ConfigHelper.GetConfigPathByType(SettingTypes.System), "RENVAREX.Bridge.Extensions." + unsaved + ".json"));
+            }
 
             List<Status> statuses = new List<Status>();
             TokenActionManager manager = new TokenActionManager(settings, new AppExtRuntimeContext());

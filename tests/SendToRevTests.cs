@@ -74,16 +74,21 @@ namespace RENVAREX.EvveTix.Tests
             Assert.True(File.Exists(Path.Combine(folder, "notes.txt")));
         }
 
-        [Fact]
-        public void UploaderListsTheFolderThroughTheRulesAndAnUploadedItemIsDeletedAndFinished()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void UploaderListsTheFolderThroughTheRulesAndAnUploadedItemIsDeletedOrArchivedAndFinished(bool deleteAfterUploading)
         {
             string folder = TestSettings.NewFolder();
-            File.WriteAllBytes(Path.Combine(folder, "fundus.jpg"), new byte[] { 7, 8 });
+            string scan = "fundus-" + Guid.NewGuid().ToString("N") + ".jpg";
+            File.WriteAllBytes(Path.Combine(folder, scan), new byte[] { 7, 8 });
             File.WriteAllText(Path.Combine(folder, "readme.txt"), "skip me");
-            var uploader = new DeviceProfileUploaderBase(TestSettings.Load(), JpegProfile(folder));
+            var profile = JpegProfile(folder);
+            profile.DeleteAfterUploading = deleteAfterUploading;
+            var uploader = new DeviceProfileUploaderBase(TestSettings.Load(), profile);
 
             var item = (EncounterFileItem)uploader.UploadableItems.Single();
-            Assert.Equal("fundus.jpg", item.Filename);
+            Assert.Equal(scan, item.Filename);
             item.Encounter = new encounterBasic { encounterId = 8 };
             item.Filename = "left-eye.jpg";
             item.ReadyForUpload();
@@ -93,9 +98,12 @@ namespace RENVAREX.EvveTix.Tests
                 Thread.Sleep(100);
             }
             Assert.Empty(uploader.UploadableItems);
-            Assert.Equal(UploadableStatuses.DELETED, item.CurrentStatus);
             Assert.Equal(new byte[] { 7, 8 }, File.ReadAllBytes(Path.Combine(_stub.UploadFolder, "left-eye.jpg")));
-            Assert.False(File.Exists(Path.Combine(folder, "fundus.jpg")));
+            Assert.False(File.Exists(Path.Combine(folder, scan)));
+            // An archiving profile moves the file into the shipped archive folder.
+            string archived = Path.Combine(TestSettings.Load().ArchiveTokenDirectory, scan);
+            Assert.Equal(!deleteAfterUploading, File.Exists(archived));
+            File.Delete(archived);
         }
 
         [Fact]

@@ -38,8 +38,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                         encounterFileItem.FileInfo.Delete();
                         encounterFileItem.CurrentStatus = UploadableStatuses.DELETED;
                         strDisplayError = "DELETED: File named " + encounterFileItem.FileInfo.FullName + " was permanently deleted.";
-                        // Finished is called only after a successful delete. A failure leaves the
-                        // status at DELETEFAILED and the message in ValidationError.
+                        // A failure leaves the status at DELETEFAILED and the message in
+                        // ValidationError, and the item listed.
                         encounterFileItem.Finished();
                     }
                     catch (Exception ex)
@@ -77,10 +77,10 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                     }
                     else
                     {
-                        // This branch is reached when the file is already gone from disk. It only
-                        // reports that the entry is being dropped from the list.
+                        // This branch is reached when the file is already gone from disk.
                         strDisplayError = "DISPLAYUPDATE: File was deleted, removing " + encounterFileItem.FileInfo.Name + " from file list.";
                     }
+                    encounterFileItem.Finished();
                 }
 
                 encounterFileItem.ValidationError = strDisplayError;

@@ -129,15 +129,14 @@ namespace RENVAREX.EvveTix.BridgeManager
         #region "Setting changed in an open settings window"
 
         /// <summary>
-        /// This is raised when the settings window saves. The handler unsubscribes from the old
-        /// settings object before replacing it, so the discarded instance no longer calls back
-        /// here. It then hooks the fresh instance so that later changes are also seen.
+        /// This is raised when the settings window saves. The handler stays hooked to the old
+        /// settings object, which a still-open settings window edits and may save again, and
+        /// hooks the fresh instance so that later changes are also seen.
         /// </summary>
         private void SharedConfigSettingsChangedHandler(object sender, System.EventArgs e)
         {
             try
             {
-                this._sharedConfigSettings.SettingsChanged -= new EventHandler(SharedConfigSettingsChangedHandler);
                 this._sharedConfigSettings = null;
                 // A new SharedConfigSettings instance is constructed and handed to the action
                 // managers. The _actionManagerList passed to the constructor is the one reused

@@ -9,8 +9,8 @@ namespace RENVAREX.EvveTix.BridgeShared.ActionManager
 {
     /// <summary>
     /// The configuration action (/ActionType:Configuration): after the wrapped manager has
-    /// executed, opens the configuration of the local extension named by /AppExtension: and
-    /// /Class:. Its windows need the UI thread, so Configure is queued on the application's
+    /// executed, opens the configuration of the token or local extension named by /AppExtension:
+    /// and /Class:. Its windows need the UI thread, so Configure is queued on the application's
     /// dispatcher.
     /// </summary>
     public class ConfigurationActionManagerDecorator : ActionManagerDecorator
@@ -39,13 +39,21 @@ namespace RENVAREX.EvveTix.BridgeShared.ActionManager
 
         private void ConfigureAppExtension()
         {
-            LocalAppExtensionBase appExtension = null;
+            AppExtensionBase appExtension = null;
             try
             {
                 string className = RuntimeContext.RunTimeArguments["Class"];
                 OnStatusChanged(ActionManagerStatusEventArgs.Status.Begin, string.Format("Configuring {0}.", className));
 
-                appExtension = AppExtensionFactory.CreateLocalAppExtension(RuntimeContext.RunTimeArguments["AppExtension"], className, SharedConfigSettings, RuntimeContext);
+                string assemblyName = RuntimeContext.RunTimeArguments["AppExtension"];
+                if (typeof(TokenAppExtensionBase).IsAssignableFrom(AppExtensionFactory.LoadAppExtAssembly(assemblyName).GetType(className, true)))
+                {
+                    appExtension = AppExtensionFactory.CreateTokenAppExtension(assemblyName, className);
+                }
+                else
+                {
+                    appExtension = AppExtensionFactory.CreateLocalAppExtension(assemblyName, className, SharedConfigSettings, RuntimeContext);
+                }
                 appExtension.ExtensionStatusChanged += AppExtension_ExtensionStatusChanged;
                 appExtension.Configure();
 

@@ -134,6 +134,8 @@ namespace RENVAREX.EvveTix.BridgeShared.AppExtensionConfigs
 
             settings.SettingType = settingType;
             settings.CheckConfiguration();
+            // Settings that were never saved are not configured, whatever their defaults say.
+            settings.IsConfigComplete = settings.IsConfigComplete && File.Exists(settingsFullFilename);
 
             return settings;
         }
