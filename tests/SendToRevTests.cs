@@ -85,7 +85,8 @@ namespace RENVAREX.EvveTix.Tests
             File.WriteAllText(Path.Combine(folder, "readme.txt"), "skip me");
             var profile = JpegProfile(folder);
             profile.DeleteAfterUploading = deleteAfterUploading;
-            var uploader = new DeviceProfileUploaderBase(TestSettings.Load(), profile);
+            var settings = TestSettings.Load();
+            var uploader = new DeviceProfileUploaderBase(settings, profile);
 
             var item = (EncounterFileItem)uploader.UploadableItems.Single();
             Assert.Equal(scan, item.Filename);
@@ -98,10 +99,11 @@ namespace RENVAREX.EvveTix.Tests
                 Thread.Sleep(100);
             }
             Assert.Empty(uploader.UploadableItems);
+            Assert.Equal(deleteAfterUploading ? UploadableStatuses.DELETED : UploadableStatuses.UPLOADCOMPLETE, item.CurrentStatus);
             Assert.Equal(new byte[] { 7, 8 }, File.ReadAllBytes(Path.Combine(_stub.UploadFolder, "left-eye.jpg")));
             Assert.False(File.Exists(Path.Combine(folder, scan)));
             // An archiving profile moves the file into the shipped archive folder.
-            string archived = Path.Combine(TestSettings.Load().ArchiveTokenDirectory, scan);
+            string archived = Path.Combine(settings.ArchiveTokenDirectory, scan);
             Assert.Equal(!deleteAfterUploading, File.Exists(archived));
             File.Delete(archived);
         }

@@ -127,7 +127,8 @@ namespace RENVAREX.EvveTix.BridgeShared.AppExtensionConfigs
                 _Logger.Info(string.Format("The settings file {0} does not exist yet, new settings are used.", settingsFullFilename));
             }
 
-            if (settings == null)
+            bool loaded = settings != null;
+            if (!loaded)
             {
                 settings = (ConfigSettingsBase)Activator.CreateInstance(_settingsType);
             }
@@ -135,7 +136,7 @@ namespace RENVAREX.EvveTix.BridgeShared.AppExtensionConfigs
             settings.SettingType = settingType;
             settings.CheckConfiguration();
             // Settings that were never saved are not configured, whatever their defaults say.
-            settings.IsConfigComplete = settings.IsConfigComplete && File.Exists(settingsFullFilename);
+            settings.IsConfigComplete = settings.IsConfigComplete && loaded;
 
             return settings;
         }
