@@ -267,9 +267,10 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         }
 
         /// <summary>
-        /// Handles Send from the popup. It unsubscribes first so each popup routes its item at most
-        /// once. Only an item with a positive EncounterId moves to the second queue and has its
-        /// window closed. Exceptions are logged and reported as status, not rethrown.
+        /// Handles Send from the popup. Only an item with a positive EncounterId moves to the second
+        /// queue and has its window closed; it unsubscribes then, so each popup routes its item at
+        /// most once and a Send that routed nothing can be made again. Exceptions are logged and
+        /// reported as status, not rethrown.
         /// </summary>
         private void PreProcess_SendFilesEventHandler(object sender, SendFilesEventArgs args)
         {
@@ -280,23 +281,23 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             FileWorkFlowItem fileWFItem = args.FileWorkFlowItem;
 
             SendFilesPopup spf = (SendFilesPopup)sender;
-            spf.SendFilesEvent -= PreProcess_SendFilesEventHandler;
 
             try
             {
                 //Determine if an encounter is selected...If so, route the item to the second queue and close the dialog...
                 if (fileWFItem.EncounterId > 0)
                 {
+                    spf.SendFilesEvent -= PreProcess_SendFilesEventHandler;
                     // The status is set before queuing so the second queue sees the item as ready
                     // to add.
                     wfItem.CurrentStatus = WorkflowItemStatuses.METADATACOMPLETE;
                     _processController.AddWorkItemToQueue(wfItem);
                     _displayManager.RemoveWindowforDisplay(spf);
                     spf.Close();
-                }
 
-                methodESignature = string.Format("File WorkFlow Item metadata collected for file: {0} and added to the second queue.", fileWFItem.FullFilename);
-                OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.ItemAdded, methodESignature));
+                    methodESignature = string.Format("File WorkFlow Item metadata collected for file: {0} and added to the second queue.", fileWFItem.FullFilename);
+                    OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.ItemAdded, methodESignature));
+                }
             }
             catch (Exception ex)
             {
