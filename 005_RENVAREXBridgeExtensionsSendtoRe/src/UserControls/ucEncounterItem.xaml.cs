@@ -35,9 +35,17 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
             {
                 var proc1 = new ProcessStartInfo();
                 proc1.FileName = fileItem.FullFilename;
-                // Shell execute opens the file in the program associated with its extension.
+                // Shell execute opens the file in the program associated with its extension. With
+                // no associated program Start throws; that is logged, not rethrown.
                 proc1.UseShellExecute = true;
-                Process.Start(proc1);
+                try
+                {
+                    Process.Start(proc1);
+                }
+                catch (System.Exception ex)
+                {
+                    _Logger.Error(string.Format("Unable to open file {0}: {1}", fileItem.FullFilename, ex.Message));
+                }
             }
         }
 

@@ -49,13 +49,20 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
             if (_fileWFItem != null)
             {
                 // The path goes to the shell, which opens the file with its associated program. A
-                // missing file or unknown extension makes Start throw, and that is not caught
-                // here.
+                // missing file or unknown extension makes Start throw; that is logged, not
+                // rethrown.
                 var startInfo = new ProcessStartInfo(_fileWFItem.FullFilename);
                 var startProcess = new Process();
 
                 startProcess.StartInfo = startInfo;
-                startProcess.Start();
+                try
+                {
+                    startProcess.Start();
+                }
+                catch (System.Exception ex)
+                {
+                    _Logger.Error(string.Format("Unable to open file {0}: {1}", _fileWFItem.FullFilename, ex.Message));
+                }
             }
         }
     }
