@@ -90,8 +90,18 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             // This field is written here and read on the UI thread in UpdatePatientsOnUIThread.
             // The BeginInvoke that follows is queued after the write, so the UI sees the new
             // array.
-            _todaysEncounters = GetPatientEncounters(refresh);
-            this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<string>(UpdatePatientsOnUIThread), "Today's encounters refreshed.\n");
+            try
+            {
+                _todaysEncounters = GetPatientEncounters(refresh);
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<string>(UpdatePatientsOnUIThread), "Today's encounters refreshed.\n");
+            }
+            catch (Exception ex)
+            {
+                // An exception left on this pool thread would end the program, so a failed load
+                // is logged and shown in the status instead.
+                _Logger.Error(ex);
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<string>(UpdatePatientsOnUIThread), string.Format("Unable to refresh today's encounters: {0}\n", ex.Message));
+            }
         }
 
         private void UpdatePatientsOnUIThread(String data)

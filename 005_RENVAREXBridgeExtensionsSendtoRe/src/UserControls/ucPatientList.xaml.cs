@@ -110,11 +110,17 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
             });
 
             // Runs even if the load throws; then _todaysEncounters keeps its previous value and
-            // the status reflects that.
+            // the status reports the failure.
             t.ContinueWith(antecedent =>
             {
-                // A null result and an empty array both produce the "none found" message.
-                if (_todaysEncounters != null && _todaysEncounters.Length > 0)
+                // A failed load reports its error; a null result and an empty array both produce
+                // the "none found" message.
+                if (antecedent.IsFaulted)
+                {
+                    msg = $"Unable to load today's Patient Encounters: {antecedent.Exception.GetBaseException().Message}";
+                    _Logger.Error(msg);
+                }
+                else if (_todaysEncounters != null && _todaysEncounters.Length > 0)
                 {
                     msg = $"{_todaysEncounters.Length} Patient Encounters found for today\n";
                 }
