@@ -143,7 +143,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
                     {
                         ((EncounterFileItem)fileItem).Encounter = this.GetPatientEncounter();
                     }
-                    else
+                    else if (fileItem is EncounterFileItem)
                     {
                         ((EncounterFileItem)fileItem).Encounter = null;
                     }
