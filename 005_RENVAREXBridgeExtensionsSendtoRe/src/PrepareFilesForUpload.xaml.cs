@@ -19,7 +19,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
     public partial class PrepareFilesForUpload : Window
     {
         /* Log4Net logger as per standards */
-        private static readonly ILog _Logger = LogManager.GetLogger(typeof(DisplayConfigHelper).Name);
+        private static readonly ILog _Logger = LogManager.GetLogger(typeof(PrepareFilesForUpload).Name);
 
         /* The configuration settings */
         private SharedConfigSettings _sharedConfigSettings;

@@ -145,9 +145,9 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
                 }
 
 
-                if (_wizard != null)
+                if (sender != null)
                 {
-                    _wizard.Close();
+                    sender.Close();
                 }
 
 
