@@ -167,7 +167,7 @@ namespace RENVAREX.EvveTix.LANConfigs
                 {
                     foreach (var fileInfo in _list)
                     {
-                        string localFilename = Path.Combine(ConfigHelper.GetConfigPathByType(SettingTypes.AllUsers), fileInfo.Filename);
+                        string localFilename = Path.Combine(ConfigHelper.GetConfigPathByType(SettingTypes.AllUsers), Path.GetFileName(fileInfo.Filename));
                         if (File.Exists(localFilename))
                         {
                             File.Copy(localFilename, localFilename + ".bak", true);
@@ -197,7 +197,8 @@ namespace RENVAREX.EvveTix.LANConfigs
 
                         if (data != null && data.Length > 0)
                         {
-                            string localFilename = Path.Combine(ConfigHelper.GetConfigPathByType(SettingTypes.AllUsers), fileInfo.Filename);
+                            // Any folder part of the name the server sends is dropped, so the file stays in this folder.
+                            string localFilename = Path.Combine(ConfigHelper.GetConfigPathByType(SettingTypes.AllUsers), Path.GetFileName(fileInfo.Filename));
                             //Delete local config file in order to replace it with the remote version.
                             File.Delete(localFilename);
 
