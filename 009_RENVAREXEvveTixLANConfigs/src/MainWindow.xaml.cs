@@ -123,6 +123,8 @@ namespace RENVAREX.EvveTix.LANConfigs
                 _Logger.Info("Now working with the command line arguments.");
                 if (_startupArgs != null)
                 {
+                    _lcManager.CurrentAppMode = LANConfigManager.AppModes.None;
+
                     // Arguments are applied in order, so if both modes are given the last one
                     // decides which tab is selected. Unrecognised arguments are only logged.
                     foreach (string arg in _startupArgs.Args)
@@ -153,8 +155,6 @@ namespace RENVAREX.EvveTix.LANConfigs
                             UpdateOnscreenStatus(MessageTypes.INFO, currentMethod);
                         }
                     }
-
-                    _lcManager.CurrentAppMode = LANConfigManager.AppModes.None;
                 }
             }
             catch (Exception ex)
@@ -207,7 +207,6 @@ namespace RENVAREX.EvveTix.LANConfigs
             {
                 currentMethod = string.Format("{0}.{1} exception: {2}-{3}", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name, ex.Source, ex.Message);
                 _Logger.Error(currentMethod);
-                UpdateOnscreenStatus(MessageTypes.ERROR, currentMethod);
             }
         }
 
