@@ -3,6 +3,7 @@ using log4net;
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -69,8 +70,8 @@ namespace RENVAREX.EvveTix.LANConfigs
         /// </summary>
         public void PerformWorkflowSequence()
         {
-            // Runs synchronously on the calling thread; from the Start button that is the UI
-            // thread, so the window does not repaint until the sequence ends.
+            // Runs synchronously on the calling thread; the Start button runs it on a worker
+            // thread, so the window repaints between the steps.
             string mName = string.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
             _Logger.Info(mName);
 
@@ -237,10 +238,8 @@ namespace RENVAREX.EvveTix.LANConfigs
             _Logger.Info(mName);
             this.Cursor = Cursors.Wait;
             btnStartReceiver.IsEnabled = false;
-            this.PerformWorkflowSequence();
-
-            // If the workflow throws, this line is skipped and the wait cursor stays set.
-            this.Cursor = Cursors.Arrow;
+            // The cursor is reset on the UI thread when the workflow ends, also when a step throws.
+            Task.Run(() => this.PerformWorkflowSequence()).ContinueWith(t => this.Cursor = Cursors.Arrow, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
     }
