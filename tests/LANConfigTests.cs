@@ -66,6 +66,12 @@ namespace RENVAREX.EvveTix.Tests
         }
 
         [Fact]
+        public void ReceiverStepFailsWhenTheServerListsNoFiles()
+        {
+            Assert.Equal("failed", Jobs.RequestFromAServerWithNoFiles());
+        }
+
+        [Fact]
         public void AFileNameClimbingOutOfTheServedFolderGetsNoBytes()
         {
             Assert.Null(Jobs.GetBytesOfAFileBesideTheServedFolder());
@@ -116,6 +122,36 @@ namespace RENVAREX.EvveTix.Tests
                 server.StopServer();
                 File.Delete(servedFile);
                 File.Delete(servedFile + ".bak");
+            }
+        }
+
+        /// <summary>
+        /// Runs the receiver's request against a server whose folder holds no file it serves.
+        /// </summary>
+        public string RequestFromAServerWithNoFiles()
+        {
+            ExeConfigurationFileMap fileMap = new ExeConfigurationFileMap();
+            fileMap.ExeConfigFilename = Path.Combine(ConfigSettingsHelper.GetInstalledAppPath(), ConfigurationManager.AppSettings["LANConfigsFilename"]);
+            LANConfigManager server = new LANConfigManager(LANConfigManager.AppModes.Server, new LANConfigSettings(ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None)));
+            server.StartServer();
+            try
+            {
+                ReceiverManager receiver = new ReceiverManager();
+                if (!Task.Run(() => receiver.DiscoverBroadcastingConfigServer()).Wait(15000))
+                    return "not found";
+                try
+                {
+                    receiver.RequestRemoteConfigFiles();
+                    return "passed";
+                }
+                catch (Exception)
+                {
+                    return "failed";
+                }
+            }
+            finally
+            {
+                server.StopServer();
             }
         }
 

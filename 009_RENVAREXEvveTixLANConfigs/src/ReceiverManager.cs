@@ -123,6 +123,7 @@ namespace RENVAREX.EvveTix.LANConfigs
             {
                 methodFunction = string.Format("{0}.{1} exception: {2}-{3}", MethodInfo.GetCurrentMethod().ReflectedType.Name, MethodInfo.GetCurrentMethod().Name, exc.Source, exc.Message);
                 _Logger.Error(methodFunction);
+                throw;
             }
         }
 
@@ -152,6 +153,7 @@ namespace RENVAREX.EvveTix.LANConfigs
             {
                 methodFunction = string.Format("{0}.{1} exception: {2}-{3}", MethodInfo.GetCurrentMethod().ReflectedType.Name, MethodInfo.GetCurrentMethod().Name, exc.Source, exc.Message);
                 _Logger.Error(methodFunction);
+                throw;
             }
         }
 
@@ -179,6 +181,7 @@ namespace RENVAREX.EvveTix.LANConfigs
             {
                 methodFunction = string.Format("{0}.{1} exception: {2}-{3}", MethodInfo.GetCurrentMethod().ReflectedType.Name, MethodInfo.GetCurrentMethod().Name, exc.Source, exc.Message);
                 _Logger.Error(methodFunction);
+                throw;
             }
         }
 
@@ -218,6 +221,7 @@ namespace RENVAREX.EvveTix.LANConfigs
             {
                 methodFunction = string.Format("{0}.{1} exception: {2}-{3}", MethodInfo.GetCurrentMethod().ReflectedType.Name, MethodInfo.GetCurrentMethod().Name, exc.Source, exc.Message);
                 _Logger.Error(methodFunction);
+                throw;
             }
         }
 
