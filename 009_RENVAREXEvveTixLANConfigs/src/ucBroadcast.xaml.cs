@@ -181,7 +181,7 @@ namespace RENVAREX.EvveTix.LANConfigs
                 var pros = Process.GetProcessesByName(appName).FirstOrDefault(p =>p.MainModule.FileName.Contains(appName));
 
                 // When a matching client is already running, nothing is started and this
-                // application keeps running, with the wait cursor still set.
+                // application keeps running.
                 if (pros == null)
                 {
                     //The application is not currently running, start it up
@@ -191,7 +191,6 @@ namespace RENVAREX.EvveTix.LANConfigs
                     Directory.SetCurrentDirectory(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
                     Process.Start(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)+"\\"+appName +".exe");
                     
-                    this.Cursor = Cursors.Arrow;
                     // This application exits once the client process has been started, so the two
                     // do not run side by side.
                     Application.Current.Shutdown();
@@ -202,6 +201,10 @@ namespace RENVAREX.EvveTix.LANConfigs
                 mName = string.Format("{0}.{1} exception: {2}-{3}", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name, ex.Source, ex.Message);
                 _Logger.Error(mName);
                 MessageBox.Show(string.Format("Unable to start the LAN Configuration client app: {0}", mName));
+            }
+            finally
+            {
+                this.Cursor = Cursors.Arrow;
             }
                 
         }
