@@ -61,14 +61,11 @@ namespace RENVAREX.EvveTix.DriveMapping
                     "Unable to retrieve ShareName from BindingGroup.");
             }
 
-            if (objVal != null)
+            // Be sure to convert value to it's native/expected type; a null value converts to empty.
+            if(string.IsNullOrEmpty(Convert.ToString(objVal)))
             {
-                // Be sure to convert value to it's native/expected type.
-                if(string.IsNullOrEmpty(Convert.ToString(objVal)))
-                {
-                    return new ValidationResult(false,
-                    "The ShareName is required.");
-                }
+                return new ValidationResult(false,
+                "The ShareName is required.");
             }
 
             return result;
