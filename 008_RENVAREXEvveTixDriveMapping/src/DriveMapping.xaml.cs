@@ -450,8 +450,9 @@ namespace RENVAREX.EvveTix.DriveMapping
                                 txtStatusText.Text = logMessage;
                                 d.DisconnectDrive();
                                 _mappingMgr.PopulateExistingMappedDrives();
-                                // don't set retVal to true because
-                                // the drive was disconnected above
+                                // the drive was disconnected above, so it no
+                                // longer stands in the way of the new mapping
+                                retVal = true;
                             }
                             else
                             {
@@ -464,6 +465,7 @@ namespace RENVAREX.EvveTix.DriveMapping
                                     d.Sharename + ".";
                                 _Logger.Warn(logMessage);
                                 txtStatusText.Text = logMessage;
+                                return false;
                             }
                         }
                     }
