@@ -198,10 +198,19 @@ namespace RENVAREX.EvveTix.NetworkSharing
                     // the deletion once.
                     if (MessageBox.Show(logMsg, "Retry Permanent Delete", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.Yes) == MessageBoxResult.Yes)
                     {
-                        // The recursive flag removes the directory together with all of its
-                        // contents.
-                        Directory.Delete(share.FullPath, true);  
-                        logMsg = @"The directory " + share.FullPath + @" has been permanently deleted.";
+                        try
+                        {
+                            // The recursive flag removes the directory together with all of its
+                            // contents.
+                            Directory.Delete(share.FullPath, true);  
+                            logMsg = @"The directory " + share.FullPath + @" has been permanently deleted.";
+                        }
+                        catch (IOException retryex)
+                        {
+                            _Logger.Error(retryex);
+                            logMsg = @"The directory " + share.FullPath + @" is still in use and has not been deleted.";
+                        }
+                        txtStatusText.Text = logMsg;
                     }
                 }
 
