@@ -123,6 +123,7 @@ namespace RENVAREX.EvveTix.LANConfigs
             {
                 methodFunction = string.Format("{0}.{1} exception: {2}-{3}", MethodInfo.GetCurrentMethod().ReflectedType.Name, MethodInfo.GetCurrentMethod().Name, exc.Source, exc.Message);
                 _Logger.Error(methodFunction);
+                throw;
             }
         }
 
@@ -152,6 +153,7 @@ namespace RENVAREX.EvveTix.LANConfigs
             {
                 methodFunction = string.Format("{0}.{1} exception: {2}-{3}", MethodInfo.GetCurrentMethod().ReflectedType.Name, MethodInfo.GetCurrentMethod().Name, exc.Source, exc.Message);
                 _Logger.Error(methodFunction);
+                throw;
             }
         }
 
@@ -167,7 +169,7 @@ namespace RENVAREX.EvveTix.LANConfigs
                 {
                     foreach (var fileInfo in _list)
                     {
-                        string localFilename = Path.Combine(ConfigHelper.GetConfigPathByType(SettingTypes.AllUsers), fileInfo.Filename);
+                        string localFilename = Path.Combine(ConfigHelper.GetConfigPathByType(SettingTypes.AllUsers), Path.GetFileName(fileInfo.Filename));
                         if (File.Exists(localFilename))
                         {
                             File.Copy(localFilename, localFilename + ".bak", true);
@@ -179,6 +181,7 @@ namespace RENVAREX.EvveTix.LANConfigs
             {
                 methodFunction = string.Format("{0}.{1} exception: {2}-{3}", MethodInfo.GetCurrentMethod().ReflectedType.Name, MethodInfo.GetCurrentMethod().Name, exc.Source, exc.Message);
                 _Logger.Error(methodFunction);
+                throw;
             }
         }
 
@@ -197,7 +200,8 @@ namespace RENVAREX.EvveTix.LANConfigs
 
                         if (data != null && data.Length > 0)
                         {
-                            string localFilename = Path.Combine(ConfigHelper.GetConfigPathByType(SettingTypes.AllUsers), fileInfo.Filename);
+                            // Any folder part of the name the server sends is dropped, so the file stays in this folder.
+                            string localFilename = Path.Combine(ConfigHelper.GetConfigPathByType(SettingTypes.AllUsers), Path.GetFileName(fileInfo.Filename));
                             //Delete local config file in order to replace it with the remote version.
                             File.Delete(localFilename);
 
@@ -217,6 +221,7 @@ namespace RENVAREX.EvveTix.LANConfigs
             {
                 methodFunction = string.Format("{0}.{1} exception: {2}-{3}", MethodInfo.GetCurrentMethod().ReflectedType.Name, MethodInfo.GetCurrentMethod().Name, exc.Source, exc.Message);
                 _Logger.Error(methodFunction);
+                throw;
             }
         }
 
