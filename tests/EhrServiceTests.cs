@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security;
@@ -61,9 +62,12 @@ namespace RENVAREX.EvveTix.Tests
             Assert.True(good.SessionIsValid());
 
             var wrong = new SessionManager(settings);
+            var told = new List<SessionManagerEventArgs.SessionStatus>();
+            wrong.StatusChanged += (sender, e) => told.Add(e.CurrentStatus);
             wrong.Authenticate(ResourceTypes.Secured, principal, "wrong");
             Assert.NotEqual(AuthenticationStatuses.Authenticated, wrong.CurrentAuthenticationStatus);
             Assert.False(wrong.SessionIsValid());
+            Assert.Empty(told);
         }
     }
 }

@@ -152,6 +152,10 @@ namespace RENVAREX.EvveTix.BridgeShared.Security
                     anonymousClaims.Add(new Claim(ClaimTypes.Name, "Anonymous User"));
 
                     principal = new ClaimsPrincipal(new ClaimsIdentity(anonymousClaims, "Custom"));
+                    if (_timer != null)
+                    {
+                        _timer.TimedOut -= SessionTimer_TimedOut;
+                    }
                     _currentPrincipal = principal;
                     _currentAuthStatus = AuthenticationStatuses.Authenticated;
                 }
@@ -190,6 +194,10 @@ namespace RENVAREX.EvveTix.BridgeShared.Security
                         }, "Custom"));
 
                             //Tell the session timer to start it's timer to detect any inactivity...
+                            if (_timer != null)
+                            {
+                                _timer.TimedOut -= SessionTimer_TimedOut;
+                            }
                             _timer = new SessionTimer(session.idleTimeout);
                             _timer.TimedOut += SessionTimer_TimedOut;
 
@@ -210,7 +218,10 @@ namespace RENVAREX.EvveTix.BridgeShared.Security
                 }
 
                 // Notify listeners interested in authentication...
-                OnStatusChanged(new SessionManagerEventArgs(SessionManagerEventArgs.SessionStatus.AUTHENTICATED, "User authenticated."));
+                if (_currentAuthStatus == AuthenticationStatuses.Authenticated)
+                {
+                    OnStatusChanged(new SessionManagerEventArgs(SessionManagerEventArgs.SessionStatus.AUTHENTICATED, "User authenticated."));
+                }
 
                 _activityDateTime = DateTime.Now;
             }
