@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -64,6 +65,41 @@ namespace RENVAREX.EvveTix.Tests
 
             Assert.Equal(new[] { "CanExecute " + folder, "Initialize", "Execute", "Cleanup" }, RecordingFolderExtension.Calls);
             Assert.Equal(new List<Status> { Status.Begin, Status.Complete }, statuses);
+        }
+
+        [Fact]
+        public void ATokenFolderThatCannotBeMadeIsInErrorNotReady()
+        {
+            SharedConfigSettings settings = TestSettings.Load();
+            string file = Path.Combine(TestSettings.NewFolder(), "file");
+            File.WriteAllText(file, "");
+            settings.WatchedTokenDirectory = Path.Combine(file, "tokens");
+            TokenActionManager manager = new TokenActionManager(settings, new AppExtRuntimeContext());
+            List<Status> statuses = new List<Status>();
+            manager.StatusChangedEvent += (sender, e) => statuses.Add(e.CurrentStatus);
+
+            manager.Initialize();
+
+            Assert.Equal(new List<Status> { Status.InError }, statuses);
+        }
+
+        [Fact]
+        public void TheTokenFolderWatcherWatchesAgainAfterAFailedChange()
+        {
+            string root = TestSettings.NewFolder();
+            File.WriteAllText(Path.Combine(root, "file"), "");
+            var watcher = new DirectoryWatcher(Path.Combine(root, "a"), Path.Combine(root, "archive"), null);
+            Assert.ThrowsAny<IOException>(() => watcher.ConfigSettingsChanged(Path.Combine(root, "file", "b"), Path.Combine(root, "archive"), null));
+
+            watcher.ConfigSettingsChanged(Path.Combine(root, "c"), Path.Combine(root, "archive"), null);
+            var created = new BlockingCollection<string>();
+            watcher.DirectoryWatcherChanged += (o, e) => created.Add(e.Message);
+            File.WriteAllText(Path.Combine(root, "c", "token.txt"), "ABC123");
+
+            string message;
+            Assert.True(created.TryTake(out message, 10000));
+            Assert.Contains("token.txt", message);
+            watcher.Stop();
         }
 
         /// <summary>

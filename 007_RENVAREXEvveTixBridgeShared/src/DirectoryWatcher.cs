@@ -96,7 +96,7 @@ namespace RENVAREX.EvveTix.BridgeShared
                                 if (!string.IsNullOrEmpty(dirFilter)) { _dirFilter = dirFilter; }
 
                                 // Events raised during construction reach no handler, because none
-                                // can be attached yet; a failure here is only logged.
+                                // can be attached yet; a failure here is logged and rethrown.
                                 InitializeWatchedDirectory();
 
 						}
@@ -105,6 +105,7 @@ namespace RENVAREX.EvveTix.BridgeShared
 								string msgEcp = string.Format("{0}.{1} exception: {2}-{3}", MethodInfo.GetCurrentMethod().ReflectedType.Name, MethodInfo.GetCurrentMethod().Name, ex.Source, ex.Message);
 								_Logger.Error(msgEcp);
 								RaiseDirectoryWatcherChanged(new DirectoryWatcherChangedEventArgs(DirectoryWatcherChangedEventArgs.Status.EXCEPTION, msgEcp));
+								throw;
 						}
 
 				}
@@ -122,10 +123,13 @@ namespace RENVAREX.EvveTix.BridgeShared
 
 								// Handlers are removed before disposal so the old watcher cannot
 								// call back into this object.
-								_dirWatcher.Created -= new System.IO.FileSystemEventHandler(OnFileCreatedinWatchDirectory);
-                                _dirWatcher.Renamed -= new System.IO.RenamedEventHandler(OnFileCreatedinWatchDirectory);
-                                _dirWatcher.Dispose();
-                                _dirWatcher = null;
+								if (_dirWatcher != null)
+								{
+										_dirWatcher.Created -= new System.IO.FileSystemEventHandler(OnFileCreatedinWatchDirectory);
+										_dirWatcher.Renamed -= new System.IO.RenamedEventHandler(OnFileCreatedinWatchDirectory);
+										_dirWatcher.Dispose();
+										_dirWatcher = null;
+								}
 								InitializeWatchedDirectory();
 
 						}
@@ -230,7 +234,6 @@ namespace RENVAREX.EvveTix.BridgeShared
 						{
 								string msgEcp = string.Format("{0}.{1} exception: {2}-{3}", MethodInfo.GetCurrentMethod().ReflectedType.Name, MethodInfo.GetCurrentMethod().Name, ex.Source, ex.Message);
 								_Logger.Error(msgEcp);
-								throw;
 						}
 				}
         /// <summary>
@@ -252,7 +255,6 @@ namespace RENVAREX.EvveTix.BridgeShared
             {
                 string msgEcp = string.Format("{0}.{1} exception: {2}-{3}", MethodInfo.GetCurrentMethod().ReflectedType.Name, MethodInfo.GetCurrentMethod().Name, ex.Source, ex.Message);
                 _Logger.Error(msgEcp);
-                throw;
             }
         }
 
