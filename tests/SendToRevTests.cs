@@ -157,5 +157,53 @@ namespace RENVAREX.EvveTix.Tests
                 File.Delete(manager.FullFilename + ".bak");
             }
         }
+
+        [Fact]
+        public void AFileDroppedInAProfileFolderWrittenWithATrailingSeparatorIsQueuedWithItsProfile()
+        {
+            string folder = TestSettings.NewFolder();
+            var profile = JpegProfile(folder + Path.DirectorySeparatorChar);
+            var queued = new BlockingCollection<FileWorkFlowItem>();
+            var queue = new SendToRevQueue();
+            queue.ItemStatusChangedEvent += (sender, e) => queued.Add((FileWorkFlowItem)e.WorkFlowItem);
+            Task consumer = Task.Run(() => queue.MonitorForWork());
+
+            FileWorkFlowItem item;
+            using (new FolderWatchers(new ObservableCollection<ConfigProfileBase> { profile }, new SendToRevController(queue)))
+            {
+                File.WriteAllBytes(Path.Combine(folder, "scan.jpg"), new byte[] { 1 });
+                Assert.True(queued.TryTake(out item, 10000));
+            }
+            queue.CompleteAdding();
+            Assert.True(consumer.Wait(5000));
+            Assert.Same(profile, item.UserConfigProfile);
+        }
+
+        [Fact]
+        public void AnItemAddedAfterCompleteAddingIsDroppedWhileOthersAreStillQueued()
+        {
+            var profile = JpegProfile(TestSettings.NewFolder());
+            var queue = new SendToRevQueue();
+            queue.AddToQueue(new FileWorkFlowItem(new FileInfo("a.jpg"), profile));
+            queue.CompleteAdding();
+
+            queue.AddToQueue(new FileWorkFlowItem(new FileInfo("b.jpg"), profile));
+        }
+
+        [Fact]
+        public void DirectoryWatchersReportAFileOfAProfileFolderWrittenWithATrailingSeparatorWithItsProfile()
+        {
+            string folder = TestSettings.NewFolder();
+            var profile = new UserDeviceConfigProfile { Name = "Camera", FolderPath = folder + Path.DirectorySeparatorChar, IsEnabled = true };
+            var watchers = new DirectoryWatchers(new ObservableCollection<ConfigProfileBase> { profile });
+            var reported = new BlockingCollection<DirectoryWatcherEventArgs>();
+            watchers.DirectoryChanged += (sender, e) => reported.Add(e);
+
+            File.WriteAllBytes(Path.Combine(folder, "scan.jpg"), new byte[] { 1 });
+            DirectoryWatcherEventArgs args;
+            Assert.True(reported.TryTake(out args, 10000));
+            Assert.Equal("scan.jpg", args.FileInfo.Name);
+            Assert.Same(profile, args.UserContentSourceProfile);
+        }
     }
 }

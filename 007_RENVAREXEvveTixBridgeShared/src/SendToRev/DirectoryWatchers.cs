@@ -137,16 +137,15 @@ namespace RENVAREX.EvveTix.BridgeShared.SendToRev
             {
                 string errString = string.Format("{0}.{1} exception: {2}-{3}", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name, ex.Source, ex.Message);
                 _Logger.Error(errString);
-                throw;
             }
         }
 
         #region HelperMethods
 
         /// <summary>
-        /// Compares folder paths as exact, case-sensitive strings, so "C:\In" and "C:\In\" do not
-        /// match; First() throws when nothing matches, and that exception is rethrown by the
-        /// caller.
+        /// Compares full folder paths without a trailing separator and ignoring case, so "C:\In",
+        /// "C:\in\" and a relative form of it match; First() throws when nothing matches, and the
+        /// caller logs that exception.
         /// </summary>
         private ConfigProfileBase GetMatchingUserProfile(string folderPath)
         {
@@ -154,7 +153,8 @@ namespace RENVAREX.EvveTix.BridgeShared.SendToRev
 
             if (this.UserConfigProfiles != null && UserConfigProfiles.Count > 0)
             {
-                matchingUserProfile = UserConfigProfiles.OfType<DeviceConfigProfile>().Where(p => p.FolderPath == folderPath).First();
+                matchingUserProfile = UserConfigProfiles.OfType<DeviceConfigProfile>().Where(p => Directory.Exists(p.FolderPath)
+                    && string.Equals(Path.GetFullPath(p.FolderPath).TrimEnd(Path.DirectorySeparatorChar), folderPath.TrimEnd(Path.DirectorySeparatorChar), StringComparison.OrdinalIgnoreCase)).First();
             }
 
             return matchingUserProfile;

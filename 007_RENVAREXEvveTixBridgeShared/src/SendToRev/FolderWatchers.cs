@@ -249,10 +249,11 @@ namespace RENVAREX.EvveTix.BridgeShared.SendToRev
 
             if (this._enabledDeviceProfiles != null && _enabledDeviceProfiles.Count > 0)
             {
-                // Comparison is an ordinal, case-sensitive string match. A FolderPath of
-                // "C:\Scans\" does not equal the DirectoryName "C:\Scans". When several profiles
-                // share a folder, the first one wins.
-                configProfile = _enabledDeviceProfiles.Where(p => p.FolderPath == fileInfo.DirectoryName).FirstOrDefault();
+                // Full paths are compared without a trailing separator and ignoring case, so a
+                // FolderPath of "C:\scans\" matches the DirectoryName "C:\Scans". When several
+                // profiles share a folder, the first one wins.
+                configProfile = _enabledDeviceProfiles.Where(p => Directory.Exists(p.FolderPath)
+                    && string.Equals(Path.GetFullPath(p.FolderPath).TrimEnd(Path.DirectorySeparatorChar), fileInfo.DirectoryName.TrimEnd(Path.DirectorySeparatorChar), StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
                 if (configProfile != null)
                 {
                     Message = $"Parent user configuration profile for " + fileInfo.Directory.Name + " is " + configProfile.Name;

@@ -46,9 +46,9 @@ namespace RENVAREX.EvveTix.BridgeShared.SendToRev
 
             try
             {
-                // Once CompleteAdding has run and the queue has drained, IsCompleted is true and
-                // new items are logged and dropped rather than thrown.
-                if (!_workItemsQueue.IsCompleted && WorkflowItemIsValid(workFlowItem))
+                // Once CompleteAdding has run, IsAddingCompleted is true and new items are logged
+                // and dropped rather than thrown.
+                if (!_workItemsQueue.IsAddingCompleted && WorkflowItemIsValid(workFlowItem))
                 {
                     // A zero timeout makes TryAdd return at once; its result is ignored, so a
                     // refused add is not logged.
