@@ -128,7 +128,9 @@ namespace RENVAREX.EvveTix.BridgeShared.SystemManager
                 if (mos != null)
                 {
                     // Parse the mapped drives
-                    foreach (ManagementObject mo in mos.Get())
+                    using (mos)
+                    using (ManagementObjectCollection results = mos.Get())
+                    foreach (ManagementObject mo in results)
                     {
                         MappedDrive md = new MappedDrive();
                         md.DriveIsMapped = true;
@@ -204,7 +206,7 @@ namespace RENVAREX.EvveTix.BridgeShared.SystemManager
             {
                 if(_mappedDrives!=null && _mappedDrives.Count > 0)
                 { 
-                    mappedDrives = _mappedDrives.Where(p => p.Sharename.Contains(rootDirInfo.Root.Name)).ToList();
+                    mappedDrives = _mappedDrives.Where(p => (p.Sharename + "\\").StartsWith(rootDirInfo.Root.Name.TrimEnd('\\') + "\\", StringComparison.OrdinalIgnoreCase)).ToList();
                 }
                 else
                 {
