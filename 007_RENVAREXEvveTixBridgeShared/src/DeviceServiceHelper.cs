@@ -88,6 +88,7 @@ namespace RENVAREX.EvveTix.BridgeShared
                 {
                     deviceClient lDeviceClient = CreateServiceClient(sharedConfigSettings);
                     arrEncounters = lDeviceClient.searchTodaysInProgressEncounters(Convert.ToInt64(lUserServiceSetting.LocationId), lUserServiceSetting.Username);
+                    lDeviceClient.Close();
                     if (arrEncounters != null)
                     {
                         if (arrEncounters.Length > 0)

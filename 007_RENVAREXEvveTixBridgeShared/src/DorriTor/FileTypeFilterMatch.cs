@@ -123,10 +123,8 @@ namespace RENVAREX.EvveTix.BridgeShared.DorriTor
                 Where(p => p == szFileExtToMatch).ToList();
             if (lstMatchFound != null && lstMatchFound.Count > 0)
             {
-                // The list is passed to String.Format as an object, so the log shows its type name
-                // rather than the matched extensions.
                 szLogMessage = String.Format("Match Found: filename {0} with extension ({1}) matches {2}."
-                , fileToMatch.Name, szFileExtToMatch, lstMatchFound);
+                , fileToMatch.Name, szFileExtToMatch, String.Join(", ", lstMatchFound));
                 _Logger.Info(szLogMessage);
                 blnMatch = true;
             } // END if(lstMatchFound != null && lstMatchFound.Count > 0)

@@ -57,11 +57,12 @@ namespace RENVAREX.EvveTix.BridgeShared.LANConfigs
             string logMessage = String.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
             _Logger.Info(logMessage);
 
+            Socket socket = null;
             try
             {
                 if (_lanConfigSettings != null)
                 {
-                    Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+                    socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                     socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
                     IPEndPoint iepBroadcast = new IPEndPoint(IPAddress.Parse(_lanConfigSettings.LANConfigBroadcastAddress), _lanConfigSettings.LANConfigBroadcastPort);
                     String serverHostname = Dns.GetHostName();
@@ -99,6 +100,13 @@ namespace RENVAREX.EvveTix.BridgeShared.LANConfigs
                     MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name,
                     ex.Source, ex.Message);
                 _Logger.Error(logMessage);
+            }
+            finally
+            {
+                if (socket != null)
+                {
+                    socket.Close();
+                }
             }
         }
     }

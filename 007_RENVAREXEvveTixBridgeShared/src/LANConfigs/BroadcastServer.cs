@@ -111,6 +111,10 @@ namespace RENVAREX.EvveTix.BridgeShared.LANConfigs
             {
                  _Logger.Error(ex);
             }
+            finally
+            {
+                socket.Close();
+            }
         }
     }
 }

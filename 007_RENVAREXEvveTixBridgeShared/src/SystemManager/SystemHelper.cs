@@ -50,6 +50,8 @@ namespace RENVAREX.EvveTix.BridgeShared.SystemManager
                 // closes its output. Stderr is not redirected, so error text is not part of the
                 // result.
                 _commandresults = _process.StandardOutput.ReadToEnd();
+                _process.WaitForExit();
+                _process.Dispose();
             }
             catch (Exception ex)
             {
