@@ -166,7 +166,7 @@ namespace RENVAREX.Bridge.Extensions.ForumExtension
                 {
                     _Logger.Info("Check for directory: " + this._extConfigSettings.EMRWorklistDirectory);
                     // The folder is checked only here. If it disappears before Execute, the
-                    // StreamWriter throws and Execute's catch reports the error.
+                    // file write throws and Execute's catch reports the error.
                     if (Directory.Exists(this._extConfigSettings.EMRWorklistDirectory))
                     {
                         _Logger.Info("CanExecute returning true.");
@@ -210,6 +210,7 @@ namespace RENVAREX.Bridge.Extensions.ForumExtension
             {
                 methodInfo = string.Format("{0}.{1} exception: {2}-{3}", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name, ex.Source, ex.Message);
                 _Logger.Error(methodInfo);
+                this._canExecute = false;
                 this.OnExtensionStatusChanged(new EvveTix.BridgeShared.StatusChangedEventArgs(EvveTix.BridgeShared.StatusChangedEventArgs.eStatus.Error, methodInfo));
             }
 
@@ -269,9 +270,11 @@ namespace RENVAREX.Bridge.Extensions.ForumExtension
                         string fileNameFullPath = string.Format("Patient demographics full filename: {0}", patientFileName);
                         _Logger.Info(fileNameFullPath);
 
-                        // StreamWriter(path) truncates an existing file and writes UTF-8 without a
-                        // byte order mark, which matches the declaration on the first line.
-                        using (StreamWriter patientFile = new StreamWriter(patientFileName))
+                        // The entry is built in memory and written only once it is whole, so a
+                        // failure below leaves an earlier file as it was. File.WriteAllText writes
+                        // UTF-8 without a byte order mark, which matches the declaration on the
+                        // first line.
+                        using (StringWriter patientFile = new StringWriter())
                         {
                             patientFile.WriteLine("<?xml version=\"1.0\" encoding=\"utf-8\" ?>");
                             patientFile.WriteLine("<emr:EMR_XML xmlns:emr=\"http://www.meditec.zeiss.com/czm/emr_xml\">");
@@ -298,7 +301,7 @@ namespace RENVAREX.Bridge.Extensions.ForumExtension
                             {
                                 // Parsing uses the current culture. Example: 1975-03-09 is written
                                 // as 19750309. An unparseable value throws FormatException, and
-                                // the file keeps only the lines written so far.
+                                // no file is written.
                                 var dateOfBirth = Convert.ToDateTime(this._patientResponseMsg.dob);
                                 patientFile.WriteLine(string.Format("<emr:patients_birth_date>{0}</emr:patients_birth_date>", dateOfBirth.ToString("yyyyMMdd")));
                             }
@@ -317,8 +320,7 @@ namespace RENVAREX.Bridge.Extensions.ForumExtension
                             //if there is an encounter date to associated with this patient, then send that date/time on the file; otherwise use the current date/time stamp.
                             if (this._tokenResponseMsg != null && this._tokenResponseMsg.encounterId > 0)
                             {
-                                // The encounter is fetched while the file is open, so a slow
-                                // service call keeps the file open until it returns.
+                                // The encounter is fetched while the entry is being built.
                                 this._encounterResponseMsg = EvveTix.BridgeShared.BridgeServiceHelper.SearchEncounterbyId(this._sharedConfigSettings, this._tokenResponseMsg.encounterId);
 
                                 if (this._encounterResponseMsg != null)
@@ -350,9 +352,8 @@ namespace RENVAREX.Bridge.Extensions.ForumExtension
                                         this._tokenResponseMsg.encounterId);
                                     _Logger.Error(methodInfo);
 
-                                    // Throwing inside the using block closes the writer and leaves
-                                    // a partial file. The outer catch turns this into an Error
-                                    // status.
+                                    // Throwing here writes no file. The outer catch turns this into
+                                    // an Error status.
                                     throw new System.Exception(methodInfo);
                                 }
                             }
@@ -386,6 +387,7 @@ namespace RENVAREX.Bridge.Extensions.ForumExtension
 
                             patientFile.WriteLine("     </emr:worklist_entry>");
                             patientFile.WriteLine("</emr:EMR_XML>");
+                            File.WriteAllText(patientFileName, patientFile.ToString());
 
                             this.OnExtensionStatusChanged(new EvveTix.BridgeShared.StatusChangedEventArgs(
                                 EvveTix.BridgeShared.StatusChangedEventArgs.eStatus.Executing, "Patient demographics exported."));

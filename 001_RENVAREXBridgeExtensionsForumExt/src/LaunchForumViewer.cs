@@ -182,6 +182,7 @@ namespace RENVAREX.Bridge.Extensions.ForumExtension
                                 _extConfigSettings.AlternateLaunchForumCommand);
 
                             _Logger.Error(methodResults);
+                            _canExecute = false;
 
                             base.OnExtensionStatusChanged(
                                 new StatusChangedEventArgs(
@@ -210,6 +211,7 @@ namespace RENVAREX.Bridge.Extensions.ForumExtension
                          ex.Source,
                          ex.Message);
                 _Logger.Error(methodResults);
+                _canExecute = false;
 
                 base.OnExtensionStatusChanged(
                     new StatusChangedEventArgs(
