@@ -238,9 +238,9 @@ namespace RENVAREX.Bridge.Extensions.OptosExtension
         private string DecodeGender(string originalGender)
         {
             string gender = "O";
-            // The comparison is case-sensitive, so "Male" gives "O". A null gender throws here.
-            if (originalGender.Equals("male")) gender = "M";
-            if (originalGender.Equals("female")) gender = "F";
+            // The comparison is case-sensitive, so "Male" gives "O", and so does a null gender.
+            if (originalGender == "male") gender = "M";
+            if (originalGender == "female") gender = "F";
             return gender;
         }
 

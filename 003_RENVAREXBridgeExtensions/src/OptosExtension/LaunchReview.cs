@@ -225,6 +225,7 @@ namespace RENVAREX.Bridge.Extensions.OptosExtension
             {
                 logMsg = $"{MethodBase.GetCurrentMethod().ReflectedType.Name}.{MethodBase.GetCurrentMethod().Name} exception: {ex.Source}-{ex.Message}";
                 _Logger.Error(logMsg);
+                _canExecute = false;
                 OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.Error, logMsg));
             }
 

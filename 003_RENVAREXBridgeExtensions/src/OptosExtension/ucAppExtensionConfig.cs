@@ -51,8 +51,7 @@ namespace RENVAREX.Bridge.Extensions.OptosExtension
                     _settingsForEdit.ExportFullFilename = foundFile;
                 }
             }
-            // The dialog result always overwrites the field, so cancelling the dialog clears any
-            // path found by the search above.
+            // Cancelling the dialog keeps the path found by the search above, or the one set before.
             _settingsForEdit.ExportFullFilename = DisplayandGetOpenFilename(_settingsForEdit.ExportFullFilename);
         }
 
@@ -63,19 +62,18 @@ namespace RENVAREX.Bridge.Extensions.OptosExtension
             {
                 _settingsForEdit.ReviewFullFilename = foundFile;
             }
-            // As with export, cancelling the dialog leaves the review path empty even when the
-            // search found a file.
+            // As with export, cancelling the dialog keeps the found or earlier review path.
             _settingsForEdit.ReviewFullFilename = DisplayandGetOpenFilename(_settingsForEdit.ReviewFullFilename);
         }
 
         /// <summary>
-        /// Returns the chosen file, or an empty string when the user cancels. The dialog opens in
+        /// Returns the chosen file, or the given one when the user cancels. The dialog opens in
         /// the folder of the current file only if that file exists.
         /// </summary>
         private string DisplayandGetOpenFilename(string fullFilename = "")
         {
 
-            string sFullFilename = string.Empty;
+            string sFullFilename = fullFilename;
             System.Windows.Forms.OpenFileDialog dlg = new System.Windows.Forms.OpenFileDialog();
             dlg.Reset();
 

@@ -220,11 +220,14 @@ namespace RENVAREX.Bridge.Extensions.OptosExtension.Configs
 
         /// <summary>
         /// Any one enabled feature with its file name or URL present marks the settings complete
-        /// and valid and clears the message. Only presence is tested here; whether the file exists
-        /// is left to the indexer.
+        /// and valid and clears the message; with none of them they are neither. Only presence is
+        /// tested here; whether the file exists is left to the indexer.
         /// </summary>
         private void CheckIsConfigComplete()
         {
+            this.IsConfigComplete = false;
+            this.IsConfigValid = false;
+
             // if export is enabled and the file is set we are all set on Export....
             if (this.ExportPatientDemographics && !string.IsNullOrEmpty(this.ExportFullFilename))
             {
