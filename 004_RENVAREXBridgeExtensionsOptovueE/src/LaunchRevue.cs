@@ -204,6 +204,12 @@ namespace RENVAREX.Bridge.Extensions.OptovueExtension
                                 "Other\\Combined",
                                 DecodeDate(_encounterResponseMsg.startDate.ToString()));
                             }
+                            else
+                            {
+                                message = string.Format("Execute exception: An encounter with encounter id #: {0} could not be found.", _tokenResponseMsg.encounterId);
+                                _Logger.Error(message);
+                                throw new ArgumentException(message);
+                            }
                         }
                         else
                         {
@@ -311,11 +317,11 @@ namespace RENVAREX.Bridge.Extensions.OptovueExtension
         /// </summary>
         private string DecodeDate(string originalDate)
         {
-            // The "/" here is the current culture's date separator, not a literal slash.
+            // Formatted with the invariant culture, so the "/" is a literal slash.
             string newDateFormat = "MM/dd/yyyy";
             if (DateTime.TryParse(originalDate, out DateTime dt))
             {
-                return dt.ToString(newDateFormat);
+                return dt.ToString(newDateFormat, System.Globalization.CultureInfo.InvariantCulture);
             }
             return string.Empty;
         }

@@ -57,9 +57,8 @@ namespace RENVAREX.Bridge.Extensions.OptovueExtension
         }
 
         /// <summary>
-        /// The primary and alternate exe searches only choose the dialog's starting folder.
-        /// Cancelling the dialog returns an empty string, which then replaces whatever path was
-        /// set.
+        /// The path found by the primary or alternate exe search also chooses the dialog's starting
+        /// folder. Cancelling the dialog keeps that path, or the one set before.
         /// </summary>
         private void btnExportFullfilename_Click(object sender, RoutedEventArgs e)
         {
@@ -98,7 +97,7 @@ namespace RENVAREX.Bridge.Extensions.OptovueExtension
 
         private string DisplayandGetOpenFilename(string fullFilename = "")
         {
-            string exportFilename = string.Empty;
+            string exportFilename = fullFilename;
             System.Windows.Forms.OpenFileDialog openFileDialog = new System.Windows.Forms.OpenFileDialog();
             openFileDialog.Reset();
             openFileDialog.CheckFileExists = true;

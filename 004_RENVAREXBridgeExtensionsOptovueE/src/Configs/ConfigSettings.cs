@@ -30,6 +30,7 @@ namespace RENVAREX.Bridge.Extensions.OptovueExtension.Configs
                 ValidateProperty(nameof(PrimaryInstallDirectory), value);
                 _primaryInstallDir = value;
                 base.RaisePropertyChanged(nameof(PrimaryInstallDirectory));
+                DetermineFullINIFilename();
             }
         }
 
@@ -42,6 +43,7 @@ namespace RENVAREX.Bridge.Extensions.OptovueExtension.Configs
                 ValidateProperty(nameof(AlternateInstallDirectory), value);
                 _altInstallDir = value;
                 base.RaisePropertyChanged(nameof(AlternateInstallDirectory));
+                DetermineFullINIFilename();
             }
         }
 
@@ -88,6 +90,7 @@ namespace RENVAREX.Bridge.Extensions.OptovueExtension.Configs
                 ValidateProperty(nameof(INIFilename), value);
                 _iniFilename = value;
                 base.RaisePropertyChanged(nameof(INIFilename));
+                DetermineFullINIFilename();
             }
         }
 
@@ -208,8 +211,8 @@ namespace RENVAREX.Bridge.Extensions.OptovueExtension.Configs
         #region private methods
 
         /// <summary>
-        /// Marks the configuration complete and valid once export is on and a path is set. This
-        /// method never sets the flags back to false.
+        /// Marks the configuration complete and valid once export is on and a path is set, and
+        /// neither while export is off or the path is empty.
         /// </summary>
         private void CheckIsConfigComplete()
         {
@@ -219,11 +222,17 @@ namespace RENVAREX.Bridge.Extensions.OptovueExtension.Configs
                 IsConfigValid = true;
                 ValidationMessage = string.Empty;
             }
+            else
+            {
+                IsConfigComplete = false;
+                IsConfigValid = false;
+            }
         }
 
         /// <summary>
         /// Looks first for INIFilename under the two install directories. If that fails, it retries
-        /// with the exe's drive root as the alternate directory.
+        /// with the exe's drive root as the alternate directory. It runs again whenever a directory
+        /// or the INI name is set.
         /// </summary>
         private void DetermineFullINIFilename()
         {
@@ -238,7 +247,7 @@ namespace RENVAREX.Bridge.Extensions.OptovueExtension.Configs
             {
                 // For example, C:\Apps\Revue\revue.exe gives C:\.
                 string exportDrive = Directory.GetDirectoryRoot(this.ExportFullFilename);
-                iniFullFilename = ConfigHelper.SearchForFile(PrimaryInstallDirectory, exportDrive, this.INIFullFilename);
+                iniFullFilename = ConfigHelper.SearchForFile(PrimaryInstallDirectory, exportDrive, this.INIFilename);
                 if (!string.IsNullOrEmpty(iniFullFilename))
                 {
                     INIFullFilename = iniFullFilename;
