@@ -83,6 +83,34 @@ namespace RENVAREX.EvveTix.Tests
         }
 
         [Fact]
+        public void ForumViewerCannotExecuteOnceItsLaunchCommandIsGone()
+        {
+            string script = NewScript();
+            SaveSettings<ForumSettings>(Forum, s => { s.EMRWorklistDirectory = TestSettings.NewFolder(); s.LaunchForumCommand = script; s.AlternateLaunchForumCommand = string.Empty; });
+            var viewer = AppExtensionFactory.CreateTokenAppExtension(Forum, Forum + ".LaunchForumViewer");
+
+            Assert.True(viewer.CanExecute(TestSettings.Load(), PatientToken, new AppExtRuntimeContext()));
+            File.Delete(script);
+            Assert.False(viewer.CanExecute(TestSettings.Load(), PatientToken, new AppExtRuntimeContext()));
+        }
+
+        [Fact]
+        public void ForumExportOfAnUnknownEncounterKeepsTheEarlierEntry()
+        {
+            string worklist = TestSettings.NewFolder();
+            SaveSettings<ForumSettings>(Forum, s => { s.EMRWorklistDirectory = worklist; s.LaunchForumCommand = NewScript(); });
+            Run(Forum + ".ExportPatientDemographics", PatientToken);
+            string file = Path.Combine(worklist, "PatientDemographics_42.xml");
+            string exported = File.ReadAllText(file);
+
+            var extension = AppExtensionFactory.CreateTokenAppExtension(Forum, Forum + ".ExportPatientDemographics");
+            Assert.True(extension.CanExecute(TestSettings.Load(), new searchTokenResponse { patientId = 42, encounterId = 99, encounterIdSpecified = true }, new AppExtRuntimeContext()));
+            extension.Execute();
+
+            Assert.Equal(exported, File.ReadAllText(file));
+        }
+
+        [Fact]
         public void HL7ExportWritesTheHeaderAndPatientSegments()
         {
             string exportFolder = TestSettings.NewFolder();
@@ -93,7 +121,12 @@ namespace RENVAREX.EvveTix.Tests
             string file = Assert.Single(Directory.GetFiles(exportFolder, "i-1-42-*.txt"));
             string[] lines = File.ReadAllLines(file);
             Assert.StartsWith("MSH|^~\\&|20/20 Exam Room|1|20/20 Call Center|20/20 Call Center|42|ADT^A01^ADT_A01|42", lines[0]);
-            Assert.Equal("PID|42|Lee^Ann|19800102", lines[1]);
+            Assert.Equal("EVN|A04", lines[1]);
+            Assert.Equal("PID|42|Lee^Ann|19800102", lines[2]);
+
+            // Patient 45 has no birth date: the PID segment is still written, its date left empty.
+            Run(LocalFile + ".HL7PatientDemographics", new searchTokenResponse { patientId = 45 });
+            Assert.Equal("PID|45|Park^Dan|", File.ReadAllLines(Assert.Single(Directory.GetFiles(exportFolder, "i-1-45-*.txt")))[2]);
         }
 
         [Fact]
@@ -143,6 +176,29 @@ namespace RENVAREX.EvveTix.Tests
 
             SaveSettings<OptosSettings>(Optos, s => s.ReviewFullFilename = review + ".missing");
             Assert.False(new ConfigManager(ExtensionInfo(Optos + ".LaunchReview")).PrepareForEdit(SettingTypes.Prod).IsConfigComplete);
+        }
+
+        [Fact]
+        public void SettingsAreNotCompleteOnceTheirOnlyProgramIsTakenAway()
+        {
+            var optos = new OptosSettings { ExportPatientDemographics = true, ExportFullFilename = "capture.exe" };
+            optos.ExportFullFilename = string.Empty;
+            Assert.False(optos.IsConfigComplete);
+
+            var optovue = new OptovueSettings { ExportPatientDemographics = true, ExportFullFilename = "revue.exe" };
+            optovue.ExportPatientDemographics = false;
+            Assert.False(optovue.IsConfigComplete);
+        }
+
+        [Fact]
+        public void OptovueFindsItsIniFileOnceTheInstallFolderAndNameAreSet()
+        {
+            string folder = TestSettings.NewFolder();
+            File.WriteAllText(Path.Combine(folder, "revue.ini"), string.Empty);
+
+            var settings = new OptovueSettings { PrimaryInstallDirectory = folder, INIFilename = "revue.ini" };
+
+            Assert.Equal(Path.Combine(folder, "revue.ini"), settings.INIFullFilename);
         }
 
         [Fact]
