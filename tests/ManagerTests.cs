@@ -1,8 +1,11 @@
 using System;
+using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Microsoft.Shell;
+using RENVAREX.EvveTix.BridgeManager.Installation;
 using RENVAREX.EvveTix.BridgeShared.AppExtension;
 using RENVAREX.EvveTix.BridgeShared.ConfigSettings;
 using Xunit;
@@ -11,7 +14,7 @@ namespace RENVAREX.EvveTix.Tests
 {
     /// <summary>
     /// The main program's start: a later launch handing its arguments to the running instance, and
-    /// the shipped settings it starts from.
+    /// the shipped settings it starts from, and its installer step.
     /// </summary>
     public class ManagerTests
     {
@@ -55,6 +58,19 @@ namespace RENVAREX.EvveTix.Tests
             Assert.Equal(settings.TokenAppExtBase, installed["RENVAREX.Bridge.Extensions.OptovueExtension.LaunchRevue"].AppExtBaseClassName);
             Assert.Equal(settings.LocalAppExtBase, installed[settings.SendToRevStartupClass].AppExtBaseClassName);
             Assert.All(installed.Values, p => Assert.Contains(p.AppExtBaseClassName, new[] { settings.TokenAppExtBase, settings.LocalAppExtBase }));
+        }
+
+        [Fact]
+        public void AFailingInstallStepFailsTheInstallSoSetupRollsBack()
+        {
+            // The installer's log goes to %TEMP%, which Mono does not set.
+            Environment.SetEnvironmentVariable("TEMP", Path.GetTempPath());
+            AppInstall install = new AppInstall();
+            // Mono's base install runs no step, and there the permission step fails instead.
+            install.BeforeInstall += (sender, e) => { throw new InvalidOperationException("The base install failed."); };
+
+            Assert.ThrowsAny<Exception>(() => install.Install(new Hashtable()));
+            log4net.LogManager.ResetConfiguration();
         }
     }
 }

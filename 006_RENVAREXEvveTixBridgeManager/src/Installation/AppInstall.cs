@@ -53,8 +53,8 @@ namespace RENVAREX.EvveTix.BridgeManager.Installation
             try
             {
                 _Logger.Info("*******Install started*******");
-                // Exceptions are logged and swallowed, so a failing InstallApp does not trigger
-                // Rollback and setup still reports success.
+                // Exceptions are logged and rethrown, so a failing step triggers Rollback and
+                // setup reports the failure.
                 base.Install(stateSaver);
                 _aih.InstallApp();
                 _Logger.Info("*****End of Install*******");
@@ -63,6 +63,7 @@ namespace RENVAREX.EvveTix.BridgeManager.Installation
             catch (Exception ex)
             {
                 _Logger.Error(string.Format("Exception thrown, source: {0} message {1}.", ex.Source, ex.Message));
+                throw;
             }
         }
 
