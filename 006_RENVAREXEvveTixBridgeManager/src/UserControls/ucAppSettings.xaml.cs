@@ -55,14 +55,8 @@ namespace RENVAREX.EvveTix.BridgeManager.UserControls
 				if (folderDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 				{
 					_sharedConfigSettings.WatchedTokenDirectory = folderDialog.SelectedPath;
+					_isDirty = true;
 				}
-				else
-				{
-					_sharedConfigSettings.WatchedTokenDirectory = string.Empty;
-				}
-
-				// Set on both OK and cancel, because either one changes the stored value.
-				_isDirty = true;
 			}
 			catch (Exception exc)
 			{
@@ -85,13 +79,8 @@ namespace RENVAREX.EvveTix.BridgeManager.UserControls
 				if (folderDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 				{
 					_sharedConfigSettings.ArchiveTokenDirectory = folderDialog.SelectedPath;
+					_isDirty = true;
 				}
-				else
-				{
-					_sharedConfigSettings.ArchiveTokenDirectory = string.Empty;
-				}
-
-				_isDirty = true;
 			}
 			catch (Exception exc)
 			{
@@ -114,13 +103,8 @@ namespace RENVAREX.EvveTix.BridgeManager.UserControls
 				if (folderDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 				{
 					_sharedConfigSettings.LogFilepath = folderDialog.SelectedPath;
+					_isDirty = true;
 				}
-				else
-				{
-					_sharedConfigSettings.LogFilepath = string.Empty;
-				}
-
-				_isDirty = true;
 			}
 			catch (Exception exc)
 			{
