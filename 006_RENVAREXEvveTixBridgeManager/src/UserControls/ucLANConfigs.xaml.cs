@@ -108,6 +108,7 @@ namespace RENVAREX.EvveTix.BridgeManager.UserControls
 					msg = string.Format("Killing app name {0} with process id {1}", appName, p.Id);
 					_Logger.Info(msg);
 					p.Kill();
+					p.WaitForExit();
 				}
 
 				this.Cursor = System.Windows.Input.Cursors.Arrow;
@@ -121,8 +122,7 @@ namespace RENVAREX.EvveTix.BridgeManager.UserControls
 
 				msg = "Recursively calling this same method to Launch the LAN Config application.";
 				_Logger.Info(msg);
-				// The retry expects the killed processes to be gone. Any that are still listed are
-				// killed again, and the method recurses again.
+				// The killed processes have exited, so the retry finds none and starts the tool.
 				LaunchLANConfigs(mode);
 			}
 		}
