@@ -398,10 +398,12 @@ namespace RENVAREX.EvveTix.BridgeManager
             {
                 string lcMesssage = string.Format("{0}.{1} exception: {2}-{3}", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name, ex.Source, ex.Message);
                 _Logger.Error(lcMesssage);
-                // The catch path calls this same method again. If the failure comes from the
-                // dispatcher itself, for example after shutdown has begun, each retry can fail the
-                // same way and recurse.
-                this.UpdateOnscreenStatus(MessageTypes.Error, lcMesssage);
+                // The catch path shows the failure once as an error; an error that can't be shown
+                // is only logged, so a dispatcher that has shut down can't make it recurse.
+                if (messageType != MessageTypes.Error)
+                {
+                    this.UpdateOnscreenStatus(MessageTypes.Error, lcMesssage);
+                }
             }
         }
 
@@ -569,8 +571,18 @@ namespace RENVAREX.EvveTix.BridgeManager
                 // subscribe to interesting events
                 lActionManager.StatusChangedEvent += new StatusChangedDelegate(this.ActionManagerStatusChangedHandler);
 
-                // call the Initialize method
-                lActionManager.Initialize();
+                // call the Initialize method; a manager that throws is shown in the window and
+                // the others still run
+                try
+                {
+                    lActionManager.Initialize();
+                }
+                catch (Exception ex)
+                {
+                    string lcMesssage = string.Format("{0}.{1} exception: {2}-{3}", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name, ex.Source, ex.Message);
+                    _Logger.Error(lcMesssage);
+                    this.UpdateOnscreenStatus(MessageTypes.Error, lcMesssage);
+                }
             }
 
             // call GUI after initializing
@@ -585,7 +597,19 @@ namespace RENVAREX.EvveTix.BridgeManager
         public void ExecuteActionManager(ActionManagerBase actionManager)
         {
             actionManager.StatusChangedEvent += new StatusChangedDelegate(this.ActionManagerStatusChangedHandler);
-            System.Threading.ThreadPool.QueueUserWorkItem(state => actionManager.Execute());
+            System.Threading.ThreadPool.QueueUserWorkItem(state =>
+            {
+                try
+                {
+                    actionManager.Execute();
+                }
+                catch (Exception ex)
+                {
+                    string lcMesssage = string.Format("{0}.{1} exception: {2}-{3}", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name, ex.Source, ex.Message);
+                    _Logger.Error(lcMesssage);
+                    this.UpdateOnscreenStatus(MessageTypes.Error, lcMesssage);
+                }
+            });
         }
 
         private void ExecuteActionManagers()
@@ -612,7 +636,16 @@ namespace RENVAREX.EvveTix.BridgeManager
                 _Logger.Info(lcMessage);
 
                 // call the Execute method
-                lActionManager.Execute();
+                try
+                {
+                    lActionManager.Execute();
+                }
+                catch (Exception ex)
+                {
+                    string lcMesssage = string.Format("{0}.{1} exception: {2}-{3}", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name, ex.Source, ex.Message);
+                    _Logger.Error(lcMesssage);
+                    this.UpdateOnscreenStatus(MessageTypes.Error, lcMesssage);
+                }
             }
 
 			// call GUI after execution ends
