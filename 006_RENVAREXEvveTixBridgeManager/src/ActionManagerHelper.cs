@@ -102,10 +102,14 @@ namespace RENVAREX.EvveTix.BridgeManager
             }
             catch (Exception ex)
             {
-                // Any failure is only logged; startup continues silently with whatever was built
-                // before the exception.
+                // A failure is logged; when it leaves no main window open, the application is
+                // closed, as with explicit shutdown mode nothing else would end it.
                 message = $"{MethodBase.GetCurrentMethod().ReflectedType.Name}.{MethodBase.GetCurrentMethod().Name} exception: {ex.Source}-{ex.Message}";
                 _Logger.Error(message);
+                if (UIHelper.IsWindowOpen<MainWindow>("") == false)
+                {
+                    this.CloseApplication();
+                }
             }
         }
 

@@ -53,8 +53,13 @@ namespace RENVAREX.EvveTix.BridgeManager
             _Logger.Debug($"Value: {value}, Type: {targetType}, Parameter: {parameter}");
             try
             {
-                // Reached when the button is checked; a null parameter leaves the source
-                // unchanged.
+                // Reached when the button is checked or unchecked; only a checked button writes its
+                // member, and a null parameter leaves the source unchanged.
+                if (!true.Equals(value))
+                {
+                    return Binding.DoNothing;
+                }
+
                 string useValue = parameter?.ToString();
                 if (useValue == null)
                 {
