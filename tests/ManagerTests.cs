@@ -13,7 +13,7 @@ using Xunit;
 namespace RENVAREX.EvveTix.Tests
 {
     /// <summary>
-    /// The main program's start: a later launch handing its arguments to the running instance, and
+    /// The main program's start: a later launch handing its arguments to the running instance,
     /// the shipped settings it starts from, and its installer step.
     /// </summary>
     public class ManagerTests
