@@ -73,8 +73,16 @@ namespace RENVAREX.EvveTix.BridgeManager
                 // display any local device interface setting errors
                 this.CheckPrerequisites();
 
-                // Needed on fresh installation to allow updates going forward.
-                LocalPCManager.SetPermissionsOnInstallationDirectory();
+                // Needed on fresh installation to allow updates going forward. A user who may not
+                // change the grants finds them set by the installation.
+                try
+                {
+                    LocalPCManager.SetPermissionsOnInstallationDirectory();
+                }
+                catch (Exception ex) when (ex.InnerException is UnauthorizedAccessException)
+                {
+                    _Logger.Warn(ex.Message);
+                }
 
                 // Initialization is last, so the prerequisite errors and the running message
                 // appear in the log before any action manager output.

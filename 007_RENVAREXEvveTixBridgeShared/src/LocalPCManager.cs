@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security.AccessControl;
 using System.Threading;
 
 namespace RENVAREX.EvveTix.BridgeShared
@@ -51,32 +52,21 @@ namespace RENVAREX.EvveTix.BridgeShared
     public static void SetPermissionsOnInstallationDirectory()
     {
       string execDir = GetExecutingAssemblyRootDirectory();
-      DirectoryInfo directoryInfo = new DirectoryInfo(execDir);
-
-      string parentDir = directoryInfo.Parent.FullName;
       string execLogDir = System.IO.Path.Combine(execDir, "Logs");
 
-      //add permissions to the installation directory for the Administrators, Users and Everyone groups
-
-      if (Directory.Exists(parentDir))
-      {
-        SecurityHelper.SetFullControlonDirectory(parentDir, "Administrators");
-        SecurityHelper.SetFullControlonDirectory(parentDir, "Users");
-        SecurityHelper.SetFullControlonDirectory(parentDir, "Everyone");
-      }
+      //add permissions to the installation directory for the Administrators and Users groups; users
+      //write the settings and logs there, but may not change who else can
 
       if (Directory.Exists(execDir))
       {
         SecurityHelper.SetFullControlonDirectory(execDir, "Administrators");
-        SecurityHelper.SetFullControlonDirectory(execDir, "Users");
-        SecurityHelper.SetFullControlonDirectory(execDir, "Everyone");
+        SecurityHelper.SetFullControlonDirectory(execDir, "Users", FileSystemRights.Modify);
       }
 
       if (Directory.Exists(execLogDir))
       {
         SecurityHelper.SetFullControlonDirectory(execLogDir, "Administrators");
-        SecurityHelper.SetFullControlonDirectory(execLogDir, "Users");
-        SecurityHelper.SetFullControlonDirectory(execLogDir, "Everyone");
+        SecurityHelper.SetFullControlonDirectory(execLogDir, "Users", FileSystemRights.Modify);
       }
     }
 

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Security.AccessControl;
 using System.Windows.Forms;
 
 using RENVAREX.EvveTix.BridgeShared.Security;
@@ -17,7 +18,7 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
 
         #region methods
         // Get (and create, if needed) the common application data path for the company and product,
-        // granting full control on it and its parent directory.
+        // granting Administrators full control and Users modify rights on it.
         public static string GetCommonAppDataPath()
         {
             string outInfo = string.Format("Class {0} Method {1} called.", new StackTrace().GetFrame(0).GetMethod().ReflectedType.Name, new StackTrace().GetFrame(0).GetMethod().Name);
@@ -45,44 +46,24 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
                     _Logger.Info(outInfo);
                 }
 
-                DirectoryInfo rootFileInfo = new DirectoryInfo(commonapplicationdataPath);
                 try
                 {
 
                 string user = "Administrators";
-                // Root sub-directory
-                SecurityHelper.SetFullControlonDirectory(rootFileInfo.Parent.FullName, user);
-                outInfo = string.Format("Set Full Control for {0} on: {1}", user, rootFileInfo.Parent.FullName);
+                SecurityHelper.SetFullControlonDirectory(commonapplicationdataPath, user);
+                outInfo = string.Format("Set Full Control for {0} on: {1}", user, commonapplicationdataPath);
                 _Logger.Info(outInfo);
 
+                // Every user reads and writes the settings here, but may not change who else can.
                 user = "Users";
-                SecurityHelper.SetFullControlonDirectory(rootFileInfo.Parent.FullName, user);
-                outInfo = string.Format("Set Full Control for {0} on: {1}", user, rootFileInfo.Parent.FullName);
-                _Logger.Info(outInfo);
-
-                user = "Everyone";
-                SecurityHelper.SetFullControlonDirectory(rootFileInfo.Parent.FullName, user);
-                outInfo = string.Format("Set Full Control for {0} on: {1}", user, rootFileInfo.Parent.FullName);
-                _Logger.Info(outInfo);
-
-                user = "Administrators";
-                SecurityHelper.SetFullControlonDirectory(commonapplicationdataPath, user);
-                outInfo = string.Format("Set Full Control for {0} on: {1}", user, commonapplicationdataPath);
-                _Logger.Info(outInfo);
-
-                user = "Users";
-                SecurityHelper.SetFullControlonDirectory(commonapplicationdataPath, user);
-                outInfo = string.Format("Set Full Control for {0} on: {1}", user, commonapplicationdataPath);
-                _Logger.Info(outInfo);
-
-                user = "Everyone";
-                SecurityHelper.SetFullControlonDirectory(commonapplicationdataPath, user);
-                outInfo = string.Format("Set Full Control for {0} on: {1}", user, commonapplicationdataPath);
+                SecurityHelper.SetFullControlonDirectory(commonapplicationdataPath, user, FileSystemRights.Modify);
+                outInfo = string.Format("Set Modify for {0} on: {1}", user, commonapplicationdataPath);
                 _Logger.Info(outInfo);
                 }
-                catch (Exception ex) when (ex.InnerException is PlatformNotSupportedException)
+                catch (Exception ex) when (ex.InnerException is PlatformNotSupportedException || ex.InnerException is UnauthorizedAccessException)
                 {
-                    // A platform without Windows ACLs has no grants to set; the folder is used as it is.
+                    // A platform without Windows ACLs has no grants to set, and a user who may not
+                    // change them finds them set by the folder's owner; the folder is used as it is.
                     _Logger.Warn(ex.Message);
                 }
             }

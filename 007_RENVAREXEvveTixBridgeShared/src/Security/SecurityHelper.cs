@@ -8,12 +8,13 @@ namespace RENVAREX.EvveTix.BridgeShared.Security
     public static class SecurityHelper
     {
         private static log4net.ILog _Logger = log4net.LogManager.GetLogger(typeof(SecurityHelper).Name);
-        /// <summary>Sets the full control on directory path for username.</summary>
+        /// <summary>Sets the full control (or the rights given) on directory path for username.</summary>
         /// <param name="fullPath">The full path.</param>
         /// <param name="username">The username.</param>
+        /// <param name="grantedRights">The rights granted, full control unless given.</param>
         /// <exception cref="System.ArgumentException">Error: The fullPath parameter has not been set.</exception>
         /// <exception cref="System.Exception">Error: Unable to modify the Access Rule for  + fullPath</exception>
-        public static void SetFullControlonDirectory(string fullPath, string username)
+        public static void SetFullControlonDirectory(string fullPath, string username, FileSystemRights grantedRights = FileSystemRights.FullControl)
         {
             string logMessage = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
             _Logger.Info(logMessage);
@@ -26,10 +27,10 @@ namespace RENVAREX.EvveTix.BridgeShared.Security
                     throw new ArgumentException("Error: The fullPath parameter has not been set.", "fullPath");
                 }
 
-                // The value from the default constructor is replaced at once; only FullControl is
-                // granted.
+                // The value from the default constructor is replaced at once; only the given rights
+                // are granted.
                 FileSystemRights rights = new FileSystemRights();
-                rights = FileSystemRights.FullControl;
+                rights = grantedRights;
                 // Container and object inherit flags make the grant flow down to subfolders and
                 // files created under the directory.
                 FileSystemAccessRule rule = new FileSystemAccessRule(username, rights,

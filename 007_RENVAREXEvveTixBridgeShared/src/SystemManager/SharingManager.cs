@@ -249,10 +249,10 @@ namespace RENVAREX.EvveTix.BridgeShared.SystemManager
                     DirectoryInfo di = new DirectoryInfo(dirToCreate);
                 }
                  
-                GrantFullControlToDirectory(dirToCreate, "Users");
-                GrantFullControlToDirectory(dirToCreate, "Everyone");
+                // Users may change the files, but not who else may.
+                GrantFullControlToDirectory(dirToCreate, "Users", FileSystemRights.Modify);
                 CreateNetworkSharedDirectory(dirToCreate, shareName, shareDescription);
-                GrantFullControlToShare(shareName, shareDescription, "Everyone");
+                GrantFullControlToShare(shareName, shareDescription, "Users", 0x001301BF);
 
             }
             string uncPath =
@@ -302,7 +302,8 @@ namespace RENVAREX.EvveTix.BridgeShared.SystemManager
         /// </summary>
         /// <param name="directory">The directory.</param>
         /// <param name="identity">The identity.</param>
-        private void GrantFullControlToDirectory(string directory, string identity)
+        /// <param name="rights">The rights granted, full control unless given.</param>
+        private void GrantFullControlToDirectory(string directory, string identity, FileSystemRights rights = FileSystemRights.FullControl)
         {
             // Logs a message with the method name that was called.
             string msg = string.Format("Class {0} Method {1} called.",
@@ -313,23 +314,24 @@ namespace RENVAREX.EvveTix.BridgeShared.SystemManager
                 DirectorySecurity directrySecurity = Directory.GetAccessControl(directory);
                 directrySecurity.AddAccessRule(new FileSystemAccessRule(
                     identity,
-                    FileSystemRights.FullControl,
+                    rights,
                     InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                     PropagationFlags.None,
                     AccessControlType.Allow)
                     );
                 Directory.SetAccessControl(directory, directrySecurity);
-                msg = string.Format("Full Control was granted " +
-                    "to username: {0} for directory: {1}", identity, directory);
+                msg = string.Format("{2} was granted " +
+                    "to username: {0} for directory: {1}", identity, directory, rights);
                 _Logger.Info(msg);
             }
         }
 
         /// <summary>
         /// Sets the permissions for a share for 
-        /// the specified user account.
+        /// the specified user account, with full control unless
+        /// another access mask is given.
         /// </summary>
-        private void GrantFullControlToShare(string shareName, string shareDescription, string identity)
+        private void GrantFullControlToShare(string shareName, string shareDescription, string identity, int accessMask = 0x001F01FF)
         {
             // Logs a message with the method name that was called.
             string msg = string.Format("Class {0} Method {1} called.",
@@ -359,7 +361,7 @@ namespace RENVAREX.EvveTix.BridgeShared.SystemManager
             // Create using Windows Management (WMI) library Ace object
             ManagementObject ace =
                 new ManagementClass(new ManagementPath("Win32_Ace"), null);
-            ace["AccessMask"] = 0x001F01FF; // Full Control
+            ace["AccessMask"] = accessMask; // 0x001F01FF Full Control, 0x001301BF Change
             ace["AceFlags"] = AceFlags.ObjectInherit | AceFlags.ContainerInherit;
             ace["AceType"] = AceType.AccessAllowed;
             ace["Trustee"] = trustee;
@@ -426,6 +428,7 @@ namespace RENVAREX.EvveTix.BridgeShared.SystemManager
             catch (Exception ex)
             {
                 _Logger.Error(ex);
+                throw;
             }
         }
 
