@@ -32,6 +32,47 @@ namespace RENVAREX.EvveTix.Tests
         }
 
         [Fact]
+        public void SettingsAreSavedToTheGivenConfigFileAndAMissingFileGivesNoSettings()
+        {
+            string config = Path.Combine(TestSettings.NewFolder(), "Other.exe.config");
+            File.Copy("RENVAREX.EvveTix.BridgeManager.exe.config", config);
+            var settings = new SharedConfigSettings(config);
+
+            settings.CacheExpirationMinutes = 42;
+            settings.SaveSettings();
+
+            Assert.Equal(42, new SharedConfigSettings(config).CacheExpirationMinutes);
+            Assert.ThrowsAny<System.Exception>(() => new SharedConfigSettings(Path.Combine(TestSettings.NewFolder(), "Missing.exe.config")));
+        }
+
+        [Fact]
+        public void SettingsFilesThatAreNotJsonAreBackedUpAndStartedAfresh()
+        {
+            string name = "NotJson-" + System.Guid.NewGuid().ToString("N") + ".json";
+            string installed = Path.Combine(ConfigSettingsHelper.GetInstalledAppPath(), name);
+            string common = Path.Combine(ConfigSettingsHelper.GetCommonAppDataPath(), name);
+            try
+            {
+                File.WriteAllText(installed, "not json");
+                Assert.Empty(new SystemServiceSettingsManager(name).Settings);
+                File.WriteAllText(installed, "not json");
+                Assert.Empty(new ConfigProfileManager(ProfileType.SYSTEM, name).ConfigProfiles);
+                File.WriteAllText(common, "not json");
+                Assert.Equal(2, new UserServiceSettingsManager("ServiceEnvironmentSettings.json", name).UserSettings.Count);
+
+                Assert.Equal("not json", File.ReadAllText(installed + ".bak"));
+                Assert.Equal("not json", File.ReadAllText(common + ".bak"));
+            }
+            finally
+            {
+                foreach (string file in new[] { installed, installed + ".bak", common, common + ".bak" })
+                {
+                    File.Delete(file);
+                }
+            }
+        }
+
+        [Fact]
         public void SelectingALoginDeselectsTheOtherOfItsServiceAndValidationFollowsTheFix()
         {
             var manager = new SharedConfigSettings().UserServiceSettingsManager;
@@ -41,6 +82,10 @@ namespace RENVAREX.EvveTix.Tests
             manager.AddUserServiceSetting(second);
 
             Assert.False(first.IsSelected);
+            Assert.Same(second, manager.SelectedBridgeServiceSetting);
+            var third = new UserServiceSetting { Name = "Third bridge", ServiceType = ServiceTypes.BRIDGE };
+            manager.AddUserServiceSetting(third);
+            manager.RemoveUserServiceSetting(third);
             Assert.Same(second, manager.SelectedBridgeServiceSetting);
 
             second.ValidateSetting();
@@ -55,6 +100,16 @@ namespace RENVAREX.EvveTix.Tests
                 setting.ValidateSetting();
             }
             Assert.True(manager.IsValid());
+        }
+
+        [Fact]
+        public void AFieldCheckLeavesTheLoginsOwnValidation()
+        {
+            var setting = new UserServiceSetting { Username = "tech", Password = "tech123", LocationId = "1" };
+
+            Assert.Equal(string.Empty, ((System.ComponentModel.IDataErrorInfo)setting)["Username"]);
+            Assert.Equal(ValidationStatusTypes.INVALID, setting.ValidationStatusType);
+            Assert.Equal("This setting should be tested. ", setting.ValidationMessage);
         }
 
         [Fact]

@@ -277,8 +277,8 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
         #region Constructor
         public SharedConfigSettings()
         {
-            // Construction failures are only logged, so a caller can get an object whose managers
-            // are null and whose properties keep their defaults.
+            // Construction failures are logged and passed on, so no caller gets an object whose
+            // managers are null and whose properties keep their defaults.
             string methodInfo = string.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
             SharedConfigSettings._Logger.Info(methodInfo);
             try
@@ -290,6 +290,7 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
             {
                 string err = string.Format("{0}.{1} exception: {2}-{3}", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name, ex.Source, ex.Message);
                 SharedConfigSettings._Logger.Error(err);
+                throw;
             }
         }
         /// <summary>
@@ -311,6 +312,7 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
             {
                 string err = string.Format("{0}.{1} exception: {2}-{3}", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name, ex.Source, ex.Message);
                 SharedConfigSettings._Logger.Error(err);
+                throw;
             }
         }
         /// <summary>
@@ -340,7 +342,7 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
                 string err = string.Format("{0}.{1} exception: {2}-{3}", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name, ex.Source, ex.Message);
                 SharedConfigSettings._Logger.Error(err);
                 // Rethrowing with "throw ex" resets the stack trace to this method; the
-                // constructors then swallow it after logging.
+                // constructors log it again and pass it on.
                 throw ex;
             }
         }
@@ -467,11 +469,10 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
             try
             {
                 // Update settings used by the configuration file.
-                var entryAssembly = Assembly.GetEntryAssembly();
-                // Saving opens the entry assembly's own configuration, not the file that was read,
-                // so values loaded from an explicit path are written to a different file.
-                var cfg = ConfigurationManager.OpenExeConfiguration(entryAssembly.Location);
-                methodInfo = string.Format("Open Configuration file {0}", entryAssembly.Location);
+                // Saving opens the file that was read, so values loaded from an explicit path are
+                // written back to it.
+                var cfg = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = _config.FilePath }, ConfigurationUserLevel.None);
+                methodInfo = string.Format("Open Configuration file {0}", cfg.FilePath);
                 SharedConfigSettings._Logger.Info(methodInfo);
                 // Each key must already exist in the file; a missing key throws and nothing is
                 // saved, because Save has not yet run.

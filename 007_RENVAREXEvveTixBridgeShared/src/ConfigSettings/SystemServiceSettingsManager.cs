@@ -65,7 +65,7 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
                     OnSettingsChanged();
                 }
             }
-            catch (JsonSerializationException ex)
+            catch (JsonException ex)
             {
                 message =
                     "RetrieveAllProfiles method encountered a deserialization error: " +

@@ -247,9 +247,10 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
             get
             {
                 string errors = string.Empty;
-                // Each column lookup clears the message and writes the shared status field, so the
-                // status reflects the last column the binding queried, not the whole object.
-                _validationMsg = string.Empty;
+                // Each column lookup keeps its status and message to itself: these locals hide the
+                // setting's fields, whose status and message stay those of ValidateSetting.
+                ValidationStatusTypes _valStatusType;
+                string _validationMsg = string.Empty;
 
                 switch (columnName)
                 {
@@ -340,8 +341,8 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
                         }
                         break;
                     case "TestingStatusType":
-                        // Status values other than UNKNOWN, NOTTESTED and TESTED leave the
-                        // previous status unchanged and report no error.
+                        // Status values other than UNKNOWN, NOTTESTED and TESTED report no
+                        // error.
                         if ((this.TestingStatusType == TestingStatusTypes.UNKNOWN) || (this.TestingStatusType == TestingStatusTypes.NOTTESTED))
                         {
                             _valStatusType = ValidationStatusTypes.INVALID;

@@ -180,7 +180,11 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
                     _settings.Remove(setting);
                     message = string.Format("Removed the User Service setting named {0} with ServiceType {1} and Environment Type {2}.",
                                             setting.Name, setting.ServiceType, setting.EnvironmentType);
-                    SelectRelatedSetting(setting);
+                    // Only a removed selected setting hands its selection on to another of its type.
+                    if (setting.IsSelected)
+                    {
+                        SelectRelatedSetting(setting);
+                    }
                 }
                 else
                 {
@@ -304,7 +308,7 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
                     OnSettingsChanged();
                 }
             }
-            catch (JsonSerializationException ex)
+            catch (JsonException ex)
             {
                 message =
                     "RetrieveAllProfiles method encountered a deserialization error: " +

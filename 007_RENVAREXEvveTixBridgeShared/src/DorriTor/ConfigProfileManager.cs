@@ -170,7 +170,7 @@ namespace RENVAREX.EvveTix.BridgeShared.DorriTor
 					_Logger.Warn(msg);
 				}
 			}
-			catch (JsonSerializationException ex)
+			catch (JsonException ex)
 			{
 				msg = $@"RetrieveAllProfiles method encountered a Json Deserialization error: {ex.Source + "-" + ex.Message}.";
 				_Logger.Error(msg);
