@@ -55,6 +55,39 @@ namespace RENVAREX.EvveTix.Tests
         }
 
         [Fact]
+        public void AServerStartsAgainAfterItStopped()
+        {
+            LANConfigManager server = new LANConfigManager(LANConfigManager.AppModes.Server, OpenSettings("LANConfigs.Tests.config"));
+
+            server.StartServer();
+            server.StopServer();
+            server.StartServer();
+            server.StopServer();
+
+            Assert.False(server.IsStarted);
+        }
+
+        [Fact]
+        public void SettingsAreSavedToTheFileTheyWereReadFrom()
+        {
+            string file = Path.Combine(TestSettings.NewFolder(), "LANConfigs.config");
+            File.Copy("LANConfigs.Tests.config", file);
+
+            LANConfigSettings settings = OpenSettings(file);
+            settings.LANConfigBroadcastInterval = 5;
+            settings.SaveSettings();
+
+            Assert.Equal(5, OpenSettings(file).LANConfigBroadcastInterval);
+        }
+
+        private static LANConfigSettings OpenSettings(string file)
+        {
+            ExeConfigurationFileMap fileMap = new ExeConfigurationFileMap();
+            fileMap.ExeConfigFilename = Path.GetFullPath(file);
+            return new LANConfigSettings(ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None));
+        }
+
+        [Fact]
         public void ReceiverGetsTheServedFilesAndWritesThemIntoItsConfigFolderAfterABackup()
         {
             // Larger than the 16 KB that WCF lets an array have by default.

@@ -75,6 +75,8 @@ namespace RENVAREX.EvveTix.BridgeShared.LANConfigs
 
             try
             {
+                // A service host that was stopped can't be opened again, so each start has its own.
+                _serviceHost = new LANConfigServiceHost(_lanConfigSettings);
                 _broadcastConfigServer = new BroadcastConfigServer(_lanConfigSettings, _serviceHost.DelimitedUris);
                 _broadcastConfigServer.Advertise();
                 _serviceHost.StartService();

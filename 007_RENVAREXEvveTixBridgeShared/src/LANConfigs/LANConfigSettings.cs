@@ -184,7 +184,8 @@ namespace RENVAREX.EvveTix.BridgeShared.LANConfigs
         {
             try
             {
-                Configuration config = ConfigurationManager.OpenExeConfiguration(Assembly.GetExecutingAssembly().Location);
+                // The settings go back to the configuration file they were read from.
+                Configuration config = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = _config.FilePath }, ConfigurationUserLevel.None);
                 config.AppSettings.Settings["LANConfigBroadcastPort"].Value = Convert.ToString(LANConfigBroadcastPort);
                 config.AppSettings.Settings["LANConfigBroadcastInterval"].Value = Convert.ToString(LANConfigBroadcastInterval);
                 config.AppSettings.Settings["HTTPServicePort"].Value = Convert.ToString(HTTPServicePort);
