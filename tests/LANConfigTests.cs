@@ -124,6 +124,18 @@ namespace RENVAREX.EvveTix.Tests
         }
 
         /// <summary>
+        /// Starts a server on the LAN settings file that this domain's App.config names.
+        /// </summary>
+        private static LANConfigManager StartServer()
+        {
+            ExeConfigurationFileMap fileMap = new ExeConfigurationFileMap();
+            fileMap.ExeConfigFilename = Path.Combine(ConfigSettingsHelper.GetInstalledAppPath(), ConfigurationManager.AppSettings["LANConfigsFilename"]);
+            LANConfigManager server = new LANConfigManager(LANConfigManager.AppModes.Server, new LANConfigSettings(ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None)));
+            server.StartServer();
+            return server;
+        }
+
+        /// <summary>
         /// Serves a file, runs the receiver's steps and returns the receiver's backup, its file and
         /// whether it wrote that file.
         /// </summary>
@@ -131,10 +143,7 @@ namespace RENVAREX.EvveTix.Tests
         {
             string servedFile = Path.Combine(ConfigHelper.GetConfigPathByType(SettingTypes.AllUsers), ServedFilename);
             File.WriteAllText(servedFile, before);
-            ExeConfigurationFileMap fileMap = new ExeConfigurationFileMap();
-            fileMap.ExeConfigFilename = Path.Combine(ConfigSettingsHelper.GetInstalledAppPath(), ConfigurationManager.AppSettings["LANConfigsFilename"]);
-            LANConfigManager server = new LANConfigManager(LANConfigManager.AppModes.Server, new LANConfigSettings(ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None)));
-            server.StartServer();
+            LANConfigManager server = StartServer();
             try
             {
                 ReceiverManager receiver = new ReceiverManager();
@@ -163,10 +172,7 @@ namespace RENVAREX.EvveTix.Tests
         /// </summary>
         public string RequestFromAServerWithNoFiles()
         {
-            ExeConfigurationFileMap fileMap = new ExeConfigurationFileMap();
-            fileMap.ExeConfigFilename = Path.Combine(ConfigSettingsHelper.GetInstalledAppPath(), ConfigurationManager.AppSettings["LANConfigsFilename"]);
-            LANConfigManager server = new LANConfigManager(LANConfigManager.AppModes.Server, new LANConfigSettings(ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None)));
-            server.StartServer();
+            LANConfigManager server = StartServer();
             try
             {
                 ReceiverManager receiver = new ReceiverManager();

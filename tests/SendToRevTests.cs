@@ -40,12 +40,12 @@ namespace RENVAREX.EvveTix.Tests
             return profile;
         }
 
-        [Fact]
-        public void DroppedFileThatPassesTheRulesIsQueuedUploadedToItsEncounterThenDeleted()
+        /// <summary>
+        /// Watches the profile's folder, drops what the caller drops and a scan.jpg there, and returns
+        /// the one item that the rules let through to the queue.
+        /// </summary>
+        private static FileWorkFlowItem QueueDroppedScan(DeviceConfigProfile profile, string folder, Action dropOthers)
         {
-            var settings = TestSettings.Load();
-            string folder = TestSettings.NewFolder();
-            var profile = JpegProfile(folder);
             var queued = new BlockingCollection<FileWorkFlowItem>();
             var queue = new SendToRevQueue();
             queue.ItemStatusChangedEvent += (sender, e) => queued.Add((FileWorkFlowItem)e.WorkFlowItem);
@@ -54,13 +54,25 @@ namespace RENVAREX.EvveTix.Tests
             FileWorkFlowItem item;
             using (new FolderWatchers(new ObservableCollection<ConfigProfileBase> { profile }, new SendToRevController(queue)))
             {
-                File.WriteAllText(Path.Combine(folder, "notes.txt"), "not a scan");
+                dropOthers();
                 File.WriteAllBytes(Path.Combine(folder, "scan.jpg"), new byte[] { 4, 5, 6 });
                 Assert.True(queued.TryTake(out item, 10000));
                 Assert.False(queued.TryTake(out _, 1500));
             }
             queue.CompleteAdding();
             Assert.True(consumer.Wait(5000));
+            return item;
+        }
+
+        [Fact]
+        public void DroppedFileThatPassesTheRulesIsQueuedUploadedToItsEncounterThenDeleted()
+        {
+            var settings = TestSettings.Load();
+            string folder = TestSettings.NewFolder();
+            var profile = JpegProfile(folder);
+
+            FileWorkFlowItem item = QueueDroppedScan(profile, folder, () => File.WriteAllText(Path.Combine(folder, "notes.txt"), "not a scan"));
+
             Assert.Equal("scan.jpg", item.Filename);
             Assert.Equal(0, item.EncounterId);
 
@@ -163,20 +175,8 @@ namespace RENVAREX.EvveTix.Tests
         {
             string folder = TestSettings.NewFolder();
             var profile = JpegProfile(folder + Path.DirectorySeparatorChar);
-            var queued = new BlockingCollection<FileWorkFlowItem>();
-            var queue = new SendToRevQueue();
-            queue.ItemStatusChangedEvent += (sender, e) => queued.Add((FileWorkFlowItem)e.WorkFlowItem);
-            Task consumer = Task.Run(() => queue.MonitorForWork());
 
-            FileWorkFlowItem item;
-            using (new FolderWatchers(new ObservableCollection<ConfigProfileBase> { profile }, new SendToRevController(queue)))
-            {
-                File.WriteAllBytes(Path.Combine(folder, "scan.jpg"), new byte[] { 1 });
-                Assert.True(queued.TryTake(out item, 10000));
-            }
-            queue.CompleteAdding();
-            Assert.True(consumer.Wait(5000));
-            Assert.Same(profile, item.UserConfigProfile);
+            Assert.Same(profile, QueueDroppedScan(profile, folder, () => { }).UserConfigProfile);
         }
 
         [Fact]
