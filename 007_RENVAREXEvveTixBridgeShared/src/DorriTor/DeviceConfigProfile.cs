@@ -71,6 +71,17 @@ namespace RENVAREX.EvveTix.BridgeShared.DorriTor
         } // END public string FolderPath
 
         /// <summary>
+        /// Whether FolderPath is an existing folder whose full path is the given one, without a
+        /// trailing separator and ignoring case, so "C:\In", "C:\in\" and a relative form of it
+        /// match "C:\In".
+        /// </summary>
+        public bool IsWatchedFolder(string fullFolderPath)
+        {
+            return System.IO.Directory.Exists(FolderPath)
+                && string.Equals(System.IO.Path.GetFullPath(FolderPath).TrimEnd(System.IO.Path.DirectorySeparatorChar), fullFolderPath.TrimEnd(System.IO.Path.DirectorySeparatorChar), System.StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
         /// Gets or sets the WorkflowTest
         /// </summary>
         [Required]

@@ -153,8 +153,7 @@ namespace RENVAREX.EvveTix.BridgeShared.SendToRev
 
             if (this.UserConfigProfiles != null && UserConfigProfiles.Count > 0)
             {
-                matchingUserProfile = UserConfigProfiles.OfType<DeviceConfigProfile>().Where(p => Directory.Exists(p.FolderPath)
-                    && string.Equals(Path.GetFullPath(p.FolderPath).TrimEnd(Path.DirectorySeparatorChar), folderPath.TrimEnd(Path.DirectorySeparatorChar), StringComparison.OrdinalIgnoreCase)).First();
+                matchingUserProfile = UserConfigProfiles.OfType<DeviceConfigProfile>().Where(p => p.IsWatchedFolder(folderPath)).First();
             }
 
             return matchingUserProfile;

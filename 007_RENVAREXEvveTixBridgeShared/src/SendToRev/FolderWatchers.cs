@@ -252,8 +252,7 @@ namespace RENVAREX.EvveTix.BridgeShared.SendToRev
                 // Full paths are compared without a trailing separator and ignoring case, so a
                 // FolderPath of "C:\scans\" matches the DirectoryName "C:\Scans". When several
                 // profiles share a folder, the first one wins.
-                configProfile = _enabledDeviceProfiles.Where(p => Directory.Exists(p.FolderPath)
-                    && string.Equals(Path.GetFullPath(p.FolderPath).TrimEnd(Path.DirectorySeparatorChar), fileInfo.DirectoryName.TrimEnd(Path.DirectorySeparatorChar), StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
+                configProfile = _enabledDeviceProfiles.Where(p => p.IsWatchedFolder(fileInfo.DirectoryName)).FirstOrDefault();
                 if (configProfile != null)
                 {
                     Message = $"Parent user configuration profile for " + fileInfo.Directory.Name + " is " + configProfile.Name;
