@@ -73,8 +73,8 @@ namespace RENVAREX.EvveTix.BridgeManager
                 // display any local device interface setting errors
                 this.CheckPrerequisites();
 
-                // Needed on fresh installation to allow updates going forward. A user who may not
-                // change the grants finds them set by the installation.
+                // Needed on fresh installation to set the grants on the install and log folders. A user
+                // who may not change the grants finds them set by the installation.
                 try
                 {
                     LocalPCManager.SetPermissionsOnInstallationDirectory();

@@ -55,12 +55,13 @@ namespace RENVAREX.EvveTix.BridgeShared
       string execLogDir = System.IO.Path.Combine(execDir, "Logs");
 
       //add permissions to the installation directory for the Administrators and Users groups; users
-      //write the settings and logs there, but may not change who else can
+      //run the installed files and write the logs, but may not replace the files or change who else can
 
       if (Directory.Exists(execDir))
       {
         SecurityHelper.SetFullControlonDirectory(execDir, "Administrators");
-        SecurityHelper.SetFullControlonDirectory(execDir, "Users", FileSystemRights.Modify);
+        SecurityHelper.SetFullControlonDirectory(execDir, "Users", FileSystemRights.ReadAndExecute);
+        Directory.CreateDirectory(execLogDir);
       }
 
       if (Directory.Exists(execLogDir))

@@ -18,7 +18,7 @@ namespace RENVAREX.EvveTix.BridgeManager.Installation
         }
 
         /// <summary>
-        /// Lets every user update the installed app folder and its log folder.
+        /// Lets administrators update the installed app folder, and every user write its log folder.
         /// </summary>
         public void InstallApp()
         {

@@ -206,7 +206,7 @@ namespace RENVAREX.EvveTix.BridgeShared.SystemManager
             {
                 if(_mappedDrives!=null && _mappedDrives.Count > 0)
                 { 
-                    mappedDrives = _mappedDrives.Where(p => (p.Sharename + "\\").StartsWith(rootDirInfo.Root.Name.TrimEnd('\\') + "\\", StringComparison.OrdinalIgnoreCase)).ToList();
+                    mappedDrives = _mappedDrives.Where(p => (p.Sharename + "\\").StartsWith(rootDirInfo.Root.FullName.TrimEnd('\\') + "\\", StringComparison.OrdinalIgnoreCase)).ToList();
                 }
                 else
                 {
