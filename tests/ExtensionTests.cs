@@ -188,6 +188,15 @@ namespace RENVAREX.EvveTix.Tests
             var optovue = new OptovueSettings { ExportPatientDemographics = true, ExportFullFilename = "revue.exe" };
             optovue.ExportPatientDemographics = false;
             Assert.False(optovue.IsConfigComplete);
+
+            // Saving and loading check the settings again, as ConfigManager does.
+            optos.ExportPatientDemographics = false;
+            optovue.ExportFullFilename = string.Empty;
+            foreach (ConfigSettingsBase settings in new ConfigSettingsBase[] { optos, optovue })
+            {
+                settings.CheckConfiguration();
+                Assert.False(settings.IsConfigComplete || settings.IsConfigValid);
+            }
         }
 
         [Fact]

@@ -137,24 +137,24 @@ namespace RENVAREX.Bridge.Extensions.ForumExtension.Configs
                         if (string.IsNullOrEmpty(this.EMRWorklistDirectory))
                         {
                             errorResults = @"EMRWorklistDirectory is required. ";
-                            base.ValidationMessage += errorResults;
+                            base.ValidationMessage += base.ValidationMessage.Contains(errorResults) ? string.Empty : errorResults;
                         }
                         else if (!Directory.Exists(this.EMRWorklistDirectory))
                         {
                             errorResults = @"The EMRWorklistDirectory does not exist. ";
-                            base.ValidationMessage += errorResults;
+                            base.ValidationMessage += base.ValidationMessage.Contains(errorResults) ? string.Empty : errorResults;
                         }
                         break;
                     case "LaunchForumCommand":
                         if (string.IsNullOrEmpty(this.LaunchForumCommand))
                         {
                             errorResults = "The Launch Forum executable command is required. ";
-                            base.ValidationMessage += errorResults;
+                            base.ValidationMessage += base.ValidationMessage.Contains(errorResults) ? string.Empty : errorResults;
                         }
                         else if (!File.Exists(this.LaunchForumCommand))
                         {
                             errorResults = "The Launch Forum executable command cannot be found. ";
-                            base.ValidationMessage += errorResults;
+                            base.ValidationMessage += base.ValidationMessage.Contains(errorResults) ? string.Empty : errorResults;
                         }
                         break;
                 }

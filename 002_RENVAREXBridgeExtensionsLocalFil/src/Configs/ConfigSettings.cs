@@ -26,26 +26,26 @@ namespace RENVAREX.Bridge.Extensions.LocalFileExtension.Configs {
 
         //Support Validation
         string System.ComponentModel.IDataErrorInfo.this[string columnName] {
-            // WPF reads this indexer each time a bound value changes. Every failing read appends
-            // to ValidationMessage, which is never cleared here.
+            // WPF reads this indexer each time a bound value changes. A failing read adds its
+            // message to ValidationMessage once; it is not cleared here.
             get {
                 string errMsg = string.Empty;
                 switch (columnName) {
                     case "EnableHL7Export":
                         if (EnableHL7Export && string.IsNullOrEmpty(HL7ExportPath)) {
                             errMsg = "When HL7 Export is enabled, the HL7 Export Path is required. ";
-                            ValidationMessage += errMsg;
+                            ValidationMessage += ValidationMessage.Contains(errMsg) ? string.Empty : errMsg;
                             return errMsg;
                         }
                         break;
                     case "HL7ExportPath":
                         if (EnableHL7Export && string.IsNullOrEmpty(HL7ExportPath)) {
                             errMsg = "When EnableHL7Export is enabled, the HL7 Export Path is required. ";
-                            ValidationMessage += errMsg;
+                            ValidationMessage += ValidationMessage.Contains(errMsg) ? string.Empty : errMsg;
                             return errMsg;
                         } else if (EnableHL7Export && !string.IsNullOrEmpty(HL7ExportPath) && !System.IO.Directory.Exists(HL7ExportPath)) {
                             errMsg = "When EnableHL7Export is enabled, the HL7 Export Path directory is required and must exist.";
-                            ValidationMessage += errMsg;
+                            ValidationMessage += ValidationMessage.Contains(errMsg) ? string.Empty : errMsg;
                             return errMsg;
                         }
                         break;

@@ -170,6 +170,9 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
                         this.btnSelectTest.Visibility = System.Windows.Visibility.Hidden;
                         this.grdDeviceProfileItems.Visibility = System.Windows.Visibility.Hidden;
                     }
+
+                    // A read-only profile keeps its pickers hidden whatever its type.
+                    DisplayReadOnlyItems();
                 }
                 else
                 {

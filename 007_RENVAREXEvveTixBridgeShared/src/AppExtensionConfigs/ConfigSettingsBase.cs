@@ -97,7 +97,8 @@ namespace RENVAREX.EvveTix.BridgeShared.AppExtensionConfigs
 
         /// <summary>
         /// Asks the subclass's IDataErrorInfo about every public property. The settings are valid
-        /// and complete when none of them reports an error.
+        /// and complete when none of them reports an error and the subclass's own
+        /// CheckIsConfigComplete, where it has one, finds them so.
         /// </summary>
         public void CheckConfiguration()
         {
@@ -118,6 +119,18 @@ namespace RENVAREX.EvveTix.BridgeShared.AppExtensionConfigs
 
             IsConfigValid = isValid;
             IsConfigComplete = isValid;
+            if (isValid)
+            {
+                CheckIsConfigComplete();
+            }
+        }
+
+        /// <summary>
+        /// An extension whose settings are complete only with some feature configured sets both
+        /// flags here.
+        /// </summary>
+        protected virtual void CheckIsConfigComplete()
+        {
         }
 
         public ConfigSettingsBase ShallowCopy()
