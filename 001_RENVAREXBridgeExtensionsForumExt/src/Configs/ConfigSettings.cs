@@ -123,7 +123,7 @@ namespace RENVAREX.Bridge.Extensions.ForumExtension.Configs
 
         /// <summary>
         /// Returns an empty string when the named property is valid or is not validated here. Every
-        /// error found is also appended to the base ValidationMessage.
+        /// error found is also added, once, to the base ValidationMessage.
         /// </summary>
         string IDataErrorInfo.this[string columnName]
         {
@@ -137,24 +137,24 @@ namespace RENVAREX.Bridge.Extensions.ForumExtension.Configs
                         if (string.IsNullOrEmpty(this.EMRWorklistDirectory))
                         {
                             errorResults = @"EMRWorklistDirectory is required. ";
-                            base.ValidationMessage += base.ValidationMessage.Contains(errorResults) ? string.Empty : errorResults;
+                            base.AddValidationMessage(errorResults);
                         }
                         else if (!Directory.Exists(this.EMRWorklistDirectory))
                         {
                             errorResults = @"The EMRWorklistDirectory does not exist. ";
-                            base.ValidationMessage += base.ValidationMessage.Contains(errorResults) ? string.Empty : errorResults;
+                            base.AddValidationMessage(errorResults);
                         }
                         break;
                     case "LaunchForumCommand":
                         if (string.IsNullOrEmpty(this.LaunchForumCommand))
                         {
                             errorResults = "The Launch Forum executable command is required. ";
-                            base.ValidationMessage += base.ValidationMessage.Contains(errorResults) ? string.Empty : errorResults;
+                            base.AddValidationMessage(errorResults);
                         }
                         else if (!File.Exists(this.LaunchForumCommand))
                         {
                             errorResults = "The Launch Forum executable command cannot be found. ";
-                            base.ValidationMessage += base.ValidationMessage.Contains(errorResults) ? string.Empty : errorResults;
+                            base.AddValidationMessage(errorResults);
                         }
                         break;
                 }

@@ -34,18 +34,18 @@ namespace RENVAREX.Bridge.Extensions.LocalFileExtension.Configs {
                     case "EnableHL7Export":
                         if (EnableHL7Export && string.IsNullOrEmpty(HL7ExportPath)) {
                             errMsg = "When HL7 Export is enabled, the HL7 Export Path is required. ";
-                            ValidationMessage += ValidationMessage.Contains(errMsg) ? string.Empty : errMsg;
+                            AddValidationMessage(errMsg);
                             return errMsg;
                         }
                         break;
                     case "HL7ExportPath":
                         if (EnableHL7Export && string.IsNullOrEmpty(HL7ExportPath)) {
                             errMsg = "When EnableHL7Export is enabled, the HL7 Export Path is required. ";
-                            ValidationMessage += ValidationMessage.Contains(errMsg) ? string.Empty : errMsg;
+                            AddValidationMessage(errMsg);
                             return errMsg;
                         } else if (EnableHL7Export && !string.IsNullOrEmpty(HL7ExportPath) && !System.IO.Directory.Exists(HL7ExportPath)) {
                             errMsg = "When EnableHL7Export is enabled, the HL7 Export Path directory is required and must exist.";
-                            ValidationMessage += ValidationMessage.Contains(errMsg) ? string.Empty : errMsg;
+                            AddValidationMessage(errMsg);
                             return errMsg;
                         }
                         break;

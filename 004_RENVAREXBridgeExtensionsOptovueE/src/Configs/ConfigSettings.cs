@@ -149,7 +149,7 @@ namespace RENVAREX.Bridge.Extensions.OptovueExtension.Configs
                         {
                             validationMessage = "When Export Patient Demographics is enabled " +
                                 "the Optovue Revue, iVue or Export file is required. ";
-                            ValidationMessage += ValidationMessage.Contains(validationMessage) ? string.Empty : validationMessage;
+                            AddValidationMessage(validationMessage);
                             return validationMessage;
                         }
                         break;
@@ -158,7 +158,7 @@ namespace RENVAREX.Bridge.Extensions.OptovueExtension.Configs
                         {
                             validationMessage = "Export Patient Demographics is enabled " +
                                 "so the Optovue Revue, iVue or Export file is required. ";
-                            ValidationMessage += ValidationMessage.Contains(validationMessage) ? string.Empty : validationMessage;
+                            AddValidationMessage(validationMessage);
                             return validationMessage;
                         }
                         else if(ExportPatientDemographics && !string.IsNullOrEmpty(ExportFullFilename) && !File.Exists(ExportFullFilename))
@@ -166,7 +166,7 @@ namespace RENVAREX.Bridge.Extensions.OptovueExtension.Configs
                             // Existence is checked only for the filename field. The checkbox rule
                             // only tests for an empty path.
                             validationMessage = "The Optovue export file does not exist. ";
-                            ValidationMessage += ValidationMessage.Contains(validationMessage) ? string.Empty : validationMessage;
+                            AddValidationMessage(validationMessage);
                             return validationMessage;
                         }
                         break;

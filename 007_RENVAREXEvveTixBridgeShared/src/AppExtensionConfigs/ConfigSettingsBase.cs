@@ -96,6 +96,18 @@ namespace RENVAREX.EvveTix.BridgeShared.AppExtensionConfigs
         }
 
         /// <summary>
+        /// Adds a field's error to ValidationMessage unless it is there already, since WPF asks for
+        /// a field's error again on each change.
+        /// </summary>
+        protected void AddValidationMessage(string message)
+        {
+            if (!ValidationMessage.Contains(message))
+            {
+                ValidationMessage += message;
+            }
+        }
+
+        /// <summary>
         /// Asks the subclass's IDataErrorInfo about every public property. The settings are valid
         /// and complete when none of them reports an error and the subclass's own
         /// CheckIsConfigComplete, where it has one, finds them so.

@@ -273,7 +273,7 @@ namespace RENVAREX.Bridge.Extensions.OptosExtension.Configs
                             if (this.ExportPatientDemographics && string.IsNullOrEmpty(this.ExportFullFilename))
                             {
                                 errorLog = "When Export is enabled the Export file is required. ";
-                                this.ValidationMessage += this.ValidationMessage.Contains(errorLog) ? string.Empty : errorLog;
+                                this.AddValidationMessage(errorLog);
                                 return errorLog;
                             }
                         }
@@ -283,13 +283,13 @@ namespace RENVAREX.Bridge.Extensions.OptosExtension.Configs
                             if (this.ExportPatientDemographics && string.IsNullOrEmpty(this.ExportFullFilename))
                             {
                                 errorLog = "When Export is enabled the Export file is required. ";
-                                this.ValidationMessage += this.ValidationMessage.Contains(errorLog) ? string.Empty : errorLog;
+                                this.AddValidationMessage(errorLog);
                                 return errorLog;
                             }
                             else if (this.ExportPatientDemographics && !string.IsNullOrEmpty(this.ExportFullFilename) && !File.Exists(this.ExportFullFilename))
                             {
                                 errorLog = "Export is enabled but the Export file does not exist. ";
-                                this.ValidationMessage += this.ValidationMessage.Contains(errorLog) ? string.Empty : errorLog;
+                                this.AddValidationMessage(errorLog);
                                 return errorLog;
                             }
                         }
@@ -300,13 +300,13 @@ namespace RENVAREX.Bridge.Extensions.OptosExtension.Configs
                             if (this.EnableReview && string.IsNullOrEmpty(this.ReviewFullFilename))
                             {
                                 errorLog = "When Review is enabled the Review file is required. ";
-                                this.ValidationMessage += this.ValidationMessage.Contains(errorLog) ? string.Empty : errorLog;
+                                this.AddValidationMessage(errorLog);
                                 return errorLog;
                             }
                             else if (this.EnableReview && !string.IsNullOrEmpty(this.ReviewFullFilename) && !File.Exists(this.ReviewFullFilename))
                             {
                                 errorLog = "Review is enabled but the Review file does not exist. ";
-                                this.ValidationMessage += this.ValidationMessage.Contains(errorLog) ? string.Empty : errorLog;
+                                this.AddValidationMessage(errorLog);
                                 return errorLog;
                             }
                         }
@@ -319,7 +319,7 @@ namespace RENVAREX.Bridge.Extensions.OptosExtension.Configs
                             if (this.EnableAdvance && string.IsNullOrEmpty(this.AdvanceBaseUrl))
                             {
                                 errorLog = "When Optos Advance is enabled then the URL is required.";
-                                this.ValidationMessage += this.ValidationMessage.Contains(errorLog) ? string.Empty : errorLog;
+                                this.AddValidationMessage(errorLog);
                                 return errorLog;
                             }
                         }
