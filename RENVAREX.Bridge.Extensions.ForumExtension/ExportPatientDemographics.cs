@@ -267,8 +267,7 @@ namespace RENVAREX.Bridge.Extensions.ForumExtension
                         string patientFileName = string.Format("{0}\\{1}_{2}.xml", this._extConfigSettings.EMRWorklistDirectory,
                             "PatientDemographics", this._patientResponseMsg.patientId);
 
-                        string fileNameFullPath = string.Format("Patient demographics full filename: {0}", patientFileName);
-                        _Logger.Info(fileNameFullPath);
+                        _Logger.Info(string.Format("Patient demographics full filename: {0}", patientFileName));
 
                         // The entry is built in memory and written only once it is whole, so a
                         // failure below leaves an earlier file as it was. File.WriteAllText writes
