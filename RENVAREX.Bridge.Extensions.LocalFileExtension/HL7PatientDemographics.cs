@@ -186,19 +186,17 @@ namespace RENVAREX.Bridge.Extensions.LocalFileExtension {
                             _Logger.Info(string.Format("ExportPatientDemographics created a new file {0}", Path.Combine(_extConfigSettings.HL7ExportPath, filename)));
 
                             //01 - write the HL7 Message Header Line
-                            filename = string.Format("MSH|^~\\&|20/20 Exam Room|{0}|20/20 Call Center|20/20 Call Center|{1}|ADT^A01^ADT_A01|{1}{2}|P|2.5.1", _userSvcSetting.LocationId, _patientResponseMsg.patientId, GetFormattedDate(DateTime.Now));
+                            writer.WriteLine(string.Format("MSH|^~\\&|20/20 Exam Room|{0}|20/20 Call Center|20/20 Call Center|{1}|ADT^A01^ADT_A01|{1}{2}|P|2.5.1", _userSvcSetting.LocationId, _patientResponseMsg.patientId, GetFormattedDate(DateTime.Now)));
                             // The control-id field joins the patient id and a timestamp.
                             // DateTime.Now is read again here, so this timestamp can differ from
                             // the one in the file name.
-                            writer.WriteLine(filename);
                             writer.WriteLine("EVN|A04");
 
                             //02 - write the HL7PID segment
                             // PID holds patientId, lastName^firstName, then the birth date as eight
                             // digits in yyyyMMdd order; an empty or unparseable birth date is left
                             // empty.
-                            filename = string.Format("PID|{0}|{1}^{2}|{3}", _patientResponseMsg.patientId, _patientResponseMsg.lastName, _patientResponseMsg.firstName, DateTime.TryParse(_patientResponseMsg.dob, out shortDate) ? GetShortDate(shortDate) : string.Empty);
-                            writer.WriteLine(filename);
+                            writer.WriteLine(string.Format("PID|{0}|{1}^{2}|{3}", _patientResponseMsg.patientId, _patientResponseMsg.lastName, _patientResponseMsg.firstName, DateTime.TryParse(_patientResponseMsg.dob, out shortDate) ? GetShortDate(shortDate) : string.Empty));
                         }
 
                         OnExtensionStatusChanged(new EvveTix.BridgeShared.StatusChangedEventArgs(EvveTix.BridgeShared.StatusChangedEventArgs.eStatus.ExecuteSucceeded, "Patient demographics exported."));
