@@ -153,7 +153,7 @@ namespace RENVAREX.Bridge.Extensions.LocalFileExtension {
 
         public override void Execute() {
             string filename = string.Empty;
-            DateTime shortDate = new DateTime(1970, 1, 1);
+            DateTime birthDate = new DateTime(1970, 1, 1);
 
 
             string logMsg = string.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
@@ -196,7 +196,7 @@ namespace RENVAREX.Bridge.Extensions.LocalFileExtension {
                             // PID holds patientId, lastName^firstName, then the birth date as eight
                             // digits in yyyyMMdd order; an empty or unparseable birth date is left
                             // empty.
-                            writer.WriteLine(string.Format("PID|{0}|{1}^{2}|{3}", _patientResponseMsg.patientId, _patientResponseMsg.lastName, _patientResponseMsg.firstName, DateTime.TryParse(_patientResponseMsg.dob, out shortDate) ? GetShortDate(shortDate) : string.Empty));
+                            writer.WriteLine(string.Format("PID|{0}|{1}^{2}|{3}", _patientResponseMsg.patientId, _patientResponseMsg.lastName, _patientResponseMsg.firstName, DateTime.TryParse(_patientResponseMsg.dob, out birthDate) ? GetShortDate(birthDate) : string.Empty));
                         }
 
                         OnExtensionStatusChanged(new EvveTix.BridgeShared.StatusChangedEventArgs(EvveTix.BridgeShared.StatusChangedEventArgs.eStatus.ExecuteSucceeded, "Patient demographics exported."));
