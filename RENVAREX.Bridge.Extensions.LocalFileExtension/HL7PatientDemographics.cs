@@ -236,13 +236,11 @@ namespace RENVAREX.Bridge.Extensions.LocalFileExtension {
         /// calendar.
         /// </summary>
         private string GetFormattedDate(DateTime originalDate) {
-            string formattedDate = "yyyyMMddHHmmss";
-            return originalDate.ToString(formattedDate);
+            return originalDate.ToString("yyyyMMddHHmmss");
         }
 
         private string GetShortDate(DateTime originalDate) {
-            string formattedDate = "yyyyMMdd";
-            return originalDate.ToString(formattedDate);
+            return originalDate.ToString("yyyyMMdd");
         }
     }
 }

@@ -42,8 +42,6 @@ namespace RENVAREX.Bridge.Extensions.LocalFileExtension {
         }
 
         private void btnHL7ExportPath_Click(object sender, RoutedEventArgs e) {
-            string selection = string.Empty;
-
             var fbd = new System.Windows.Forms.FolderBrowserDialog();
             fbd.Description = "Choose an HL7 Export Path";
             fbd.ShowNewFolderButton = true;
