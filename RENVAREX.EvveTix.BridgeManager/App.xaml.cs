@@ -127,7 +127,7 @@ namespace RENVAREX.EvveTix.BridgeManager
             // for the forwarded arguments.
             var actionMgrHelper = new ActionManagerHelper();
             // Convert the IList argument back to the expected array of command line arguments.
-            actionMgrHelper.InitializeApp(((System.Collections.Generic.IEnumerable<string>)args).Cast<string>().ToArray());
+            actionMgrHelper.InitializeApp(args.ToArray());
 
             message = "***End of subsequent invocation***";
             _Logger.Info(message);

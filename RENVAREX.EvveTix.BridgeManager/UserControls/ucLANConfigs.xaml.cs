@@ -90,7 +90,7 @@ namespace RENVAREX.EvveTix.BridgeManager.UserControls
 					psiLANConfigs.Arguments =  "/Mode:Receiver";
 				}
 
-				Process ps = Process.Start(psiLANConfigs);
+				Process.Start(psiLANConfigs);
 
 				this.Cursor = System.Windows.Input.Cursors.Arrow;
 
