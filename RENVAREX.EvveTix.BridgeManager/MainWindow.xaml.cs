@@ -547,8 +547,8 @@ namespace RENVAREX.EvveTix.BridgeManager
             }
             catch (Exception ex)
             {
-                string lcMessage4 = string.Format("{0}.{1} exception: {2}-{3}", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name, ex.Source, ex.Message);
-                _Logger.Error(lcMessage4);
+                string lcErrorMessage = string.Format("{0}.{1} exception: {2}-{3}", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name, ex.Source, ex.Message);
+                _Logger.Error(lcErrorMessage);
             }
         }
 

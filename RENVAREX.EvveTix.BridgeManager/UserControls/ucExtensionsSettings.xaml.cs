@@ -46,11 +46,11 @@ namespace RENVAREX.EvveTix.BridgeManager.UserControls
 			}
 			catch (Exception exc)
 			{
-				var msg2 = string.Format("{0}.{1} exception: {2}-{3}", MethodInfo.GetCurrentMethod().ReflectedType.Name,
+				var errMsg = string.Format("{0}.{1} exception: {2}-{3}", MethodInfo.GetCurrentMethod().ReflectedType.Name,
 					MethodInfo.GetCurrentMethod().Name, exc.Source, exc.Message);
 
 
-				_Logger.Error(msg2);
+				_Logger.Error(errMsg);
 			}
 		}
 
@@ -91,11 +91,11 @@ namespace RENVAREX.EvveTix.BridgeManager.UserControls
 			}
 			catch (Exception exc)
 			{
-				var msg2 = string.Format("{0}.{1} exception: {2}-{3}", MethodInfo.GetCurrentMethod().ReflectedType.Name,
+				var errMsg = string.Format("{0}.{1} exception: {2}-{3}", MethodInfo.GetCurrentMethod().ReflectedType.Name,
 					MethodInfo.GetCurrentMethod().Name, exc.Source, exc.Message);
 
 
-				_Logger.Error(msg2);
+				_Logger.Error(errMsg);
 			}
 		}
 
@@ -163,11 +163,11 @@ namespace RENVAREX.EvveTix.BridgeManager.UserControls
 			}
 			catch (Exception exc)
 			{
-				var msg2 = string.Format("{0}.{1} exception: {2}-{3}", MethodInfo.GetCurrentMethod().ReflectedType.Name,
+				var errMsg = string.Format("{0}.{1} exception: {2}-{3}", MethodInfo.GetCurrentMethod().ReflectedType.Name,
 					MethodInfo.GetCurrentMethod().Name, exc.Source, exc.Message);
 
 
-				_Logger.Error(msg2);
+				_Logger.Error(errMsg);
 			}
 		}
 	}
