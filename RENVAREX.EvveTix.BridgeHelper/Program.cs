@@ -1,4 +1,4 @@
-// RENVAREX.EvveTix.BridgeHelper.exe, the helper program that 007's SystemHelper.MainRestart
+// RENVAREX.EvveTix.BridgeHelper.exe, the helper program that SystemHelper.MainRestart
 // starts, from the install folder, to restart the tray program once settings are saved:
 //
 //   RENVAREX.EvveTix.BridgeHelper.exe /ActionType:Restart /ProcessName:<process name>
