@@ -47,8 +47,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         /// <param name="profile">The current profile with filter rules</param>
         public FilterBuilder(ConfigProfileBase profile)
         {
-            String finecalled = "Method " + System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name + " called.";
-            _Logger.Info(finecalled);
+            String logMsg = "Method " + System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name + " called.";
+            _Logger.Info(logMsg);
 
             _profile = profile;
             InitializeComponent();
@@ -63,8 +63,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         /// <param name="data">The status message</param>
         private void UpdateScreenOnUIThread(string data)
         {
-            String finecalled = "Method " + System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name + " called.";
-            _Logger.Info(finecalled);
+            String logMsg = "Method " + System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name + " called.";
+            _Logger.Info(logMsg);
 
             // Each populate call queues its own work at Normal priority, so its status line is
             // appended after this one. The order in tbStatusText is this message, then "Common
@@ -78,8 +78,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         /// </summary>
         private void PopulateCommonFileTypes()
         {
-            String finecalled = "Method " + System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name + " called.";
-            _Logger.Info(finecalled);
+            String logMsg = "Method " + System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name + " called.";
+            _Logger.Info(logMsg);
 
             // When there are no file types, nothing is queued, so the combo box stays empty and no
             // refresh message is added.
@@ -97,8 +97,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         /// <param name="message">The message</param>
         private void PopulateCommonFileTypesOnUIThread(string message)
         {
-            String finecalled = "Method " + System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name + " called.";
-            _Logger.Info(finecalled);
+            String logMsg = "Method " + System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name + " called.";
+            _Logger.Info(logMsg);
 
             cmbFileTypes.ItemsSource = _cft.FileTypes;
             tbStatusText.Text += message;
@@ -108,8 +108,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         /// </summary>
         private void PopulateFilterRules()
         {
-            String finecalled = "Method " + System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name + " called.";
-            _Logger.Info(finecalled);
+            String logMsg = "Method " + System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name + " called.";
+            _Logger.Info(logMsg);
 
             // When the profile or its rule list is null, nothing is queued. The ListView then has
             // no source, and the status line gets no "populated" message.

@@ -43,8 +43,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                               AppExtRuntimeContext runtimeContext,
                               FileWorkFlowItem fileWFItem)
         {
-            String methodESignature = String.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
             _sharedConfigSettings = sharedConfigSettings;
             _extConfigSettings = extensionConfigSettings;
@@ -68,8 +68,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
         private void PopulatePatientsUserControl(bool refresh)
         {
-            String methodESignature = String.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
             tbStatusText.Text = "Refreshing today's encounters.\n";
             // The server call runs off the UI thread so the window is not blocked while the
@@ -83,8 +83,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         /// </summary>
         private void PopulatePatientsWorker(object state)
         {
-            String methodESignature = String.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
             bool refresh = Convert.ToBoolean(state);
             // This field is written here and read on the UI thread in UpdatePatientsOnUIThread.
@@ -106,8 +106,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
         private void UpdatePatientsOnUIThread(String data)
         {
-            String methodESignature = String.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
             //Populate the patients in the list view.
             ucPatients.DataContext = _todaysEncounters;
@@ -118,8 +118,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
         private void PopulateFilesUserControl()
         {
-            String methodESignature = String.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
             //Populate the file fileWFItem
             ucFileWorkFlowItem.DataContext = _fileWorkFlowItem;
@@ -128,8 +128,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
         private void PopulateUserDeviceProfile()
         {
-            String methodESignature = String.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
             ucReadOnlyProfile.DataContext = _fileWorkFlowItem.UserConfigProfile;
         }
@@ -145,8 +145,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
         private void SendFiles_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            String methodESignature = String.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
             // SendFiles_CanExecute only enables this command when an item is selected, so the cast
             // target is not null here.
@@ -191,8 +191,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
         private void OnSendFiles(SendFilesEventArgs args)
         {
-            String methodESignature = String.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
             // Copy the delegate first so a handler that unsubscribes during the call, as the
             // folder watcher's handler does, cannot null it between the check and the invoke.
             SendFilesDelegate sendHandler = SendFilesEvent;
@@ -204,8 +204,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
         private void OnCancelSend(SendFilesEventArgs args)
         {
-            String methodESignature = String.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
             CancelSendDelegate cancelHandler = CancelSendEvent;
             if (cancelHandler != null)
             {

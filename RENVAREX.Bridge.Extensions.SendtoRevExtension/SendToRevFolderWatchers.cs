@@ -54,8 +54,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         public SendToRevFolderWatchers(SharedConfigSettings sharedSettings, AppExtRuntimeContext extContext)
                                       :base(sharedSettings, extContext)
         {
-            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
             _extConfigSettings = new ConfigSettings();
             _displayManager = new DisplayManager(this.SharedConfigSettings, _extConfigSettings, this.ExtensionRuntimeContext);
@@ -63,9 +63,9 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
         public override bool IsConfigured()
         {
-            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name,
+            String message = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name,
                                         MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            _Logger.Info(message);
 
             // Reports only the extension's own settings; the shared service settings are checked
             // in CanExecute.
@@ -74,11 +74,11 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
         public override void Configure()
         {
-            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
             //Raise the event that the extension is being configured...
-            OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.Configure, methodESignature));
+            OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.Configure, message));
 
             DisplayConfigHelper configHelper = new DisplayConfigHelper(this.SharedConfigSettings, _extConfigSettings, ExtensionRuntimeContext);
             configHelper.DisplayConfigurationDialog();
@@ -86,8 +86,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
         public override bool CanExecute()
         {
-            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
             //Check that all of the configuration is set and valid in the ExtensionConfigSettings...
             if (_extConfigSettings == null || _extConfigSettings.UserConfigProfilesManager.ConfigProfiles == null || 
@@ -95,28 +95,28 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             {
                 // With no profiles the message is replaced, not appended, so the check below still
                 // sees it as non-empty and reports an error.
-                methodESignature = "No User Profiles to load and run, so File Upload Extension will not run.\n";
-                _Logger.Info(methodESignature);
+                message = "No User Profiles to load and run, so File Upload Extension will not run.\n";
+                _Logger.Info(message);
                 _canExecute = false;
             }
             else
             {
                 // Problems are collected as text; an empty string at the end means every check
                 // passed.
-                methodESignature = string.Empty;
+                message = string.Empty;
                 //Check the Settings being used from the Shared Settings...must have the UserName, Password & LocationId for the bridge service...
                 if (SharedConfigSettings.UserServiceSettingsManager.SelectedBridgeServiceSetting != null)
                 {
                     if (string.IsNullOrEmpty(SharedConfigSettings.UserServiceSettingsManager.SelectedBridgeServiceSetting.Username))
-                        methodESignature += "The RevIntegrator for Imaging Setting called Username must be configured.\n";
+                        message += "The RevIntegrator for Imaging Setting called Username must be configured.\n";
                     if (String.IsNullOrEmpty(SharedConfigSettings.UserServiceSettingsManager.SelectedBridgeServiceSetting.Password))
-                        methodESignature += "The RevIntegrator for Imaging Setting called Password must be configured.\n";
+                        message += "The RevIntegrator for Imaging Setting called Password must be configured.\n";
                     if (String.IsNullOrEmpty(SharedConfigSettings.UserServiceSettingsManager.SelectedBridgeServiceSetting.LocationId))
-                        methodESignature += "The RevIntegrator for Imaging Setting called LocationId must be configured.\n";
+                        message += "The RevIntegrator for Imaging Setting called LocationId must be configured.\n";
                 }
                 else
                 {
-                    methodESignature += String.Format("File Uploading can NOT execute because the RevIntegrator for Imaging Settings must be configured. \n");
+                    message += String.Format("File Uploading can NOT execute because the RevIntegrator for Imaging Settings must be configured. \n");
                 }
 
                 //Check that each profile set is valid...
@@ -124,27 +124,27 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                 {
                     if (!profile.Validate())
                     {
-                        methodESignature += "The Profile named " + profile.Name + " is invalid and must be updated. \n";
-                        methodESignature += profile.ValidationError + " \n";
+                        message += "The Profile named " + profile.Name + " is invalid and must be updated. \n";
+                        message += profile.ValidationError + " \n";
                     }
                 }
             }
 
             //OK we passed all the checks, so CanExecute is true...otherwise report what is wrong and set that canExecute is false...
-            if (String.IsNullOrEmpty(methodESignature))
+            if (String.IsNullOrEmpty(message))
             {
                 _canExecute = true;
-                methodESignature = "CanExecute this Extension.";
-                _Logger.Info(methodESignature);
+                message = "CanExecute this Extension.";
+                _Logger.Info(message);
                 //Raise the event...
-                OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.CanExecute, methodESignature));
+                OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.CanExecute, message));
             }
             else
             {
                 _canExecute = false;
-                _Logger.Error(methodESignature);
+                _Logger.Error(message);
                 //Raise the event...
-                OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.Error, methodESignature));
+                OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.Error, message));
             }
 
             return _canExecute;
@@ -152,8 +152,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
         public override void Initialize()
         {
-            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
             // With no profiles nothing is created. Cleanup's null checks rely on that, and Execute
             // does nothing either way.
@@ -190,25 +190,25 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                 });
             }
 
-            methodESignature = "Queues, controllers and folder watchers are all initialized.";
-            _Logger.Info(methodESignature);
-            OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.Initialize, methodESignature));
+            message = "Queues, controllers and folder watchers are all initialized.";
+            _Logger.Info(message);
+            OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.Initialize, message));
         }
 
         public override void Execute()
         {
-            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
-            methodESignature = "SendToRev Folder Watchers has been executed.";
+            message = "SendToRev Folder Watchers has been executed.";
             // Reports the Initialize status, not a separate execute status.
-            OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.Initialize, methodESignature));
+            OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.Initialize, message));
         }
 
         public override void Cleanup()
         {
-            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
             //Shutdown the SendToRevQueue...
             if (_preProcessQueue != null && _processQueue != null && _postProcessQueue!=null)
@@ -218,23 +218,23 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                 _preProcessQueue.CompleteAdding();
                 _processQueue.CompleteAdding();
                 _postProcessQueue.CompleteAdding();
-                methodESignature = "CompleteAdding method called for each queue.";
-                _Logger.Info(methodESignature);
+                message = "CompleteAdding method called for each queue.";
+                _Logger.Info(message);
             }
 
             //Wait for the consumer tasks to finish...
             if (_preProcessConsumerTask != null && _processConsumerTask != null && _postProcessConsumerTask != null)
             {
                 Task.WaitAll(new[] { _preProcessConsumerTask, _processConsumerTask, _postProcessConsumerTask });
-                methodESignature = "All concurrent Tasks have completed.";
-                _Logger.Info(methodESignature);
+                message = "All concurrent Tasks have completed.";
+                _Logger.Info(message);
             }
 
             //Shutdown the file watchers...
             if (_folderWatchers != null)
             {
-                methodESignature = "Disposing the FolderWatchers and all of the FileSystemWatchers therein.";
-                _Logger.Info(methodESignature);
+                message = "Disposing the FolderWatchers and all of the FileSystemWatchers therein.";
+                _Logger.Info(message);
                 // The watchers are disposed only after the consumers finish.
                 _folderWatchers.Dispose();
             }
@@ -247,8 +247,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         /// </summary>
         private void PreProcessQueue_ItemStatusChangedEvent(SendToRevQueue sender, WorkFlowItemEventArgs e)
         {
-            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
             IWorkFlowItem wfItem = e.WorkFlowItem;
 
@@ -261,8 +261,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                     DisplaySendFilesPopup(fileWFItem);
                 }
 
-                methodESignature = string.Format("File WorkFlow Item created for file: {0}  and added to the first queue.", fileWFItem.FullFilename);
-                OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.ItemAdded, methodESignature));
+                message = string.Format("File WorkFlow Item created for file: {0}  and added to the first queue.", fileWFItem.FullFilename);
+                OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.ItemAdded, message));
             }
         }
 
@@ -274,8 +274,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         /// </summary>
         private void PreProcess_SendFilesEventHandler(object sender, SendFilesEventArgs args)
         {
-            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
             IWorkFlowItem wfItem = args.FileWorkFlowItem;
             FileWorkFlowItem fileWFItem = args.FileWorkFlowItem;
@@ -295,15 +295,15 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                     _displayManager.RemoveWindowforDisplay(spf);
                     spf.Close();
 
-                    methodESignature = string.Format("File WorkFlow Item metadata collected for file: {0} and added to the second queue.", fileWFItem.FullFilename);
-                    OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.ItemAdded, methodESignature));
+                    message = string.Format("File WorkFlow Item metadata collected for file: {0} and added to the second queue.", fileWFItem.FullFilename);
+                    OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.ItemAdded, message));
                 }
             }
             catch (Exception ex)
             {
-                methodESignature = String.Format("{0}.{1} exception: {2}-{3}", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name, ex.Source, ex.Message);
-                _Logger.Error(methodESignature);
-                OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.Error, methodESignature));
+                message = String.Format("{0}.{1} exception: {2}-{3}", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name, ex.Source, ex.Message);
+                _Logger.Error(message);
+                OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.Error, message));
             }
         }
 
@@ -313,8 +313,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         /// </summary>
         private void PreProcess_CancelSendFilesEventHandler(object sender, SendFilesEventArgs args)
         {
-            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
             FileWorkFlowItem fileWFItem = args.FileWorkFlowItem;
             FileWorkFlowItem fwfi = args.FileWorkFlowItem;
@@ -325,9 +325,9 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             ((IWorkFlowItem)fileWFItem).CurrentStatus = WorkflowItemStatuses.CANCELLED;
             _displayManager.RemoveWindowforDisplay(spf);
             spf.Close();
-            methodESignature = String.Format("Uploading file: {0} was cancelled.", fwfi.FullFilename);
-            _Logger.Info(methodESignature);
-            OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.ItemCancelled, methodESignature));
+            message = String.Format("Uploading file: {0} was cancelled.", fwfi.FullFilename);
+            _Logger.Info(message);
+            OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.ItemCancelled, message));
         }
 
         /// <summary>
@@ -336,8 +336,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         /// </summary>
         private void DisplaySendFilesPopup(FileWorkFlowItem fileWFItem)
         {
-            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
             Dispatcher uiDispatcher = System.Windows.Application.Current.Dispatcher;
             if (uiDispatcher.CheckAccess())
@@ -355,8 +355,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
         private void DisplaySendFilesPopupWorker(FileWorkFlowItem fileWFItem)
         {
-            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
             // Both handlers are attached before the window is handed to the display manager, so a
             // fast click cannot be missed.
@@ -371,8 +371,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         /// </summary>
         private void ProcessQueue_ItemStatusChangedEvent(SendToRevQueue sender, WorkFlowItemEventArgs e)
         {
-            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
             IWorkFlowItem wfItem = e.WorkFlowItem;
 
@@ -388,8 +388,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
         private void DisplayUploadingPopup(FileWorkFlowItem fileWFItem)
         {
-            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
             Dispatcher uiDispatcher = System.Windows.Application.Current.Dispatcher;
             if (uiDispatcher.CheckAccess())
@@ -407,8 +407,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
         private void DisplayUploadingPopupWorker(FileWorkFlowItem fileWFItem)
         {
-            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
             // Topmost keeps progress visible over other windows. This window is not tracked by the
             // display manager.
             UploadingPopup uploadingPopup = new UploadingPopup(this.SharedConfigSettings, _extConfigSettings, this.ExtensionRuntimeContext, fileWFItem) { Topmost = true };
@@ -422,8 +422,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         /// </summary>
         private void UploadingPopup_FileUploadedEvent(object sender, SendFilesEventArgs args)
         {
-            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
             IWorkFlowItem wfItem = args.FileWorkFlowItem;
             wfItem.CurrentStatus = WorkflowItemStatuses.POSTPROCESSNEEDED;
@@ -436,8 +436,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         /// </summary>
         private void PostProcessQueue_ItemStatusChangedEvent(SendToRevQueue sender, WorkFlowItemEventArgs e)
         {
-            String methodESignature = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
-            _Logger.Info(methodESignature);
+            String message = String.Format("Method {0}.{1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
+            _Logger.Info(message);
 
             FileWorkFlowItem fileWFItem = e.WorkFlowItem as FileWorkFlowItem;
             if (fileWFItem != null)
@@ -452,9 +452,9 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                 catch (Exception ex)
                 {
                     fileWFItem.CurrentStatus = WorkflowItemStatuses.ERROR;
-                    methodESignature = String.Format("{0}.{1} exception: {2}-{3}", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name, ex.Source, ex.Message);
-                    _Logger.Error(methodESignature);
-                    OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.Error, methodESignature));
+                    message = String.Format("{0}.{1} exception: {2}-{3}", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name, ex.Source, ex.Message);
+                    _Logger.Error(message);
+                    OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.Error, message));
                 }
             }
         }
