@@ -371,15 +371,15 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                     //Create a nameless Profile
 
 
-                    DeviceConfigProfile profile1 = new DeviceConfigProfile();
-                    profile1.Name = "New blank profile";
-                    profile1.ProfileType = ProfileType.USER;
-                    profile1.ContentSourceType = ContentSourceType.DEVICE;
-                    profile1.WorkflowTest = new WorkflowTest();
-                    _userProfile = profile1;
+                    DeviceConfigProfile blankProfile = new DeviceConfigProfile();
+                    blankProfile.Name = "New blank profile";
+                    blankProfile.ProfileType = ProfileType.USER;
+                    blankProfile.ContentSourceType = ContentSourceType.DEVICE;
+                    blankProfile.WorkflowTest = new WorkflowTest();
+                    _userProfile = blankProfile;
 
                     //Add to list
-                    _extConfigSettings.UserConfigProfilesManager.ConfigProfiles.Add(profile1);
+                    _extConfigSettings.UserConfigProfilesManager.ConfigProfiles.Add(blankProfile);
 
                 }
 

@@ -109,7 +109,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             // branch.
             if (wvFilePreview.IsEnabled && mimeType.ToUpper().Contains("IMAGE/"))
             {
-                var mimeType2 = MimeMapping.GetMimeMapping(fileFullpath) ?? "application/octet-stream";
+                var dataMimeType = MimeMapping.GetMimeMapping(fileFullpath) ?? "application/octet-stream";
 
                 // The whole file is read into memory and base64-encoded, which is about 4/3 of its
                 // size; for example, 3 MB becomes about 4 MB of text.
@@ -117,14 +117,14 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                 string html = @"
 <!DOCTYPE html><html><head><style>img {  height: 100vh;  width: 100%;  object-fit: contain;}</style></head>
 <body>   
-<img class='img' src='data: " + mimeType2 + ";base64," + img + "' ></body>";
+<img class='img' src='data: " + dataMimeType + ";base64," + img + "' ></body>";
 
                 wvFilePreview.Visibility = Visibility.Visible;
                 wvFilePreview.NavigateToString(html);
             }
             else if (wvFilePreview.IsEnabled && mimeType.ToUpper().Contains("DICOM"))
             {
-                var res1 = Properties.Resources.DicomViewer;
+                var dicomViewer = Properties.Resources.DicomViewer;
 
                 string img = Convert.ToBase64String(File.ReadAllBytes(fileFullpath));
 
@@ -132,7 +132,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                 wvFilePreview.Visibility = Visibility.Visible;
                 // The DicomViewer resource must contain the literal token {{img}}; without it the
                 // viewer is loaded with no scan data.
-                wvFilePreview.NavigateToString(res1.Replace("{{img}}", img));
+                wvFilePreview.NavigateToString(dicomViewer.Replace("{{img}}", img));
             }
             else if (wbBrowser.IsEnabled)
             {
@@ -273,11 +273,11 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             get
             {
                 // This reads the non-public IsDisposed property of Window through reflection.
-                PropertyInfo field = typeof(Window).GetProperty(
+                PropertyInfo property = typeof(Window).GetProperty(
                     "IsDisposed",
                     BindingFlags.NonPublic | BindingFlags.Instance);
 
-                return (bool)field.GetValue(this);
+                return (bool)property.GetValue(this);
             }
         }
         #endregion

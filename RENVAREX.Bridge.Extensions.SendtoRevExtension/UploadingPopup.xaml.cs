@@ -125,8 +125,8 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             {
                 // Every failure, including a bad cast or missing setting, lands here and offers a
                 // resend instead of crashing the worker thread.
-                string naMessage = string.Format("Source {0}-Message {1}", ex.Source, ex.Message);
-                _Logger.Error(naMessage);
+                string errorMessage = string.Format("Source {0}-Message {1}", ex.Source, ex.Message);
+                _Logger.Error(errorMessage);
                 base.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<string>(UpdatePopupFromException), string.Format("{0}", ex.Message));
             }
         }

@@ -14,23 +14,23 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.Commands
 
         static FilePreviewCommands()
         {
-            InputGestureCollection myFilePreviewCommands = new InputGestureCollection();
+            InputGestureCollection sendFileGestures = new InputGestureCollection();
             // Alt+S, Alt+X and Alt+D are also used by SendToRevCommands; which command wins
             // depends on where the key is routed and which bindings are in scope.
-            myFilePreviewCommands.Add(new KeyGesture(Key.S, ModifierKeys.Alt, "Alt+S"));
+            sendFileGestures.Add(new KeyGesture(Key.S, ModifierKeys.Alt, "Alt+S"));
             SendFile = new RoutedUICommand("Send File", "Send File",
-                typeof(FilePreviewCommands), myFilePreviewCommands);
+                typeof(FilePreviewCommands), sendFileGestures);
 
-            InputGestureCollection myFilePreviewCommands1 = new InputGestureCollection();
-            myFilePreviewCommands1.Add(new KeyGesture(Key.X, ModifierKeys.Alt, "Alt+X"));
+            InputGestureCollection closeFilePreviewGestures = new InputGestureCollection();
+            closeFilePreviewGestures.Add(new KeyGesture(Key.X, ModifierKeys.Alt, "Alt+X"));
             // The display text ends with a trailing space while the name does not.
             CloseFilePreview = new RoutedUICommand("Close File Preview ", "Close File Preview",
-                typeof(FilePreviewCommands), myFilePreviewCommands1);
+                typeof(FilePreviewCommands), closeFilePreviewGestures);
 
-            InputGestureCollection myFilePreviewCommands2 = new InputGestureCollection();
-            myFilePreviewCommands2.Add(new KeyGesture(Key.D, ModifierKeys.Alt, "Alt+D"));
+            InputGestureCollection deleteFileGestures = new InputGestureCollection();
+            deleteFileGestures.Add(new KeyGesture(Key.D, ModifierKeys.Alt, "Alt+D"));
             DeleteFile = new RoutedUICommand("Delete File", "Delete File",
-                typeof(FilePreviewCommands), myFilePreviewCommands2);
+                typeof(FilePreviewCommands), deleteFileGestures);
         }
     }
 }

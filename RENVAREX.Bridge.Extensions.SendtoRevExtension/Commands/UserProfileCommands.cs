@@ -19,26 +19,26 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.Commands
         /// </summary>
         static UserProfileCommands()
         {
-            InputGestureCollection inputs = new InputGestureCollection();
+            InputGestureCollection addUserProfileGestures = new InputGestureCollection();
             // The display string is what menus show beside the command text; it does not change
             // which keys trigger it.
-            inputs.Add(new KeyGesture(Key.A, ModifierKeys.Alt, "Alt+A"));
+            addUserProfileGestures.Add(new KeyGesture(Key.A, ModifierKeys.Alt, "Alt+A"));
             // The owner type plus name identify the command, so renaming it can break command
             // bindings that reference it.
-            _addUserProfile = new RoutedUICommand("Add User Profile", "Add User Profile", typeof(UserProfileCommands), inputs);
+            _addUserProfile = new RoutedUICommand("Add User Profile", "Add User Profile", typeof(UserProfileCommands), addUserProfileGestures);
 
 
-            InputGestureCollection inputs2 = new InputGestureCollection();
-            inputs2.Add(new KeyGesture(Key.R, ModifierKeys.Alt, "Alt+R"));
-            _refreshProfiles = new RoutedUICommand("Refresh User Profiles", "Refresh User Profiles", typeof(UserProfileCommands), inputs2);
+            InputGestureCollection refreshProfilesGestures = new InputGestureCollection();
+            refreshProfilesGestures.Add(new KeyGesture(Key.R, ModifierKeys.Alt, "Alt+R"));
+            _refreshProfiles = new RoutedUICommand("Refresh User Profiles", "Refresh User Profiles", typeof(UserProfileCommands), refreshProfilesGestures);
 
-            InputGestureCollection inputs3 = new InputGestureCollection();
-            inputs3.Add(new KeyGesture(Key.D, ModifierKeys.Alt, "Alt+D"));
-            _deleteUserProfile = new RoutedUICommand("Delete User Profile", "Delete User Profile", typeof(UserProfileCommands), inputs3);
+            InputGestureCollection deleteUserProfileGestures = new InputGestureCollection();
+            deleteUserProfileGestures.Add(new KeyGesture(Key.D, ModifierKeys.Alt, "Alt+D"));
+            _deleteUserProfile = new RoutedUICommand("Delete User Profile", "Delete User Profile", typeof(UserProfileCommands), deleteUserProfileGestures);
 
-            InputGestureCollection inputs4 = new InputGestureCollection();
-            inputs4.Add(new KeyGesture(Key.S, ModifierKeys.Alt, "Alt+S"));
-            _saveProfile = new RoutedUICommand("Save User Profile", "Save User Profile", typeof(UserProfileCommands), inputs4);
+            InputGestureCollection saveUserProfileGestures = new InputGestureCollection();
+            saveUserProfileGestures.Add(new KeyGesture(Key.S, ModifierKeys.Alt, "Alt+S"));
+            _saveProfile = new RoutedUICommand("Save User Profile", "Save User Profile", typeof(UserProfileCommands), saveUserProfileGestures);
         }
 
         #region PublicCommands

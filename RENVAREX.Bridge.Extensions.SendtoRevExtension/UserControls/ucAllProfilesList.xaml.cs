@@ -126,14 +126,14 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
                     //Create a nameless Profile
 
 
-                    DeviceConfigProfile profile1 = new DeviceConfigProfile();
-                    profile1.Name = "New blank profile";
-                    profile1.ProfileType = ProfileType.USER;
-                    profile1.ContentSourceType = ContentSourceType.DEVICE;
-                    profile1.WorkflowTest = new WorkflowTest();
+                    DeviceConfigProfile blankProfile = new DeviceConfigProfile();
+                    blankProfile.Name = "New blank profile";
+                    blankProfile.ProfileType = ProfileType.USER;
+                    blankProfile.ContentSourceType = ContentSourceType.DEVICE;
+                    blankProfile.WorkflowTest = new WorkflowTest();
 
                     //Add to list
-                    ExtensionConfigSettings.UserConfigProfilesManager.ConfigProfiles.Add(profile1);
+                    ExtensionConfigSettings.UserConfigProfilesManager.ConfigProfiles.Add(blankProfile);
 
                 }
 

@@ -33,14 +33,14 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
 
             if (fileItem != null && File.Exists(fileItem.FullFilename))
             {
-                var proc1 = new ProcessStartInfo();
-                proc1.FileName = fileItem.FullFilename;
+                var startInfo = new ProcessStartInfo();
+                startInfo.FileName = fileItem.FullFilename;
                 // Shell execute opens the file in the program associated with its extension. With
                 // no associated program Start throws; that is logged, not rethrown.
-                proc1.UseShellExecute = true;
+                startInfo.UseShellExecute = true;
                 try
                 {
-                    Process.Start(proc1);
+                    Process.Start(startInfo);
                 }
                 catch (System.Exception ex)
                 {

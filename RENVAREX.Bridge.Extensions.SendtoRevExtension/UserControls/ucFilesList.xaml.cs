@@ -370,10 +370,10 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
 
             // Expects to be hosted in a PrepareFilesForUpload window. GetWindow returns null when
             // the control is not in a window, and then this reports no encounter.
-            PrepareFilesForUpload PFFU = (PrepareFilesForUpload)Window.GetWindow(this);
-            if (PFFU != null)
+            PrepareFilesForUpload hostWindow = (PrepareFilesForUpload)Window.GetWindow(this);
+            if (hostWindow != null)
             {
-                if (PFFU.PatientEncounter != null)
+                if (hostWindow.PatientEncounter != null)
                 {
                     returnVal = true;
                 }
@@ -388,12 +388,12 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
             _Logger.Info(methodHeader);
 
             // Returns null under the same conditions where HasPatientEncounter returns false.
-            PrepareFilesForUpload PFFU = (PrepareFilesForUpload)Window.GetWindow(this);
-            if (PFFU != null)
+            PrepareFilesForUpload hostWindow = (PrepareFilesForUpload)Window.GetWindow(this);
+            if (hostWindow != null)
             {
-                if (PFFU.PatientEncounter != null)
+                if (hostWindow.PatientEncounter != null)
                 {
-                    return PFFU.PatientEncounter;
+                    return hostWindow.PatientEncounter;
                 }
             }
             return null;
