@@ -185,7 +185,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
 
                 // The config path is the assembly location with ".config" appended, e.g.
                 // "...\SendToRevExtension.dll.config".
-                string configFilename = Assembly.GetAssembly(base.GetType()).Location.ToString() + ".config";
+                string configFilename = Assembly.GetAssembly(base.GetType()).Location + ".config";
                 // With no config file the method returns quietly: profiles stay unloaded and no
                 // settings-changed event is raised.
                 if (File.Exists(configFilename))
@@ -272,7 +272,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             _Logger.Info(infoMsg);
             try
             {
-                string configFilename = Assembly.GetAssembly(base.GetType()).Location.ToString() + ".config";
+                string configFilename = Assembly.GetAssembly(base.GetType()).Location + ".config";
                 infoMsg = $"Attempting to save Extension config settings using filename: {configFilename}";
                 _Logger.Info(infoMsg);
                 if (File.Exists(configFilename))

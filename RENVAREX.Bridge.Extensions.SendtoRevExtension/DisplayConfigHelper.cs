@@ -61,7 +61,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             // Application.Current must exist, i.e. a WPF application is running in this process,
             // or this line throws.
             Dispatcher uiDispatcher = Application.Current.Dispatcher;
-            infoMsg = String.Format("DisplayConfigurationDialog method calling Application.Current.Dispatcher.CheckAccess");
+            infoMsg = "DisplayConfigurationDialog method calling Application.Current.Dispatcher.CheckAccess";
             _Logger.Info(infoMsg);
 
             if (uiDispatcher.CheckAccess())

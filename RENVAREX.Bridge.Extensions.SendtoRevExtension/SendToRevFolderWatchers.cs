@@ -116,7 +116,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
                 }
                 else
                 {
-                    message += String.Format("File Uploading can NOT execute because the RevIntegrator for Imaging Settings must be configured. \n");
+                    message += "File Uploading can NOT execute because the RevIntegrator for Imaging Settings must be configured. \n";
                 }
 
                 //Check that each profile set is valid...
@@ -317,15 +317,14 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
             _Logger.Info(message);
 
             FileWorkFlowItem fileWFItem = args.FileWorkFlowItem;
-            FileWorkFlowItem fwfi = args.FileWorkFlowItem;
 
             SendFilesPopup spf = (SendFilesPopup)sender;
             spf.CancelSendEvent -= PreProcess_CancelSendFilesEventHandler;
 
-            ((IWorkFlowItem)fileWFItem).CurrentStatus = WorkflowItemStatuses.CANCELLED;
+            fileWFItem.CurrentStatus = WorkflowItemStatuses.CANCELLED;
             _displayManager.RemoveWindowforDisplay(spf);
             spf.Close();
-            message = String.Format("Uploading file: {0} was cancelled.", fwfi.FullFilename);
+            message = String.Format("Uploading file: {0} was cancelled.", fileWFItem.FullFilename);
             _Logger.Info(message);
             OnExtensionStatusChanged(new StatusChangedEventArgs(StatusChangedEventArgs.eStatus.ItemCancelled, message));
         }

@@ -57,7 +57,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
         /// </summary>
         public static readonly DependencyProperty SharedConfigSettingProperty =
         DependencyProperty.Register("SharedConfigSetting", typeof(RENVAREX.EvveTix.BridgeShared.ConfigSettings.SharedConfigSettings), typeof(RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls.ucDeviceProfileDetails),
-          new FrameworkPropertyMetadata((RENVAREX.EvveTix.BridgeShared.ConfigSettings.SharedConfigSettings)null, FrameworkPropertyMetadataOptions.Inherits));
+          new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
 
         public ConfigSettings ExtensionConfigSettings
         {
@@ -70,7 +70,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
         /// </summary>
         public static readonly DependencyProperty ExtensionConfigSettingProperty =
         DependencyProperty.Register("ExtensionConfigSetting", typeof(RENVAREX.Bridge.Extensions.SendtoRevExtension.ConfigSettings), typeof(RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls.ucDeviceProfileDetails),
-          new FrameworkPropertyMetadata((RENVAREX.Bridge.Extensions.SendtoRevExtension.ConfigSettings)null, FrameworkPropertyMetadataOptions.Inherits));
+          new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
 
         public DeviceConfigProfile DeviceConfigProfile
         {
@@ -83,7 +83,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
         /// </summary>
         public static readonly DependencyProperty DeviceProfileProperty =
         DependencyProperty.Register("DeviceProfile", typeof(DeviceConfigProfile), typeof(RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls.ucDeviceProfileDetails),
-          new FrameworkPropertyMetadata((DeviceConfigProfile)null, FrameworkPropertyMetadataOptions.Inherits));
+          new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
 
         private EncounterTests _testsDialog = null;
         private WorkflowTest _workflowTest = null;

@@ -55,7 +55,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
         /// </summary>
         private void ExtensionCheck()
         {
-            if (Path.GetExtension(tbName.Text) != Path.GetExtension(((RENVAREX.EvveTix.BridgeShared.SendToRevUploadables.EncounterFileItem)this.DataContext).FullFilename.ToString()))
+            if (Path.GetExtension(tbName.Text) != Path.GetExtension(((RENVAREX.EvveTix.BridgeShared.SendToRevUploadables.EncounterFileItem)this.DataContext).FullFilename))
             {
                 lbExtensionChange.Visibility = Visibility.Visible;
             }
@@ -76,14 +76,14 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension.UserControls
             // "report.pdf".
             if (string.IsNullOrEmpty(Path.GetExtension(tbName.Text)))//Removed the extension name so we are going to put the original back on.
             {
-                tbName.Text = Path.ChangeExtension(tbName.Text, Path.GetExtension(((RENVAREX.EvveTix.BridgeShared.SendToRevUploadables.EncounterFileItem)this.DataContext).FullFilename.ToString()));
+                tbName.Text = Path.ChangeExtension(tbName.Text, Path.GetExtension(((RENVAREX.EvveTix.BridgeShared.SendToRevUploadables.EncounterFileItem)this.DataContext).FullFilename));
                 ExtensionCheck();
             }
             // This runs after the extension step, so an emptied box gets the full original file
             // name.
             if (string.IsNullOrEmpty(tbName.Text))//They removed all name and extension, put the original file name back
             {
-                tbName.Text = Path.GetFileName(((RENVAREX.EvveTix.BridgeShared.SendToRevUploadables.EncounterFileItem)this.DataContext).FullFilename.ToString());
+                tbName.Text = Path.GetFileName(((RENVAREX.EvveTix.BridgeShared.SendToRevUploadables.EncounterFileItem)this.DataContext).FullFilename);
                 ExtensionCheck();
             }
         }
