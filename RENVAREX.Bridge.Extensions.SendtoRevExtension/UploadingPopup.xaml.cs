@@ -41,7 +41,7 @@ namespace RENVAREX.Bridge.Extensions.SendtoRevExtension
         /// Only a service result equal to this text closes the popup automatically; any other
         /// result stays on screen.
         /// </summary>
-        private const string _successMsg = "SUCCESS";
+        private const string _successMsg = DeviceServiceHelper.SUCCESS_RESPONSE;
 
         /// <summary>
         /// The file item must carry a UserConfigProfile; the worker casts it to
