@@ -16,7 +16,7 @@ using log4net;
 using RENVAREX.EvveTix.BridgeShared;
 using RENVAREX.EvveTix.BridgeShared.SystemManager;
 
-using DR = RENVAREX.EvveTix.BridgeShared.LANConfigs.BroadcastReceiver;
+using BroadcastReceiver = RENVAREX.EvveTix.BridgeShared.LANConfigs.BroadcastReceiver;
 using ReceiverStatus = RENVAREX.EvveTix.BridgeShared.LANConfigs.ReceiverStatus;
 
 using System.Configuration; // needed for ConfigurationManager.AppSettings[]
@@ -238,7 +238,7 @@ namespace RENVAREX.EvveTix.DriveMapping
         /// </summary>
         /// <param name="sender">The BroadcastReceiver object</param>
         /// <param name="e">EventArgs</param>
-        private void Receiver_ReceivedDataEvent(DR sender, EventArgs e)
+        private void Receiver_ReceivedDataEvent(BroadcastReceiver sender, EventArgs e)
         {
             string logMessage = "Method " + MethodBase.GetCurrentMethod().ReflectedType.Name + "." + MethodBase.GetCurrentMethod().Name + " called.";
             _Logger.Info(logMessage);
@@ -278,14 +278,14 @@ namespace RENVAREX.EvveTix.DriveMapping
             // Assuming the data received was in the expected format,
             // transfer the data received into the user account
             // and network path fields for mapping.
-            string[] a = _mappingMgr.BroadcastReceiver.DataReceived.Split('|');
-            if (a != null && (a.Length == 2))
+            string[] parts = _mappingMgr.BroadcastReceiver.DataReceived.Split('|');
+            if (parts != null && (parts.Length == 2))
             {
                 // Transfer network user name part of path into User.Account.
-                _mappingMgr.MappedDrive.NetworkUserAccount.Username = a[0];
+                _mappingMgr.MappedDrive.NetworkUserAccount.Username = parts[0];
 
                 // Transfer remainder of path to mapping path.
-                _mappingMgr.MappedDrive.Sharename = a[1];
+                _mappingMgr.MappedDrive.Sharename = parts[1];
 
                 btnMapDrive.IsEnabled = true;
                 logMessage = "Select a drive letter and then click Map Drive to map " + _mappingMgr.MappedDrive.Sharename + " to a local drive letter.";
