@@ -11,21 +11,21 @@ namespace RENVAREX.EvveTix.LANConfigs
             
         private void App_Startup(object sender, StartupEventArgs e)
         {
-            MainWindow objMyService = null;
+            MainWindow mainWindow = null;
             // Configured before the window is built, so its constructor can already log.
             log4net.Config.XmlConfigurator.Configure();
 
             if(e.Args != null && e.Args.Length > 0)
             {
-                objMyService = new MainWindow(e);
+                mainWindow = new MainWindow(e);
             }
             else
             {
-                objMyService = new MainWindow();
+                mainWindow = new MainWindow();
             }
 
             // App.xaml sets no StartupUri, so only this call shows a window.
-            objMyService.Show();
+            mainWindow.Show();
         }
         
     }

@@ -6,23 +6,23 @@ namespace RENVAREX.EvveTix.LANConfigs
         static LANConfigCommands()
         {
             //define command parameters
-            InputGestureCollection SrvcStrt = new InputGestureCollection
+            InputGestureCollection startServiceGestures = new InputGestureCollection
             {
                 new KeyGesture(Key.A, ModifierKeys.Alt, "Alt+A")
             };
-            _startService = new RoutedUICommand("Start Service", "Start Service", typeof(LANConfigCommands), SrvcStrt);
+            _startService = new RoutedUICommand("Start Service", "Start Service", typeof(LANConfigCommands), startServiceGestures);
 
-            InputGestureCollection SrvcStop = new InputGestureCollection
+            InputGestureCollection stopServiceGestures = new InputGestureCollection
             {
                 new KeyGesture(Key.P, ModifierKeys.Alt, "Alt+P")
             };
-            _stopService = new RoutedUICommand("Stop Service", "Stop Service", typeof(LANConfigCommands), SrvcStop);
+            _stopService = new RoutedUICommand("Stop Service", "Stop Service", typeof(LANConfigCommands), stopServiceGestures);
 
-            InputGestureCollection LnchConfig = new InputGestureCollection
+            InputGestureCollection launchClientGestures = new InputGestureCollection
             {
                 new KeyGesture(Key.L, ModifierKeys.Alt, "Alt+L")
             };
-            _launchClient = new RoutedUICommand("Launch Client", "Launch Client", typeof(LANConfigCommands), LnchConfig);
+            _launchClient = new RoutedUICommand("Launch Client", "Launch Client", typeof(LANConfigCommands), launchClientGestures);
         }
         //Routed commmands available 
         private static RoutedUICommand _startService;

@@ -66,10 +66,10 @@ namespace RENVAREX.EvveTix.LANConfigs
                 if (runningProcess != null)
                 {
                     _Logger.Info(string.Format("{0} is currently running, the process will be terminated.", _lanConfigSettings.RevIntegratorforImagingAppName));
-                    Process[] p = Process.GetProcessesByName(_lanConfigSettings.RevIntegratorforImagingAppName);
-                    if (p != null && p.Length > 0)
+                    Process[] processes = Process.GetProcessesByName(_lanConfigSettings.RevIntegratorforImagingAppName);
+                    if (processes != null && processes.Length > 0)
                     {
-                        foreach (Process process in p)
+                        foreach (Process process in processes)
                         {
                             process.Kill();
                         }

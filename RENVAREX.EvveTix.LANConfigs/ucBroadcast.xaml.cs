@@ -178,11 +178,11 @@ namespace RENVAREX.EvveTix.LANConfigs
                 
                 // Reading MainModule can throw for processes this one cannot inspect; that ends up
                 // in the catch and the client is not launched.
-                var pros = Process.GetProcessesByName(appName).FirstOrDefault(p =>p.MainModule.FileName.Contains(appName));
+                var runningProcess = Process.GetProcessesByName(appName).FirstOrDefault(p =>p.MainModule.FileName.Contains(appName));
 
                 // When a matching client is already running, nothing is started and this
                 // application keeps running.
-                if (pros == null)
+                if (runningProcess == null)
                 {
                     //The application is not currently running, start it up
                     _Logger.Info(string.Format("{0} is not currently running, it will be started up",appName));
