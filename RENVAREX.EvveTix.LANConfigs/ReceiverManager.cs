@@ -96,7 +96,7 @@ namespace RENVAREX.EvveTix.LANConfigs
                 // Bind to local port.
                 int listeningPort = _lanConfigSettings.LANConfigBroadcastPort;
                 IPEndPoint listeningIPEndPoint = new IPEndPoint(IPAddress.Any, listeningPort);
-                EndPoint listeningEndPoint = (EndPoint)listeningIPEndPoint;
+                EndPoint listeningEndPoint = listeningIPEndPoint;
                 listeningSocket.Bind(listeningEndPoint);
 
                 byte[] data = new byte[1024];
