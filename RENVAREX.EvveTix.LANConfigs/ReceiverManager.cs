@@ -66,10 +66,10 @@ namespace RENVAREX.EvveTix.LANConfigs
                 if (runningProcess != null)
                 {
                     _Logger.Info(string.Format("{0} is currently running, the process will be terminated.", _lanConfigSettings.RevIntegratorforImagingAppName));
-                    Process[] p = Process.GetProcessesByName(_lanConfigSettings.RevIntegratorforImagingAppName);
-                    if (p != null && p.Length > 0)
+                    Process[] processes = Process.GetProcessesByName(_lanConfigSettings.RevIntegratorforImagingAppName);
+                    if (processes != null && processes.Length > 0)
                     {
-                        foreach (Process process in p)
+                        foreach (Process process in processes)
                         {
                             process.Kill();
                         }
@@ -96,7 +96,7 @@ namespace RENVAREX.EvveTix.LANConfigs
                 // Bind to local port.
                 int listeningPort = _lanConfigSettings.LANConfigBroadcastPort;
                 IPEndPoint listeningIPEndPoint = new IPEndPoint(IPAddress.Any, listeningPort);
-                EndPoint listeningEndPoint = (EndPoint)listeningIPEndPoint;
+                EndPoint listeningEndPoint = listeningIPEndPoint;
                 listeningSocket.Bind(listeningEndPoint);
 
                 byte[] data = new byte[1024];
