@@ -22,9 +22,7 @@ namespace RENVAREX.EvveTix.BridgeShared
             try
             {
                 bridgeClient lBridgeClient = CreateServiceClient(sharedConfigSettings);
-                string returnValue = lBridgeClient.getServerTime();
-
-                return returnValue;
+                return lBridgeClient.getServerTime();
             }
             catch (Exception ex)
             {

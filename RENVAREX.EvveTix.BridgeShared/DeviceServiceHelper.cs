@@ -33,9 +33,7 @@ namespace RENVAREX.EvveTix.BridgeShared
             {
                 UserServiceSetting lUserServiceSetting = sharedConfigSettings.UserServiceSettingsManager.SelectedDeviceServiceSetting;
                 deviceClient lDeviceClient = CreateServiceClient(sharedConfigSettings);
-                string lReturnValue = lDeviceClient.getServerTime(lUserServiceSetting.Username);
-
-                return lReturnValue;
+                return lDeviceClient.getServerTime(lUserServiceSetting.Username);
             }
             catch (Exception ex)
             {
@@ -55,9 +53,7 @@ namespace RENVAREX.EvveTix.BridgeShared
 
                 // LocationId is converted with Convert.ToInt64, so a non-numeric value throws
                 // FormatException, which is logged and rethrown.
-                encounterBasic[] lEncounterBasics = lDeviceClient.searchTodaysInProgressEncounters(Convert.ToInt64(lUserServiceSetting.LocationId), lUserServiceSetting.Username);
-
-                return lEncounterBasics;
+                return lDeviceClient.searchTodaysInProgressEncounters(Convert.ToInt64(lUserServiceSetting.LocationId), lUserServiceSetting.Username);
             }
             catch (Exception ex)
             {
@@ -154,9 +150,7 @@ namespace RENVAREX.EvveTix.BridgeShared
                 // The whole file is read into memory for the upload.
                 lFile.data = System.IO.File.ReadAllBytes(fileInfo.FullName);
 
-                string msgFromserver = lDeviceClient.saveEncounterFile(encounterId, masterTestId, deviceId, lFile, lUserServiceSetting.Username);
-
-                return msgFromserver;
+                return lDeviceClient.saveEncounterFile(encounterId, masterTestId, deviceId, lFile, lUserServiceSetting.Username);
 
             }
             catch (Exception ex)
@@ -177,8 +171,7 @@ namespace RENVAREX.EvveTix.BridgeShared
 
                 deviceClient lDeviceClient = CreateServiceClient(sharedConfigSettings);
 
-                deviceSession lDeviceSession = lDeviceClient.authenticate(username, password, locationId);
-                return lDeviceSession;
+                return lDeviceClient.authenticate(username, password, locationId);
 
             }
             catch (Exception ex)

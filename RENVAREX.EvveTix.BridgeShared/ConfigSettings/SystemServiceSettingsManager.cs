@@ -112,9 +112,7 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
                 }
                 using (StreamWriter w = System.IO.File.CreateText(FullFilename))
                 {
-                    var serializer = new JsonSerializer();
-                    string jsonObj = JsonConvert.SerializeObject(Settings, Formatting.Indented);
-                    w.Write(jsonObj);
+                    w.Write(JsonConvert.SerializeObject(Settings, Formatting.Indented));
                 }
                 message = "The System Service Settings file " + FullFilename + " was saved.";
                 _Logger.Info(message);

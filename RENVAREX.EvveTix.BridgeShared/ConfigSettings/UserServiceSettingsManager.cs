@@ -336,9 +336,7 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
                     ValidateAllSettings();
                     using (StreamWriter w = System.IO.File.CreateText(FullFilename))
                     {
-                        var serializer = new JsonSerializer();
-                        string jsonObj = JsonConvert.SerializeObject(UserSettings, Formatting.Indented);
-                        w.Write(jsonObj);
+                        w.Write(JsonConvert.SerializeObject(UserSettings, Formatting.Indented));
                     }
                     message = "The User Service Settings file " + FullFilename + " was saved.";
                     _Logger.Info(message);

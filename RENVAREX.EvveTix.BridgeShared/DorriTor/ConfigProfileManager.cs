@@ -367,8 +367,7 @@ namespace RENVAREX.EvveTix.BridgeShared.DorriTor
 							Formatting = Formatting.Indented,
 							TypeNameHandling = TypeNameHandling.Auto
 						};
-						string jsonString = JsonConvert.SerializeObject(ConfigProfiles, settings);
-						w.Write(jsonString);
+						w.Write(JsonConvert.SerializeObject(ConfigProfiles, settings));
 					}
 					_isSaved = true;
 				}

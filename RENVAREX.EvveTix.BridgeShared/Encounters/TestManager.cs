@@ -94,9 +94,7 @@ namespace RENVAREX.EvveTix.BridgeShared.Encounters
 
             try
             {
-                SharedConfigSettings sharedConfigs = _sharedConfigs;
-
-                _wfTemplateCategoryList = DeviceServiceHelper.ListWorkFlowTestTemplates(sharedConfigs, RefreshCache);
+                _wfTemplateCategoryList = DeviceServiceHelper.ListWorkFlowTestTemplates(_sharedConfigs, RefreshCache);
 
                 if (_wfTemplateCategoryList != null && _wfTemplateCategoryList.Count > 0)
                 {

@@ -84,7 +84,6 @@ namespace RENVAREX.EvveTix.BridgeShared.LANConfigs
         {
             string logMessage = String.Format("Class {0} Method {1} called.", MethodBase.GetCurrentMethod().ReflectedType.Name, MethodBase.GetCurrentMethod().Name);
             _Logger.Info(logMessage);
-            CancellationToken ct = _cancellationToken;
             _status = ReceiverStatus.CANCELING;
             _cancellationTokenSource.Cancel();
             ListenCanceled();

@@ -27,13 +27,9 @@ namespace RENVAREX.EvveTix.BridgeShared.Security
                     throw new ArgumentException("Error: The fullPath parameter has not been set.", "fullPath");
                 }
 
-                // The value from the default constructor is replaced at once; only the given rights
-                // are granted.
-                FileSystemRights rights = new FileSystemRights();
-                rights = grantedRights;
                 // Container and object inherit flags make the grant flow down to subfolders and
                 // files created under the directory.
-                FileSystemAccessRule rule = new FileSystemAccessRule(username, rights,
+                FileSystemAccessRule rule = new FileSystemAccessRule(username, grantedRights,
                                                                      InheritanceFlags.ContainerInherit |
                                                                      InheritanceFlags.ObjectInherit,
                                                                      PropagationFlags.None, AccessControlType.Allow);

@@ -30,8 +30,7 @@ namespace RENVAREX.EvveTix.BridgeShared.SendToRev
         /// </summary>
         public List<string> RemoveandParse(string originalString, string separator, string stringToRemove)
         {
-            string fixedList = originalString.Replace(stringToRemove, "");
-            return Parse(fixedList, separator);
+            return Parse(originalString.Replace(stringToRemove, ""), separator);
         }
 
     }

@@ -255,10 +255,7 @@ namespace RENVAREX.EvveTix.BridgeShared.SystemManager
                 GrantFullControlToShare(shareName, shareDescription, "Users", 0x001301BF);
 
             }
-            string uncPath =
-                string.Format(@"\\{0}\{1}", Environment.MachineName, shareName);
-
-            return uncPath;
+            return string.Format(@"\\{0}\{1}", Environment.MachineName, shareName);
         }
 
         /// <summary>
