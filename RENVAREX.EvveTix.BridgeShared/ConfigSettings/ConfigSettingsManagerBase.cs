@@ -82,7 +82,7 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
         }
         protected virtual void OnSettingsValidated(ValidationEventArgs e)
         {
-            SettingsValidatedHandler thisEvent = SettingsValidated as SettingsValidatedHandler;
+            SettingsValidatedHandler thisEvent = SettingsValidated;
             if (thisEvent != null) thisEvent(this, e);
         }
         #endregion

@@ -378,34 +378,34 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
                 _config = ConfigurationManager.OpenMappedExeConfiguration(configMap, ConfigurationUserLevel.None);
 
                 // Set the properties of this class.
-                LogFilename = !string.IsNullOrEmpty(_config.AppSettings.Settings["LogFilename"].Value.ToString()) ? _config.AppSettings.Settings["LogFilename"].Value.ToString() : string.Empty;
+                LogFilename = !string.IsNullOrEmpty(_config.AppSettings.Settings["LogFilename"].Value) ? _config.AppSettings.Settings["LogFilename"].Value : string.Empty;
                 // Every key must exist in appSettings; a missing key makes the indexer return null
                 // and the Value access throws, aborting the remaining reads.
-                LogFilepath = !string.IsNullOrEmpty(_config.AppSettings.Settings["LogFilepath"].Value.ToString()) ? _config.AppSettings.Settings["LogFilepath"].Value.ToString() : string.Empty;
-                WatchedTokenDirectory = !string.IsNullOrEmpty(_config.AppSettings.Settings["WatchedTokenDirectory"].Value.ToString()) ? _config.AppSettings.Settings["WatchedTokenDirectory"].Value.ToString() : string.Empty;
-                ArchiveTokenDirectory = !string.IsNullOrEmpty(_config.AppSettings.Settings["ArchiveTokenDirectory"].Value.ToString()) ? _config.AppSettings.Settings["ArchiveTokenDirectory"].Value.ToString() : string.Empty;
-                FilterTokenFiles = !string.IsNullOrEmpty(_config.AppSettings.Settings["FilterTokenFiles"].Value.ToString()) ? _config.AppSettings.Settings["FilterTokenFiles"].Value.ToString() : string.Empty;
+                LogFilepath = !string.IsNullOrEmpty(_config.AppSettings.Settings["LogFilepath"].Value) ? _config.AppSettings.Settings["LogFilepath"].Value : string.Empty;
+                WatchedTokenDirectory = !string.IsNullOrEmpty(_config.AppSettings.Settings["WatchedTokenDirectory"].Value) ? _config.AppSettings.Settings["WatchedTokenDirectory"].Value : string.Empty;
+                ArchiveTokenDirectory = !string.IsNullOrEmpty(_config.AppSettings.Settings["ArchiveTokenDirectory"].Value) ? _config.AppSettings.Settings["ArchiveTokenDirectory"].Value : string.Empty;
+                FilterTokenFiles = !string.IsNullOrEmpty(_config.AppSettings.Settings["FilterTokenFiles"].Value) ? _config.AppSettings.Settings["FilterTokenFiles"].Value : string.Empty;
                 // Empty values fall back to "false"; any other text that is not "true" or "false"
                 // makes Convert.ToBoolean throw a FormatException.
-                DisplayDataMessages = Convert.ToBoolean(!string.IsNullOrEmpty(_config.AppSettings.Settings["DisplayDataMessages"].Value.ToString()) ? _config.AppSettings.Settings["DisplayDataMessages"].Value.ToString() : "false");
-                DisplayErrors = Convert.ToBoolean(!string.IsNullOrEmpty(_config.AppSettings.Settings["DisplayErrors"].Value.ToString()) ? _config.AppSettings.Settings["DisplayErrors"].Value.ToString() : "false");
-                DisplayInfoMessages = Convert.ToBoolean(!string.IsNullOrEmpty(_config.AppSettings.Settings["DisplayInfoMessages"].Value.ToString()) ? _config.AppSettings.Settings["DisplayInfoMessages"].Value.ToString() : "false");
-                DisplaySuccessMessages = Convert.ToBoolean(!string.IsNullOrEmpty(_config.AppSettings.Settings["DisplaySuccessMessages"].Value.ToString()) ? _config.AppSettings.Settings["DisplaySuccessMessages"].Value.ToString() : "false");
+                DisplayDataMessages = Convert.ToBoolean(!string.IsNullOrEmpty(_config.AppSettings.Settings["DisplayDataMessages"].Value) ? _config.AppSettings.Settings["DisplayDataMessages"].Value : "false");
+                DisplayErrors = Convert.ToBoolean(!string.IsNullOrEmpty(_config.AppSettings.Settings["DisplayErrors"].Value) ? _config.AppSettings.Settings["DisplayErrors"].Value : "false");
+                DisplayInfoMessages = Convert.ToBoolean(!string.IsNullOrEmpty(_config.AppSettings.Settings["DisplayInfoMessages"].Value) ? _config.AppSettings.Settings["DisplayInfoMessages"].Value : "false");
+                DisplaySuccessMessages = Convert.ToBoolean(!string.IsNullOrEmpty(_config.AppSettings.Settings["DisplaySuccessMessages"].Value) ? _config.AppSettings.Settings["DisplaySuccessMessages"].Value : "false");
 
-                AppExtSearchPattern = !string.IsNullOrEmpty(_config.AppSettings.Settings["AppExtSearchPattern"].Value.ToString()) ? _config.AppSettings.Settings["AppExtSearchPattern"].Value.ToString() : string.Empty;
-                LocalAppExtBase = !string.IsNullOrEmpty(_config.AppSettings.Settings["LocalAppExtBase"].Value.ToString()) ? _config.AppSettings.Settings["LocalAppExtBase"].Value.ToString() : string.Empty;
-                TokenAppExtBase = !string.IsNullOrEmpty(_config.AppSettings.Settings["TokenAppExtBase"].Value.ToString()) ? _config.AppSettings.Settings["TokenAppExtBase"].Value.ToString() : string.Empty;
-                SendToRevStartupAssembly = !string.IsNullOrEmpty(_config.AppSettings.Settings["SendToRevStartupAssembly"].Value.ToString()) ? _config.AppSettings.Settings["SendToRevStartupAssembly"].Value.ToString() : string.Empty;
-                SendToRevStartupClass = !string.IsNullOrEmpty(_config.AppSettings.Settings["SendToRevStartupClass"].Value.ToString()) ? _config.AppSettings.Settings["SendToRevStartupClass"].Value.ToString() : string.Empty;
+                AppExtSearchPattern = !string.IsNullOrEmpty(_config.AppSettings.Settings["AppExtSearchPattern"].Value) ? _config.AppSettings.Settings["AppExtSearchPattern"].Value : string.Empty;
+                LocalAppExtBase = !string.IsNullOrEmpty(_config.AppSettings.Settings["LocalAppExtBase"].Value) ? _config.AppSettings.Settings["LocalAppExtBase"].Value : string.Empty;
+                TokenAppExtBase = !string.IsNullOrEmpty(_config.AppSettings.Settings["TokenAppExtBase"].Value) ? _config.AppSettings.Settings["TokenAppExtBase"].Value : string.Empty;
+                SendToRevStartupAssembly = !string.IsNullOrEmpty(_config.AppSettings.Settings["SendToRevStartupAssembly"].Value) ? _config.AppSettings.Settings["SendToRevStartupAssembly"].Value : string.Empty;
+                SendToRevStartupClass = !string.IsNullOrEmpty(_config.AppSettings.Settings["SendToRevStartupClass"].Value) ? _config.AppSettings.Settings["SendToRevStartupClass"].Value : string.Empty;
 
-                MainApplicationEXE = !string.IsNullOrEmpty(_config.AppSettings.Settings["MainAppExe"].Value.ToString()) ? _config.AppSettings.Settings["MainAppExe"].Value.ToString() : string.Empty;
+                MainApplicationEXE = !string.IsNullOrEmpty(_config.AppSettings.Settings["MainAppExe"].Value) ? _config.AppSettings.Settings["MainAppExe"].Value : string.Empty;
                 // Empty values fall back to "1"; non-numeric text throws a FormatException, and no
                 // range check is applied, so zero or negative values pass through.
-                CacheExpirationMinutes = Convert.ToInt32(!string.IsNullOrEmpty(_config.AppSettings.Settings["CacheExpirationMinutes"].Value.ToString()) ? _config.AppSettings.Settings["CacheExpirationMinutes"].Value.ToString() : "1");
-                ScreenRefreshSeconds = Convert.ToInt32(!string.IsNullOrEmpty(_config.AppSettings.Settings["ScreenRefreshSeconds"].Value.ToString()) ? _config.AppSettings.Settings["ScreenRefreshSeconds"].Value.ToString() : "1");
+                CacheExpirationMinutes = Convert.ToInt32(!string.IsNullOrEmpty(_config.AppSettings.Settings["CacheExpirationMinutes"].Value) ? _config.AppSettings.Settings["CacheExpirationMinutes"].Value : "1");
+                ScreenRefreshSeconds = Convert.ToInt32(!string.IsNullOrEmpty(_config.AppSettings.Settings["ScreenRefreshSeconds"].Value) ? _config.AppSettings.Settings["ScreenRefreshSeconds"].Value : "1");
 
-                DocumentationPath = !string.IsNullOrEmpty(_config.AppSettings.Settings["DocumentationPath"].Value.ToString()) ? _config.AppSettings.Settings["DocumentationPath"].Value.ToString() : string.Empty;
-                UserGuide = !string.IsNullOrEmpty(_config.AppSettings.Settings["UserGuide"].Value.ToString()) ? _config.AppSettings.Settings["UserGuide"].Value.ToString() : string.Empty;
+                DocumentationPath = !string.IsNullOrEmpty(_config.AppSettings.Settings["DocumentationPath"].Value) ? _config.AppSettings.Settings["DocumentationPath"].Value : string.Empty;
+                UserGuide = !string.IsNullOrEmpty(_config.AppSettings.Settings["UserGuide"].Value) ? _config.AppSettings.Settings["UserGuide"].Value : string.Empty;
 
                 // Execute any code identified as a result of the Settings are Changed
                 OnSettingsChanged();
@@ -486,9 +486,9 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
                 cfg.AppSettings.Settings["DisplayErrors"].Value = Convert.ToString(DisplayErrors);
                 cfg.AppSettings.Settings["DisplayInfoMessages"].Value = Convert.ToString(DisplayInfoMessages);
                 cfg.AppSettings.Settings["DisplaySuccessMessages"].Value = Convert.ToString(DisplaySuccessMessages);
-                cfg.AppSettings.Settings["AppExtSearchPattern"].Value = Convert.ToString(AppExtSearchPattern);
-                cfg.AppSettings.Settings["LocalAppExtBase"].Value = Convert.ToString(LocalAppExtBase);
-                cfg.AppSettings.Settings["TokenAppExtBase"].Value = Convert.ToString(TokenAppExtBase);
+                cfg.AppSettings.Settings["AppExtSearchPattern"].Value = AppExtSearchPattern;
+                cfg.AppSettings.Settings["LocalAppExtBase"].Value = LocalAppExtBase;
+                cfg.AppSettings.Settings["TokenAppExtBase"].Value = TokenAppExtBase;
 
                 // Startup assembly, startup class, main executable, documentation path and user
                 // guide are not written back, so their edits are not persisted.

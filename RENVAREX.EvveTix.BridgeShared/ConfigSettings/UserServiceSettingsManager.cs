@@ -133,14 +133,13 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
                              System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + " Method " +
                              System.Reflection.MethodBase.GetCurrentMethod().Name + " called.";
             _Logger.Info(message);
-            UserServiceSetting tempSetting = (UserServiceSetting)sender;
-            if (tempSetting.IsSelected)
+            if (sender.IsSelected)
             {
-                DeselectRelatedSettings(tempSetting);
+                DeselectRelatedSettings(sender);
             }
             else
             {
-                SelectRelatedSetting(tempSetting);
+                SelectRelatedSetting(sender);
             }
         }
         public virtual bool IsValid()

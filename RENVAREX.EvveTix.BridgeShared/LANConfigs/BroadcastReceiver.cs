@@ -137,7 +137,7 @@ namespace RENVAREX.EvveTix.BridgeShared.LANConfigs
 
                 _remoteServers = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                 IPEndPoint ipep = new IPEndPoint(IPAddress.Any, _settings.BroadcastPort);
-                EndPoint endPoint = (EndPoint)ipep;
+                EndPoint endPoint = ipep;
                 // Binding fails with a SocketException when another process holds the port, which
                 // ends the listen below.
                 _remoteServers.Bind(ipep);

@@ -152,16 +152,16 @@ namespace RENVAREX.EvveTix.BridgeShared.LANConfigs
             {
                 if (_config != null)
                 {
-                    LANConfigBroadcastPort = Convert.ToInt32(!string.IsNullOrEmpty(_config.AppSettings.Settings["LANConfigBroadcastPort"].Value.ToString()) ? _config.AppSettings.Settings["LANConfigBroadcastPort"].Value.ToString() : "0");
-                    LANConfigBroadcastInterval = Convert.ToInt32(!string.IsNullOrEmpty(_config.AppSettings.Settings["LANConfigBroadcastInterval"].Value.ToString()) ? _config.AppSettings.Settings["LANConfigBroadcastInterval"].Value.ToString() : "0");
-                    HTTPServicePort = Convert.ToInt32(!string.IsNullOrEmpty(_config.AppSettings.Settings["HTTPServicePort"].Value.ToString()) ? _config.AppSettings.Settings["HTTPServicePort"].Value.ToString() : "0");
-                    NETTcpServicePort = Convert.ToInt32(!string.IsNullOrEmpty(_config.AppSettings.Settings["NETTCPServicePort"].Value.ToString()) ? _config.AppSettings.Settings["NETTCPServicePort"].Value.ToString() : "0");
+                    LANConfigBroadcastPort = Convert.ToInt32(!string.IsNullOrEmpty(_config.AppSettings.Settings["LANConfigBroadcastPort"].Value) ? _config.AppSettings.Settings["LANConfigBroadcastPort"].Value : "0");
+                    LANConfigBroadcastInterval = Convert.ToInt32(!string.IsNullOrEmpty(_config.AppSettings.Settings["LANConfigBroadcastInterval"].Value) ? _config.AppSettings.Settings["LANConfigBroadcastInterval"].Value : "0");
+                    HTTPServicePort = Convert.ToInt32(!string.IsNullOrEmpty(_config.AppSettings.Settings["HTTPServicePort"].Value) ? _config.AppSettings.Settings["HTTPServicePort"].Value : "0");
+                    NETTcpServicePort = Convert.ToInt32(!string.IsNullOrEmpty(_config.AppSettings.Settings["NETTCPServicePort"].Value) ? _config.AppSettings.Settings["NETTCPServicePort"].Value : "0");
 
-                    RevIntegratorforImagingAppName = !string.IsNullOrEmpty(_config.AppSettings.Settings["RevIntegratorforImagingApp"].Value.ToString()) ? _config.AppSettings.Settings["RevIntegratorforImagingApp"].Value.ToString() : string.Empty;
-                    AppExtConfigSearch = !string.IsNullOrEmpty(_config.AppSettings.Settings["AppExtConfigSearch"].Value.ToString()) ? _config.AppSettings.Settings["AppExtConfigSearch"].Value.ToString() : string.Empty;
-                    UserSettingsSearch = !string.IsNullOrEmpty(_config.AppSettings.Settings["UserSettingsSearch"].Value.ToString()) ? _config.AppSettings.Settings["UserSettingsSearch"].Value.ToString() : string.Empty;
-                    LANConfigServiceAddress = !string.IsNullOrEmpty(_config.AppSettings.Settings["LANConfigServiceAddress"].Value.ToString()) ? _config.AppSettings.Settings["LANConfigServiceAddress"].Value.ToString() : string.Empty;
-                    LANConfigBroadcastAddress = !string.IsNullOrEmpty(_config.AppSettings.Settings["LANConfigBroadcastAddress"].Value.ToString()) ? _config.AppSettings.Settings["LANConfigBroadcastAddress"].Value.ToString() : "255.255.255.255";
+                    RevIntegratorforImagingAppName = !string.IsNullOrEmpty(_config.AppSettings.Settings["RevIntegratorforImagingApp"].Value) ? _config.AppSettings.Settings["RevIntegratorforImagingApp"].Value : string.Empty;
+                    AppExtConfigSearch = !string.IsNullOrEmpty(_config.AppSettings.Settings["AppExtConfigSearch"].Value) ? _config.AppSettings.Settings["AppExtConfigSearch"].Value : string.Empty;
+                    UserSettingsSearch = !string.IsNullOrEmpty(_config.AppSettings.Settings["UserSettingsSearch"].Value) ? _config.AppSettings.Settings["UserSettingsSearch"].Value : string.Empty;
+                    LANConfigServiceAddress = !string.IsNullOrEmpty(_config.AppSettings.Settings["LANConfigServiceAddress"].Value) ? _config.AppSettings.Settings["LANConfigServiceAddress"].Value : string.Empty;
+                    LANConfigBroadcastAddress = !string.IsNullOrEmpty(_config.AppSettings.Settings["LANConfigBroadcastAddress"].Value) ? _config.AppSettings.Settings["LANConfigBroadcastAddress"].Value : "255.255.255.255";
 
                     _Logger.Info("ReadConfigSettingsfromFile method ended.");
                 }

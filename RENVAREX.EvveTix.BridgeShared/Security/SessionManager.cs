@@ -178,7 +178,7 @@ namespace RENVAREX.EvveTix.BridgeShared.Security
                         ClaimsIdentity claimsIdentity = (ClaimsIdentity)incomingPrincipal.Identity;
                         // The user's name, password and location id are passed to the web service;
                         // locationid must parse as a 64-bit integer or Convert throws.
-                        deviceSession session = _deviceClient.authenticate(claimsIdentity.FindFirst("username").Value.ToString(),
+                        deviceSession session = _deviceClient.authenticate(claimsIdentity.FindFirst("username").Value,
                             password, Convert.ToInt64(claimsIdentity.FindFirst("locationid").Value));
 
                         // A null session or a user id of zero or less is treated as a rejected
@@ -331,8 +331,8 @@ namespace RENVAREX.EvveTix.BridgeShared.Security
 
             // FindFirst returns null when a claim is absent, so a missing username or locationid
             // claim throws here rather than failing validation.
-            if (String.IsNullOrEmpty(claimsIdentity.FindFirst("username").Value.ToString())
-                || String.IsNullOrEmpty(claimsIdentity.FindFirst("locationid").Value.ToString()))
+            if (String.IsNullOrEmpty(claimsIdentity.FindFirst("username").Value)
+                || String.IsNullOrEmpty(claimsIdentity.FindFirst("locationid").Value))
             {
                 _validationErrMsg = "The username and location id are all required to authenticate.";
                 isValid = false;

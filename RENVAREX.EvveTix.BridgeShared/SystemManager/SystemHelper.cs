@@ -170,7 +170,7 @@ namespace RENVAREX.EvveTix.BridgeShared.SystemManager
             // The helper is looked for next to this assembly, not in the current working
             // directory, and is passed the restart action and the manager's process name.
             // Process.Start returns without waiting for the restart.
-            Process.Start($@"{Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location).ToString(), "RENVAREX.EvveTix.BridgeHelper.exe")}", $@"/ActionType:Restart /ProcessName:RENVAREX.EvveTix.BridgeManager");
+            Process.Start($@"{Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "RENVAREX.EvveTix.BridgeHelper.exe")}", $@"/ActionType:Restart /ProcessName:RENVAREX.EvveTix.BridgeManager");
         }
 
         #endregion
