@@ -48,9 +48,9 @@ namespace RENVAREX.EvveTix.BridgeShared
                 lPatientRequestMessageObj.webAppUsername = usersetting.Username;
                 bridgeClient lBridgeClient = CreateServiceClient(sharedConfigSettings);
 
-                var lPatientResponseMessageJson = lBridgeClient.findPatientById(lPatientRequestMessageObj);
-                if (lPatientResponseMessageJson != null)
-                    return lPatientResponseMessageJson;
+                var lPatientResponseMessage = lBridgeClient.findPatientById(lPatientRequestMessageObj);
+                if (lPatientResponseMessage != null)
+                    return lPatientResponseMessage;
                 else
                 {
                     strMsg = string.Format("Unable to locate a SysaZo patient with PatientId {0}.", PatientId);
@@ -114,9 +114,9 @@ namespace RENVAREX.EvveTix.BridgeShared
                     return responseMsg;
                 else
                 {
-                    string e = string.Format("Unable to locate a SysaZo encounter with EncounterId {0}.", EncounterId);
-                    _Logger.Warn(e);
-                    throw new Exception(e);
+                    string errorMessage = string.Format("Unable to locate a SysaZo encounter with EncounterId {0}.", EncounterId);
+                    _Logger.Warn(errorMessage);
+                    throw new Exception(errorMessage);
                 }
 
             }

@@ -80,12 +80,12 @@ namespace RENVAREX.EvveTix.BridgeShared
         /// </summary>
         public static void CloseWindow(string className, string windowName)
         {
-          uint h = FindWindow(className, windowName);
-          if (h > 0)
+          uint hWnd = FindWindow(className, windowName);
+          if (hWnd > 0)
           {
             // Sends SC_CLOSE the same way the title bar close button does, so the window can still
             // ask or refuse; SendMessage waits for its reply.
-            SendMessage(h, WM_SYSCOMMAND, SC_CLOSE, 0);
+            SendMessage(hWnd, WM_SYSCOMMAND, SC_CLOSE, 0);
           }
         }
       #endregion

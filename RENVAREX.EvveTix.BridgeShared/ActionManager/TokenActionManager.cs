@@ -96,15 +96,15 @@ namespace RENVAREX.EvveTix.BridgeShared.ActionManager
         /// <summary>
         /// Runs on the watcher's thread, one file after the other.
         /// </summary>
-        private void DirectoryWatcher_DirectoryWatcherChanged(object o, DirectoryWatcherChangedEventArgs e)
+        private void DirectoryWatcher_DirectoryWatcherChanged(object sender, DirectoryWatcherChangedEventArgs e)
         {
             try
             {
                 OnStatusChanged(ActionManagerStatusEventArgs.Status.Listening, string.Format("{0}: {1}", e.CurrentStatus, e.Message));
 
-                if (e.CurrentStatus == DirectoryWatcherChangedEventArgs.Status.FILECREATED && ((DirectoryWatcher)o).CurrentFile != null)
+                if (e.CurrentStatus == DirectoryWatcherChangedEventArgs.Status.FILECREATED && ((DirectoryWatcher)sender).CurrentFile != null)
                 {
-                    ProcessTokenFile(((DirectoryWatcher)o).CurrentFile);
+                    ProcessTokenFile(((DirectoryWatcher)sender).CurrentFile);
                 }
             }
             catch (Exception ex)

@@ -107,16 +107,16 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
             }
         }
 
-        private SystemServiceSettingsManager _serviceServiceSettingsManager;
+        private SystemServiceSettingsManager _serviceEnvironmentSettingsManager;
         public SystemServiceSettingsManager ServiceEnvironmentSettingsManager
         {
             get
             {
-                return _serviceServiceSettingsManager;
+                return _serviceEnvironmentSettingsManager;
             }
             set
             {
-                _serviceServiceSettingsManager = value;
+                _serviceEnvironmentSettingsManager = value;
                 RaisePropertyChanged("ServiceEnvironmentSettingsManager");
             }
         }
@@ -328,8 +328,8 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
             {
                 ReadConfigSettingsfromFile();
 
-                _serviceServiceSettingsManager = new SystemServiceSettingsManager(_serviceEnvConfigFilename);
-                _serviceServiceSettingsManager.RetrieveAllSettings();
+                _serviceEnvironmentSettingsManager = new SystemServiceSettingsManager(_serviceEnvConfigFilename);
+                _serviceEnvironmentSettingsManager.RetrieveAllSettings();
 
                 _userServiceSettingsManager = new UserServiceSettingsManager(_serviceEnvConfigFilename, _userServiceSettingsFilename);
                 // Subscribed before RetrieveAllSettings so validation results raised while loading

@@ -246,14 +246,14 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
         {
             get {
                 bool allValid = false;
-                List<UserServiceSetting> tempCollection = null;
+                List<UserServiceSetting> invalidSettings = null;
                 if(UserSettings != null && UserSettings.Count > 0)
                 {
-                    tempCollection = (from p
+                    invalidSettings = (from p
                                       in UserSettings
                                       where (p.ValidationStatusType == ValidationStatusTypes.INVALID)
                                       select p).ToList();
-                    if(tempCollection == null || tempCollection.Count == 0)
+                    if(invalidSettings == null || invalidSettings.Count == 0)
                     {
                         allValid = true;
                     }
@@ -433,15 +433,15 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
                              System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + " Method " +
                              System.Reflection.MethodBase.GetCurrentMethod().Name + " called.";
             _Logger.Info(message);
-            List<UserServiceSetting> tempCollection = null;
+            List<UserServiceSetting> invalidSettings = null;
             if (UserSettings != null && UserSettings.Count > 0)
             {
-                tempCollection = (from p
+                invalidSettings = (from p
                                     in UserSettings
                                     where (p.ValidationStatusType == ValidationStatusTypes.INVALID)
                                     select p).ToList();               
             }
-            return tempCollection;
+            return invalidSettings;
         }
 
         private void DeselectRelatedSettings(UserServiceSetting setting)

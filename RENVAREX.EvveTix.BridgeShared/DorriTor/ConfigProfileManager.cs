@@ -311,19 +311,19 @@ namespace RENVAREX.EvveTix.BridgeShared.DorriTor
 				if (similarToProfile.ProfileType == ProfileType.USER && similarToProfile.ContentSourceType == ContentSourceType.DEVICE)
 				{
 					ICollection<ConfigProfileBase> profiles = ListAllProfilesByTypes(similarToProfile.ContentSourceType, similarToProfile.ProfileType);
-					DeviceConfigProfile cp1 = (DeviceConfigProfile)similarToProfile;
-					msg = $@"Searching {profiles.Count} profiles for folderPath {cp1.FolderPath}.";
+					DeviceConfigProfile similarDeviceProfile = (DeviceConfigProfile)similarToProfile;
+					msg = $@"Searching {profiles.Count} profiles for folderPath {similarDeviceProfile.FolderPath}.";
 					_Logger.Info(msg);
 
 					foreach (ConfigProfileBase configProfile in profiles)
 					{
-						if (configProfile is DeviceConfigProfile cp2)
+						if (configProfile is DeviceConfigProfile cp)
 						{
-							if (cp2.FolderPath.Equals(cp1.FolderPath, StringComparison.InvariantCultureIgnoreCase))
+							if (cp.FolderPath.Equals(similarDeviceProfile.FolderPath, StringComparison.InvariantCultureIgnoreCase))
 							{
-								msg = "Found profile named " + cp2.Name + " watching " + cp1.FolderPath + ".";
+								msg = "Found profile named " + cp.Name + " watching " + similarDeviceProfile.FolderPath + ".";
 								_Logger.Info(msg);
-								lstConfigProfiles.Add(cp2);
+								lstConfigProfiles.Add(cp);
 							}
 						}
 					}
@@ -374,8 +374,8 @@ namespace RENVAREX.EvveTix.BridgeShared.DorriTor
 			}
 			catch (Exception ex)
 			{
-				string msg2 = $@"{MethodBase.GetCurrentMethod().ReflectedType?.Name}.{ MethodBase.GetCurrentMethod().Name} exception: {ex.Source + "-" + ex.Message}";
-				_Logger.Error(msg2);
+				string errorMsg = $@"{MethodBase.GetCurrentMethod().ReflectedType?.Name}.{ MethodBase.GetCurrentMethod().Name} exception: {ex.Source + "-" + ex.Message}";
+				_Logger.Error(errorMsg);
 				throw;
 			}
 		}
@@ -417,8 +417,8 @@ namespace RENVAREX.EvveTix.BridgeShared.DorriTor
 			}
 			catch (Exception ex)
 			{
-				string msg2 = $@"{MethodBase.GetCurrentMethod().ReflectedType?.Name}.{ MethodBase.GetCurrentMethod().Name} exception: {ex.Source + "-" + ex.Message}";
-				_Logger.Error(msg2);
+				string errorMsg = $@"{MethodBase.GetCurrentMethod().ReflectedType?.Name}.{ MethodBase.GetCurrentMethod().Name} exception: {ex.Source + "-" + ex.Message}";
+				_Logger.Error(errorMsg);
 				throw;
 			}
 		}

@@ -54,14 +54,14 @@ namespace RENVAREX.EvveTix.BridgeShared.DorriTor
         {
             get 
             {
-                string s = String.Empty;
+                string filterText = String.Empty;
                 // CommonFileType cannot be null here because the getter creates one, so the text
                 // always has the form name-(extensions).
                 if(CommonFileType != null)
                 {
-                    s = CommonFileType.Name + "-(" + CommonFileType.FileExtensionsText + ")";
+                    filterText = CommonFileType.Name + "-(" + CommonFileType.FileExtensionsText + ")";
                 }
-                return s;
+                return filterText;
             }
         } // END public string FilterText
 

@@ -216,10 +216,10 @@ namespace RENVAREX.EvveTix.BridgeShared.SendToRev
             _Logger.Info(Message);
 
             // Create new workflow item
-            FileWorkFlowItem f = new FileWorkFlowItem(fileInfo, configProfile);
+            FileWorkFlowItem workFlowItem = new FileWorkFlowItem(fileInfo, configProfile);
 
             // Add workflow item to the queue
-            _controller.AddWorkItemToQueue(f);
+            _controller.AddWorkItemToQueue(workFlowItem);
         }
 
         private List<DeviceConfigProfile> GetEnabledDeviceProfiles(ObservableCollection<ConfigProfileBase> allUserConfigProfiles)
