@@ -65,7 +65,6 @@ namespace RENVAREX.EvveTix.BridgeShared.LANConfigs
                     socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                     socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
                     IPEndPoint iepBroadcast = new IPEndPoint(IPAddress.Parse(_lanConfigSettings.LANConfigBroadcastAddress), _lanConfigSettings.LANConfigBroadcastPort);
-                    String serverHostname = Dns.GetHostName();
 
                     // ASCII encoding turns any non-ASCII character in the URIs into a question
                     // mark.

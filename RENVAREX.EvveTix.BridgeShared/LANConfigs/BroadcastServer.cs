@@ -78,7 +78,6 @@ namespace RENVAREX.EvveTix.BridgeShared.LANConfigs
             Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
             socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
             IPEndPoint iepBroadcast = new IPEndPoint(IPAddress.Parse(_settings.BroadcastAddress), _settings.BroadcastPort);
-            String serverHostname = Dns.GetHostName();
 
             byte[] sendBytesBuffer = Encoding.ASCII.GetBytes(_messageData);
 
