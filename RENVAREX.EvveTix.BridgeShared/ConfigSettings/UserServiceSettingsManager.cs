@@ -133,14 +133,13 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
                              System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + " Method " +
                              System.Reflection.MethodBase.GetCurrentMethod().Name + " called.";
             _Logger.Info(message);
-            UserServiceSetting tempSetting = (UserServiceSetting)sender;
-            if (tempSetting.IsSelected)
+            if (sender.IsSelected)
             {
-                DeselectRelatedSettings(tempSetting);
+                DeselectRelatedSettings(sender);
             }
             else
             {
-                SelectRelatedSetting(tempSetting);
+                SelectRelatedSetting(sender);
             }
         }
         public virtual bool IsValid()
@@ -247,14 +246,14 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
         {
             get {
                 bool allValid = false;
-                List<UserServiceSetting> tempCollection = null;
+                List<UserServiceSetting> invalidSettings = null;
                 if(UserSettings != null && UserSettings.Count > 0)
                 {
-                    tempCollection = (from p
+                    invalidSettings = (from p
                                       in UserSettings
                                       where (p.ValidationStatusType == ValidationStatusTypes.INVALID)
                                       select p).ToList();
-                    if(tempCollection == null || tempCollection.Count == 0)
+                    if(invalidSettings == null || invalidSettings.Count == 0)
                     {
                         allValid = true;
                     }
@@ -336,9 +335,7 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
                     ValidateAllSettings();
                     using (StreamWriter w = System.IO.File.CreateText(FullFilename))
                     {
-                        var serializer = new JsonSerializer();
-                        string jsonObj = JsonConvert.SerializeObject(UserSettings, Formatting.Indented);
-                        w.Write(jsonObj);
+                        w.Write(JsonConvert.SerializeObject(UserSettings, Formatting.Indented));
                     }
                     message = "The User Service Settings file " + FullFilename + " was saved.";
                     _Logger.Info(message);
@@ -436,15 +433,15 @@ namespace RENVAREX.EvveTix.BridgeShared.ConfigSettings
                              System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + " Method " +
                              System.Reflection.MethodBase.GetCurrentMethod().Name + " called.";
             _Logger.Info(message);
-            List<UserServiceSetting> tempCollection = null;
+            List<UserServiceSetting> invalidSettings = null;
             if (UserSettings != null && UserSettings.Count > 0)
             {
-                tempCollection = (from p
+                invalidSettings = (from p
                                     in UserSettings
                                     where (p.ValidationStatusType == ValidationStatusTypes.INVALID)
                                     select p).ToList();               
             }
-            return tempCollection;
+            return invalidSettings;
         }
 
         private void DeselectRelatedSettings(UserServiceSetting setting)
